@@ -1,0 +1,9 @@
+using System.ComponentModel;
+
+namespace AlmeTro.Infrastructure.ModuleRequirements
+{
+    public interface IViewModel : INotifyPropertyChanged
+    {
+
+    }
+}

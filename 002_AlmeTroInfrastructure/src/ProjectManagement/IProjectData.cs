@@ -1,0 +1,10 @@
+using System.ComponentModel.Composition;
+
+namespace AlmeTro.Infrastructure.ProjectManagement
+{
+    [InheritedExport]
+    public interface IProjectData
+    {
+        string ModuleType { get; }
+    }
+}

@@ -1,0 +1,5 @@
+internal sealed class ThisAssembly {
+    internal const string AssemblyCopyright = "Copyright © . All rights reserved.";
+    private ThisAssembly() {
+    }
+}

@@ -1,0 +1,7 @@
+/*
+ * Declares a callback type that takes no arguments and returns nothing.
+ */
+namespace AlmeTro.Modules.MITEZA.XmlSerializer
+{
+    public delegate void ProjectRefreshHandler();
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace AlmeTro.Modules.Ecdr0506a.CustomDiagramItems
+{
+    public partial class TwoInNoOutG : UserControl
+    {
+        public TwoInNoOutG()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
+{
+    /// <summary>
+    /// Interaction logic for CommentSettingsBlock.xaml
+    /// </summary>
+    [PartCreationPolicy(CreationPolicy.Shared)]
+    [Export]
+    public partial class CommentSettingsBlock : UserControl
+    {
+        public CommentSettingsBlock()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Windows;
+
+namespace AlmeTro.Modules.Etdr0201a.Device
+{
+	[Serializable]
+	public class CanCommunicationFaultException : Exception
+	{
+		public CanCommunicationFaultException()
+		{
+			MessageBox.Show("Connection failed.", "", MessageBoxButton.OK, MessageBoxImage.Hand);
+		}
+
+		public CanCommunicationFaultException(string message) : base(message)
+		{
+
+		}
+
+		public CanCommunicationFaultException(string message, Exception inner) : base(message, inner)
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace AlmeTro.Modules.Ecuxxxx
+{
+    public enum EcuxxxxProjectTypes
+    {
+        ImpulseConverter,
+        BlankECUxxxxInterface
+    }
+}

@@ -1,0 +1,22 @@
+using System.ComponentModel;
+
+namespace AlmeTro.Modules.Evdr0201.Enums
+{
+    public enum InputType
+    {
+        [Description("0 to 5 Volts")]
+        ZeroToFiveVolts = 1,
+        [Description("0 to 10 Volts")]
+        ZeroToTenVolts = 2,
+        [Description("0 to 20 milli amps")]
+        ZeroToTwentyMilliamps = 3,
+        [Description("0 to 5,000 ohms")]
+        ZeroToFiveKOhms = 4,
+        [Description("Digital Input")]
+        DigitalInput = 6,
+        [Description("PWM input")]
+        PwmInput = 9,
+        [Description("Frequency Input")]
+        FrequencyInput = 11
+    }
+}

@@ -1,0 +1,59 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
+{
+    [Export]
+    [PartCreationPolicy(CreationPolicy.Shared)]
+    public partial class ScaleSettingsScreen : UserControl
+    {
+        public ScaleSettingsScreen()
+        {
+            InitializeComponent();
+
+            //clear the datacontext to work around a silverlight/visual studio bug
+            this.DataContext = null;
+        }
+        
+        [Import]
+        private ScaleSettingsViewModel ViewModel
+        {
+            get { return this.DataContext as ScaleSettingsViewModel; }
+            set { this.DataContext = value;}
+        }
+        private void ShowPopupOffsetClicked1(object sender, RoutedEventArgs e)
+        {
+            if (StandardPopup1.IsOpen == false)
+            {
+                StandardPopup1.IsOpen = true;
+            }
+            if (StandardPopup2.IsOpen == true)
+            {
+                StandardPopup2.IsOpen = false;
+            }
+        }
+        private void ClosePopupClicked(object sender, RoutedEventArgs e)
+        {
+            if (StandardPopup1.IsOpen == true)
+            {
+                StandardPopup1.IsOpen = false;
+            }
+            if (StandardPopup2.IsOpen == true)
+            {
+                StandardPopup2.IsOpen = false;
+            }
+        }
+        private void ShowPopupOffsetClicked2(object sender, RoutedEventArgs e)
+        {
+            if (StandardPopup2.IsOpen == false)
+            {
+                StandardPopup2.IsOpen = true;
+            }
+            if (StandardPopup1.IsOpen == true)
+            {
+                StandardPopup1.IsOpen = false;
+            }
+        }
+    }
+}

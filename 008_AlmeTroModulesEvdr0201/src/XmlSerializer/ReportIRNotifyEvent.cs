@@ -1,0 +1,4 @@
+namespace AlmeTro.Modules.Evdr0201.XmlSerializer
+{
+    public delegate void ProjectRefreshHandler();
+}
