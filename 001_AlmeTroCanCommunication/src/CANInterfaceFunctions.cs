@@ -39,6 +39,7 @@ namespace AlmeTro.CanCommunication
            
             Model[0] = "Kvaser Leaf Lite HS";
             Model[1] = "Peak PCAN-USB";
+            Model[2] = "CAN-USB";
         }
 
         #region J1939 Members
@@ -129,8 +130,10 @@ namespace AlmeTro.CanCommunication
         // Disconnect from the Can interface
         public void Disable()
         {
-            // lock the resource for exclusive access
-            do { } while (Interlocked.CompareExchange(ref ConnCount, -1, 0) != 0);
+            // lock the resource for exclusive access; nothing to do when not connected
+            int count;
+            do { count = Interlocked.CompareExchange(ref ConnCount, -1, 0); } while (count > 0);
+            if (count < 0) return;
 
             // switch function by device selected.
             switch (commDevice)
@@ -617,7 +620,7 @@ namespace AlmeTro.CanCommunication
                     Array.ConstrainedCopy(Data, 0, canData.DATA, 0, DataSize);
                     canData.LEN = checked((byte)DataSize);
                     PCAN = PCANBasic.Write(PEAK.hnd0, ref canData);
-                    if(PCAN == 0) return true; else return true;
+                    if(PCAN == 0) return true; else return false;
                 // CAN-USB
                 case var canUsbModel when canUsbModel == Model[2]:
                     // populate the message structure
@@ -628,7 +631,7 @@ namespace AlmeTro.CanCommunication
                     CAN_USBDAT.flags = 128;
                     CAN_USBWRITE = Module1.canusb_Write(checked((int)CAN_USB.handle), ref CAN_USBDAT);
 
-                    if (CAN_USBWRITE == 1) return true; else return true;
+                    if (CAN_USBWRITE == 1) return true; else return false;
 
                 default:
                     return false;
@@ -822,7 +825,7 @@ namespace AlmeTro.CanCommunication
         {
             int result = 0;
             CANInterfaceFunctions canInterface = this;
-            read.SDORead(ref canInterface, (int)nodeID, index, subindex, 100, dataSize, ref data, ref result);
+            read.SDORead(ref canInterface, (int)nodeID, index, subindex, 100, ref dataSize, ref data, ref result);
             return result;
         }
 
@@ -831,7 +834,7 @@ namespace AlmeTro.CanCommunication
         {
             int result = 0;
             CANInterfaceFunctions canInterface = this;
-            read.SDORead(ref canInterface, (int)nodeID, index, subindex, timeout, dataSize, ref data, ref result);
+            read.SDORead(ref canInterface, (int)nodeID, index, subindex, timeout, ref dataSize, ref data, ref result);
             return result;
         }
 
@@ -840,7 +843,7 @@ namespace AlmeTro.CanCommunication
         {
             int result = 0;
             CANInterfaceFunctions canInterface = this;
-            read.SDORead(ref canInterface, NodeID, index, subindex, 100, dataSize, ref data, ref result);
+            read.SDORead(ref canInterface, NodeID, index, subindex, 100, ref dataSize, ref data, ref result);
             return result;
         }
 

@@ -86,7 +86,7 @@ namespace AlmeTro.Infrastructure
         int J1939Request59904(int pgn, ref byte[] data, byte da, int timeout, int mask);
         int J1939ProprietaryWriteRam(uint spn, byte[] data, int timeout, int element);
 
-        void GetDtcInfo(byte[] data, out uint spn, out byte fmi);
+        void GetDtcInfo(byte[] data, ref uint spn, ref byte fmi);
     }
     #endregion
 }

@@ -64,7 +64,7 @@ namespace AlmeTro.CanCommunication.CANOpen
                     break;
 
                 case State.MessageCheck:
-                    this.ReadConfig.SDORead(ref CANFunctions, 4096, 0, 100, this.DataSize, ref this.Data, ref this.status);
+                    this.ReadConfig.SDORead(ref CANFunctions, NodeId, 4096, 0, 100, ref this.DataSize, ref this.Data, ref this.status);
                     if (this.status > 0)
                     {
                         this.HeartbeatState = State.Init;

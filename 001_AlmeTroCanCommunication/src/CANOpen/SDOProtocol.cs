@@ -59,24 +59,24 @@ namespace AlmeTro.CanCommunication.CANOpen
         private System.Threading.Mutex mut = new System.Threading.Mutex(false);
         private bool disposedValue; // To detect redundant calls
 
-        public void SDORead(ref CANInterfaceFunctions CANFunctions, int NodeId, int Index, int SubIndex, int timeout, int DataSize, ref byte[] Data, ref int Status)
+        public void SDORead(ref CANInterfaceFunctions CANFunctions, int NodeId, int Index, int SubIndex, int timeout, ref int DataSize, ref byte[] Data, ref int Status)
         {
             if (NodeId < 0 | NodeId > 127)
             {
                 Status = (int)Result.NodeOutofRange;
-                this.State = Condition.EndSequence;
+                return;
             }
 
             if (Index < 0 | Index > 65535)
             {
                 Status = (int)Result.IndexOutofRange;
-                this.State = Condition.EndSequence;
+                return;
             }
 
             if (SubIndex < 0 | SubIndex > 255)
             {
                 Status = (int)Result.SubIndexOutofRange;
-                this.State = Condition.EndSequence;
+                return;
             }
 
             this.mut.WaitOne();
@@ -217,10 +217,10 @@ namespace AlmeTro.CanCommunication.CANOpen
                         break;
 
                     case Condition.SegmentedResponse:
-                        Response = CANFunctions.readStd((1408 + NodeId), ref this.CANDataIn, ref DataSize, 16777215);
+                        Response = CANFunctions.readStd((1408 + NodeId), ref this.CANDataIn, ref this.dlc, 16777215);
                         if ((1 == Response))
                         {
-                            LengthCheck = LengthCheck + DataSize;
+                            LengthCheck = LengthCheck + this.dlc;
                             if ((LengthCheck > Data.Length))
                             {
                                 Status = (int)Result.ErrorCondition;
@@ -273,7 +273,7 @@ namespace AlmeTro.CanCommunication.CANOpen
                                     DataSize = DataSize + 2;
                                     Array.ConstrainedCopy(CANDataIn, 1, Data, I, 2);
                                     break;
-                                case 14:
+                                case 12:
                                     DataSize = DataSize + 1;
                                     Data[I] = CANDataIn[1];
                                     break;
@@ -301,9 +301,9 @@ namespace AlmeTro.CanCommunication.CANOpen
             this.mut.ReleaseMutex();
         }
 
-        public void SDORead(ref CANInterfaceFunctions CANFunctions, int Index, int SubIndex, int timeout, int DataSize, ref byte[] Data, ref int Status)
+        public void SDORead(ref CANInterfaceFunctions CANFunctions, int Index, int SubIndex, int timeout, ref int DataSize, ref byte[] Data, ref int Status)
         {
-            this.SDORead(ref CANFunctions, CANFunctions.NodeID, Index, SubIndex, timeout, DataSize, ref Data, ref Status);
+            this.SDORead(ref CANFunctions, CANFunctions.NodeID, Index, SubIndex, timeout, ref DataSize, ref Data, ref Status);
         }
 
 
@@ -399,17 +399,17 @@ namespace AlmeTro.CanCommunication.CANOpen
             if (NodeId < 0 | NodeId > 127)
             {
                 Status = (int)Result.NodeOutofRange;
-                this.State = Condition.EndSequence;
+                return;
             }
             else if (Index < 0 | Index > 65535)
             {
                 Status = (int)Result.IndexOutofRange;
-                this.State = Condition.EndSequence;
+                return;
             }
             else if (SubIndex < 0 | SubIndex > 255)
             {
                 Status = (int)Result.SubIndexOutofRange;
-                this.State = Condition.EndSequence;
+                return;
             }
 
 
@@ -623,7 +623,7 @@ namespace AlmeTro.CanCommunication.CANOpen
 
                     case Condition.SegmentedToggle:
                         DataSizeTotal = DataSize;
-                        BytesWritten = I;
+                        BytesWritten = Math.Min(I, DataSize);
                         ToggleBit = !ToggleBit;
                         if (Finished)
                         {

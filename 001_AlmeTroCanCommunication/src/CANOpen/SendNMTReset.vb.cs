@@ -19,6 +19,7 @@ namespace AlmeTro.CanCommunication.CANOpen
             public void SendCANOpenNMTReset(ref CANInterfaceFunctions CANFunctions, int NewNode, int OldNode, ref int Response)
             {
                 status = 0;
+                CommTimeout.TIMER(false, 5000, ref Timeout_Done);
                 CANData[0] = 129;
                 CANData[1] = checked((byte)OldNode);
                 CANData[2] = 0;

@@ -1,4 +1,3 @@
-using AlmeTro.CanCommunication.Communication;
 using System;
 
 namespace AlmeTro.CanCommunication.J1939
@@ -262,7 +261,7 @@ namespace AlmeTro.CanCommunication.J1939
             Control[0] = (Byte)TP_.CM_EndOfMsgACK;
             Control[1] = (Byte)(ByteCount & 0xFF);
             Control[2] = (Byte)(ByteCount >> 8);
-            Control[3] = (Byte)(PacketCount - 1);
+            Control[3] = (Byte)PacketCount;
             Control[4] = 0xFF;
             TP_CM(PGN, Control, CANFunctions.ecuAddress, CANFunctions);
             return true;

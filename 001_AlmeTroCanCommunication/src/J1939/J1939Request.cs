@@ -1,4 +1,3 @@
-using AlmeTro.CanCommunication.Communication;
 using Microsoft.VisualBasic;
 using System;
 using System.Threading;

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using System.Configuration;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -57,7 +58,7 @@ namespace AlmeTro.Infrastructure.XmlSerializer
         }
 
         private static readonly byte[] ENCRYPT_VECTOR = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-        private static readonly string ENCRYPT_KEY = "<ENCRYPT_KEY>";
+        private static readonly string ENCRYPT_KEY = ConfigurationManager.AppSettings["ProjectFileKey"] ?? "<ENCRYPT_KEY>";
 
         public static CryptoStream GetDecryptorStream(string fileLocation)
         {

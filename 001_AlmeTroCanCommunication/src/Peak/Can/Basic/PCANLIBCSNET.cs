@@ -153,4 +153,53 @@ namespace Peak.Can.Basic
     /// </summary>
     PCAN_MODE_EXTENDED = 0x02
 	}
+  /// <summary>
+  /// Result of a PCAN-Basic call
+  /// </summary>
+  public enum TPCANStatus : uint
+  {
+    /// <summary>
+    /// No error
+    /// </summary>
+    PCAN_ERROR_OK = 0x00000
+  }
+  /// <summary>
+  /// Baud rate codes (BTR0/BTR1 register values)
+  /// </summary>
+  public enum TPCANBaudrate : ushort
+  {
+    PCAN_BAUD_500K = 0x001C,
+    PCAN_BAUD_250K = 0x011C,
+    PCAN_BAUD_125K = 0x031C,
+    PCAN_BAUD_100K = 0x432F,
+    PCAN_BAUD_83K = 0x852B,
+    PCAN_BAUD_50K = 0x472F,
+    PCAN_BAUD_20K = 0x532F,
+    PCAN_BAUD_10K = 0x672F
+  }
+  /// <summary>
+  /// Calls into the PCAN-Basic driver (PCANBasic.dll) as this library uses it
+  /// </summary>
+  public class PCANBasic
+  {
+    /// <summary>
+    /// Handle of the first PCAN-USB channel
+    /// </summary>
+    public const byte PCAN_USBBUS1 = 0x51;
+
+    [DllImport("PCANBasic.dll", EntryPoint = "CAN_Initialize")]
+    public static extern TPCANStatus Initialize(byte Channel, TPCANBaudrate Btr0Btr1, TPCANType HwType = 0, UInt32 IOPort = 0, UInt16 Interrupt = 0);
+
+    [DllImport("PCANBasic.dll", EntryPoint = "CAN_Uninitialize")]
+    public static extern TPCANStatus Uninitialize(byte Channel);
+
+    [DllImport("PCANBasic.dll", EntryPoint = "CAN_Reset")]
+    public static extern TPCANStatus Reset(byte Channel);
+
+    [DllImport("PCANBasic.dll", EntryPoint = "CAN_Read")]
+    public static extern TPCANStatus Read(byte Channel, ref TPCANMsg MessageBuffer, ref TPCANTimestamp TimestampBuffer);
+
+    [DllImport("PCANBasic.dll", EntryPoint = "CAN_Write")]
+    public static extern TPCANStatus Write(byte Channel, ref TPCANMsg MessageBuffer);
+  }
 }
