@@ -40,7 +40,7 @@ namespace AlmeTro.MainShell
 
         protected override Window CreateSplashScreen()
         {
-            return new SplashScreen();
+            return new Windows.SplashScreen();
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace AlmeTro.MainShell
             if (assembly == null)
             {
                 // Look for it among the already loaded assemblies //
-                assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == args.Name);
+                assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == new AssemblyName(args.Name).Name);
             }
             return assembly;
         }

@@ -351,6 +351,7 @@ namespace AlmeTro.MainShell.FileManager
                             if (vm.Metadata.HfModuleName.Equals(proj.Value.ModuleType, StringComparison.CurrentCultureIgnoreCase))
                             {
                                 DmcObject.Log.Trace("Setting active module to {0}", proj.Value.ModuleType);
+                                OpenViewModel = vm.Value;
                                 return;
                             }
                         }

@@ -76,17 +76,16 @@ namespace AlmeTro.MainShell.Windows
 		public void Initialize(Window mainWindow)
         {
             mainWindow.Loaded += new RoutedEventHandler(MainWindow_Loaded);
-
-
-            if (System.Environment.GetCommandLineArgs().Count() > 1 )
-            {
-                this.FileManager.OpenIcfFile(System.Environment.GetCommandLineArgs()[1].Replace(";", ""));
-            }
         }
 
         void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
             this.FileManager.Initialize(); 
+
+            if (System.Environment.GetCommandLineArgs().Count() > 1 )
+            {
+                this.FileManager.OpenIcfFile(System.Environment.GetCommandLineArgs()[1].Replace(";", ""));
+            }
 
             var intro = ServiceLocator.Current.GetInstance<IntroScreen>();
             var arraysContainer = ServiceLocator.Current.GetInstance<CompositionContainer>();
@@ -94,10 +93,10 @@ namespace AlmeTro.MainShell.Windows
 
             if (manager != null)
             {
-                manager.RegisterViewWithRegion(PrismRegions.MainviewRegion.ToString(), intro.GetType());
+                manager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), intro.GetType());
                 if (this.FileManager.OpenViewModel == null)
                 {
-                    manager.RequestNavigate(PrismRegions.MainviewRegion.ToString(), new Uri("IntroScreen", UriKind.Relative));
+                    manager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri("IntroScreen", UriKind.Relative));
                 }
             }
     
@@ -127,7 +126,7 @@ namespace AlmeTro.MainShell.Windows
 
         void ExitApplication()
         {
-            Application.Current.Shutdown();
+            Application.Current.MainWindow.Close();
         }
 
         #endregion
@@ -152,7 +151,7 @@ namespace AlmeTro.MainShell.Windows
 
             if (ModbusCommunication  != null && ModbusCommunication.PortName != null )
             {
-                ModbusCommunication.Device = settings["commDevice2"] ?? ModbusCommunication.PortName[0];
+                ModbusCommunication.Device = settings["commDevice2"] ?? ModbusCommunication.PortName.FirstOrDefault();
 
                 try
                 {

@@ -1,0 +1,4 @@
+// Stand-in for Telerik UI for WPF (Telerik.Windows.Controls.Input), a control suite: the types the project uses, drawn by plain WPF.
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.Controls")]

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using System.Windows.Input;
+using AlmeTro.Infrastructure.ModuleRequirements;
+using AlmeTro.Infrastructure.ProjectManagement;
+using AlmeTro.MainShell.FileManager;
+using AlmeTro.MainShell.Windows;
+using DmcLib.Wpf.Commands;
+using Microsoft.Practices.Prism.Regions;
+using Xunit;
+
+namespace AlmeTro.Tests
+{
+    /// <summary>
+    /// The shell's file manager composed by MEF with module view models as the modules export them.
+    /// ShellViewModel, IntroViewModel and ShellFileManager.OpenIcfFile touch WPF types (a window field,
+    /// message boxes), so they cannot load under Mono and are not driven here.
+    /// </summary>
+    public class ShellTests
+    {
+        public abstract class FakeModule : IOpenViewModel
+        {
+            public bool Closes = true;
+            public int CloseRequests;
+            public event PropertyChangedEventHandler PropertyChanged;
+            public event EventHandler ProjectOpened;
+            public IRegionManager RegionManager => null;
+            public ICommand OpenModuleCommand => new RelayCommand(p => ProjectOpened?.Invoke(this, EventArgs.Empty));
+            public bool TryCloseModule() { CloseRequests++; return Closes; }
+            public void CloseModule() { }
+            public void SaveModule(object filePath) { }
+            public bool IsModuleAlreadySaved() => true;
+            public bool ProjectChanged() => false;
+        }
+
+        [Export(typeof(IOpenViewModel)), HfModuleName(HfModuleName = "EVDR-0201", HfHardwareType = "ExDR-0201")]
+        public class Evdr : FakeModule { }
+
+        [Export(typeof(IOpenViewModel)), HfModuleName(HfModuleName = "ECDR-0506A-001", HfHardwareType = "ExDR-0506A")]
+        public class Ecdr : FakeModule { }
+
+        [Export(typeof(IOpenViewModel)), HfModuleName(HfModuleName = "EFDR-0201", HfHardwareType = "ExDR-0201")]
+        public class Efdr : FakeModule { }
+
+        public class EvdrProject : IProjectData
+        {
+            public string ModuleType => "EVDR-0201";
+        }
+
+        private static ShellFileManager Compose(params Type[] parts)
+        {
+            var container = new CompositionContainer(new TypeCatalog(parts.Concat(new[] { typeof(ShellFileManager) })));
+            return container.GetExportedValue<ShellFileManager>();
+        }
+
+        [Fact]
+        public void ModulesAreListedByHardwareTypeAndName()
+        {
+            var fileManager = Compose(typeof(Evdr), typeof(Ecdr), typeof(Efdr));
+
+            fileManager.Initialize();
+
+            Assert.Equal(new[] { "ExDR-0201", "ExDR-0506A" }, fileManager.HardwareTypes.Select(h => h.Name));
+            Assert.Equal(new[] { "EFDR-0201", "EVDR-0201" }, fileManager.HardwareTypes[0].Modules.Select(m => m.Name));
+
+            // "New" on a listed module opens it, and the shell records it as the open project.
+            fileManager.HardwareTypes[1].Modules[0].NewCommand.Execute(null);
+            Assert.IsType<Ecdr>(fileManager.OpenViewModel);
+        }
+
+        [Fact]
+        public void ExitAsksTheModuleOfTheOpenProjectToClose()
+        {
+            var fileManager = Compose(typeof(Evdr), typeof(Ecdr), typeof(EvdrProject));
+            var evdr = (FakeModule)fileManager.OpenModuleViewModels.Single(m => m.Metadata.HfModuleName == "EVDR-0201").Value;
+            evdr.Closes = false;
+
+            Assert.False(fileManager.TryExitApplication());
+            Assert.Same(evdr, fileManager.OpenViewModel);
+            Assert.Equal(1, evdr.CloseRequests);
+        }
+
+        [Fact]
+        public void RecentFilesAreKeptAndMissingOnesDroppedOnLoad()
+        {
+            string kept = Path.Combine(Path.GetTempPath(), "kept.icf");
+            string gone = Path.Combine(Path.GetTempPath(), "gone.icf");
+            File.WriteAllText(kept, "");
+            File.WriteAllText(gone, "");
+            var fileManager = new ShellFileManager();
+            fileManager.RecentFiles = new ObservableCollection<RecentFile> { new RecentFile(gone), new RecentFile(kept) };
+            fileManager.SaveRecentFiles(null);
+            File.Delete(gone);
+
+            var nextStart = new ShellFileManager();
+            nextStart.LoadRecentFiles(null);
+
+            Assert.Equal(new[] { kept }, nextStart.RecentFiles.Select(f => f.FileName));
+        }
+
+        [Fact]
+        public void EmbeddedTelerikAssembliesLoadAndResolveByName()
+        {
+            string[] names = { "Telerik.Windows.Controls", "Telerik.Windows.Controls.Chart", "Telerik.Windows.Controls.Data",
+                "Telerik.Windows.Controls.Diagrams", "Telerik.Windows.Controls.Diagrams.Extensions", "Telerik.Windows.Controls.Docking",
+                "Telerik.Windows.Controls.GridView", "Telerik.Windows.Controls.Input", "Telerik.Windows.Controls.Navigation",
+                "Telerik.Windows.Data", "Telerik.Windows.Diagrams.Core" };
+
+            foreach (string name in names)
+                EmbeddedAssembly.Load("AlmeTro.MainShell.Resources." + name + ".dll", name + ".dll");
+
+            foreach (string name in names)
+                Assert.Equal(name, EmbeddedAssembly.Get(name + ", Version=1.0.0.0, Culture=neutral, PublicKeyToken=null").GetName().Name);
+        }
+    }
+}
