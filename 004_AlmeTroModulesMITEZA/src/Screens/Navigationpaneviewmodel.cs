@@ -51,19 +51,19 @@ namespace AlmeTro.Modules.MITEZA.Screens {
                 if (RegionManager != null ) {
                     bool currStatus = _navigating;
                     _navigating = true;
-                    var r = RegionManager.Regions.First(r1 => r1.Name == PrismRegions.Workarea.ToString());
+                    var r = RegionManager.Regions.First(r1 => r1.Name == PrismRegions.WorkspaceRegion.ToString());
                     if (value != null) {
                         if (!r.Views.Contains(value)) {
                             if (!r.Views.Any(v => v is Screens.Workspace.InformationScreen)) {
-                                RegionManager.RegisterViewWithRegion(PrismRegions.Workarea.ToString(), typeof(Screens.Workspace.InformationScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Screens.Workspace.InformationScreen));
                             }
                             if (!r.Views.Any(v => v is Screens.Workspace.CommunicationMITEZAScreen)) {
-                                RegionManager.RegisterViewWithRegion(PrismRegions.Workarea.ToString(), typeof(Screens.Workspace.CommunicationMITEZAScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Screens.Workspace.CommunicationMITEZAScreen));
                             }
-                            RegionManager.RegisterViewWithRegion(PrismRegions.Workarea.ToString(), typeof(Screens.Workspace.SwitchSettingsScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.Workarea.ToString(), typeof(Screens.Workspace.LightSettingsScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Screens.Workspace.SwitchSettingsScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Screens.Workspace.LightSettingsScreen));
                         }
-                        RegionManager.RequestNavigate(PrismRegions.Workarea.ToString(), new Uri(String.Format("{0}{1}", value.Name, "Screen"), UriKind.Relative));
+                        RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri(String.Format("{0}{1}", value.Name, "Screen"), UriKind.Relative));
                     }
                     _navigating = currStatus;
                 }

@@ -2,9 +2,7 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
 
-using Microsoft.Practices.Prism.Composition.Regions;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Prism.Events;
 
 using AlmeTro.Infrastructure.ModuleRequirements;
 using AlmeTro.Modules.MITEZA.Device;

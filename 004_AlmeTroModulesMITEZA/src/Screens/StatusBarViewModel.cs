@@ -1,4 +1,3 @@
-using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Regions;
 
 using System.ComponentModel.Composition;

@@ -115,6 +115,7 @@ namespace AlmeTro.Modules.MITEZA.XmlSerializer
         /// </summary>
         public void CreateNewProject()
         {
+            PropertyChanged -= OnProjectPropertyChanged;
             this.General = new GeneralInfo()
             {
                 Info = new Info()
@@ -301,6 +302,7 @@ namespace AlmeTro.Modules.MITEZA.XmlSerializer
                 new Parm() { Bit = 63, Function = 0, SwitchNumber = 0, Position = 0, Invert = false, CustomColor = 7 },
             };
 
+            ProjectChanged = false;
             AddChangeListeners();
             Log.Trace("New project created");
         }

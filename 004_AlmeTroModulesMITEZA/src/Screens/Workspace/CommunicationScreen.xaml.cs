@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Prism.Composition.Regions;
 using DmcLib;
 
 namespace AlmeTro.Modules.MITEZA.Screens.Workspace

@@ -1,5 +1,3 @@
-using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.ServiceLocation;
 using System;
 using System.ComponentModel.Composition;
@@ -21,8 +19,8 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
             get { return ProjectData.Buttons.Number;}
             set 
             {
-                ProjectData.Buttons.Number = value;
                 CheckLimits(value, 4, 8);
+                ProjectData.Buttons.Number = value;
                 ButtonVisibility.UpdateButtonVisibility();
             }
         }

@@ -1,10 +1,7 @@
 using System.ComponentModel.Composition;
 
-using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.ServiceLocation;
 
-using AlmeTro.Infrastructure.Services.Events;
-using AlmeTro.Infrastructure.Services.Dialogs;
 using AlmeTro.Modules.MITEZA.Enums;
 using AlmeTro.Modules.MITEZA.Resources.Strings;
 

@@ -1,4 +1,3 @@
-using Microsoft.Practices.Prism.ViewModel;
 using System.ComponentModel.Composition;
 
 using AlmeTro.Infrastructure.ModuleRequirements;

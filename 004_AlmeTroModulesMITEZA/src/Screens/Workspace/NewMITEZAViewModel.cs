@@ -11,12 +11,10 @@ using System.Linq;
 using System.Windows.Input;
 
 using AlmeTro.Infrastructure;
-using AlmeTro.Modules.MITEZA.Services;
 
 using DmcLib.Events;
 using DmcLib.Wpf.Commands;
 
-using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
 
@@ -94,24 +92,24 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
             this.ProjectData.ProjectRefresh();
 
             var infoScreen = ServiceLocator.Current.GetInstance<InformationScreen>();
-            // First throws if no region is named Workspace. The views are registered only while
+            // First throws if no region is named WorkspaceRegion. The views are registered only while
             // that region does not yet hold the located info screen, so a second new project skips
             // registration.
             if (
                 !
-                    (this.RegionManager.Regions.First(r => r.Name == PrismRegions.Workspace.ToString()).Views.Contains(infoScreen)))
+                    (this.RegionManager.Regions.First(r => r.Name == PrismRegions.WorkspaceRegion.ToString()).Views.Contains(infoScreen)))
             {
-                this.RegionManager.RegisterViewWithRegion(PrismRegions.Navigation.ToString(), typeof(NavigationPane));
-                this.RegionManager.RegisterViewWithRegion(PrismRegions.Ribbon.ToString(), typeof(RibbonTab));
-                this.RegionManager.RegisterViewWithRegion(PrismRegions.StatusBar.ToString(), typeof(StatusBar));
-                this.RegionManager.RegisterViewWithRegion(PrismRegions.Workspace.ToString(), typeof(InformationScreen));
+                this.RegionManager.RegisterViewWithRegion(PrismRegions.NavigationRegion.ToString(), typeof(NavigationPane));
+                this.RegionManager.RegisterViewWithRegion(PrismRegions.RibbonRegion.ToString(), typeof(RibbonTab));
+                this.RegionManager.RegisterViewWithRegion(PrismRegions.StatusRegion.ToString(), typeof(StatusBar));
+                this.RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(InformationScreen));
             }
 
-            this.RegionManager.RequestNavigate(PrismRegions.Navigation.ToString(), new Uri("NavigationPane", UriKind.Relative));
-            this.RegionManager.RequestNavigate(PrismRegions.StatusBar.ToString(), new Uri("StatusBar", UriKind.Relative));
+            this.RegionManager.RequestNavigate(PrismRegions.NavigationRegion.ToString(), new Uri("NavigationPane", UriKind.Relative));
+            this.RegionManager.RequestNavigate(PrismRegions.StatusRegion.ToString(), new Uri("StatusBar", UriKind.Relative));
             // The workspace target is built from the screen's name: a Name of "Information" gives
             // the URI "InformationScreen".
-            this.RegionManager.RequestNavigate(PrismRegions.Workspace.ToString(), new Uri(infoScreen.Name + "Screen", UriKind.Relative));
+            this.RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri(infoScreen.Name + "Screen", UriKind.Relative));
 
             var ribbonTab = ServiceLocator.Current.GetInstance<RibbonTab>();
             if (ribbonTab != null) ribbonTab.IsSelected = true;

@@ -6,12 +6,9 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Media;
 using DmcLib.Events;
-using DmcLib.Eevee;
-using DmcLib.Eevee.EeveeEvents;
 using AlmeTro.Infrastructure;
 using AlmeTro.Modules.MITEZA.Device;
 using AlmeTro.Modules.MITEZA.XmlSerializer;
-using Telerik.Windows.Controls.GridView;
 using System.Globalization;
 
 namespace AlmeTro.Modules.MITEZA.Screens.Workspace
@@ -339,8 +336,8 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
             get { return ProjectData != null ? ProjectData.ReceiveMessage.Bytes : 0; }
             set
             {
-                ProjectData.ReceiveMessage.Bytes = value;
                 CheckLimits(value, 1, 8);
+                ProjectData.ReceiveMessage.Bytes = value;
                 FirePropertyChanged("Bytes"); FirePropertyChanged("Byte2Visibility");
                 FirePropertyChanged("Byte3Visibility"); FirePropertyChanged("Byte4Visibility"); FirePropertyChanged("Byte5Visibility");
                 FirePropertyChanged("Byte6Visibility"); FirePropertyChanged("Byte7Visibility"); FirePropertyChanged("Byte8Visibility");

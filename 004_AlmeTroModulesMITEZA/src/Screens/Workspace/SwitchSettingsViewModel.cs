@@ -1,7 +1,7 @@
 using System.Windows;
-using Microsoft.Practices.Prism.Mvvm;
 using Microsoft.Practices.ServiceLocation;
 using System.ComponentModel.Composition;
+using AlmeTro.Modules.MITEZA.Enums;
 
 namespace AlmeTro.Modules.MITEZA.Screens.Workspace
 {
@@ -197,7 +197,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
                     }
                     foreach (var Bit in ProjectData.Transmit)
                     {
-                        if (Bit.Function == (uint)Function.NotAssigned)
+                        if (Bit.Function == (uint)Function.False)
                             return Bit.Bit;
                     }
                 }
@@ -216,7 +216,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
                     {
                         if(XBit.Bit < value || XBit.Bit >= (value + _MessageLength))
                         {
-                            XBit.Function = (uint)Function.NotAssigned;
+                            XBit.Function = (uint)Function.False;
                             XBit.SwitchNumber = (uint) Enums.SwitchNumber.None;
                             XBit.Invert = false;
                             TransmitConfiguration.SetBitColor((int)XBit.Bit);
@@ -252,7 +252,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
                 {
                     foreach (var Bit in ProjectData.Transmit)
                     {
-                        if (Bit.Bit == StartBit && Bit.Function == (uint)Function.NotAssigned)
+                        if (Bit.Bit == StartBit && Bit.Function == (uint)Function.False)
                             break;
                         else if (Bit.Bit == StartBit)
                         {
@@ -282,7 +282,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
                     {
                         if (Bit.Bit < _StartBit || Bit.Bit >= (_StartBit + value))
                         {
-                            Bit.Function = (uint)Function.NotAssigned;
+                            Bit.Function = (uint)Function.False;
                             Bit.SwitchNumber = (uint)Enums.SwitchNumber.None;
                             Bit.Invert = false;
                             TransmitConfiguration.SetBitColor((int)Bit.Bit);
@@ -332,7 +332,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
                     {
                         if (Bit.Bit < _StartBit || Bit.Bit >= (_StartBit + _MessageLength))
                         {
-                            Bit.Function = (uint)Function.NotAssigned;
+                            Bit.Function = (uint)Function.False;
                             Bit.SwitchNumber = (uint)Enums.SwitchNumber.None;
                             Bit.Invert = false;
                             TransmitConfiguration.SetBitColor((int)Bit.Bit);

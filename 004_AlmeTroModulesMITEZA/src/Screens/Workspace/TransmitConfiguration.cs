@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Windows;
-using AlmeTro.Modules.MITEZA.Popups;
 using AlmeTro.Modules.MITEZA.XmlSerializer;
 using DmcLib.Events;
 using System.Collections.ObjectModel;
@@ -339,8 +338,8 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
             }
             set
             {
-                ProjectData.TransmitMessage.Bytes = value;
                 CheckLimits(value, 1, 8);
+                ProjectData.TransmitMessage.Bytes = value;
                 FirePropertyChanged("Bytes");
                 FirePropertyChanged("Byte2Visibility");
                 FirePropertyChanged("Byte3Visibility");

@@ -87,7 +87,7 @@ namespace AlmeTro.Infrastructure.ModuleRequirements {
         }
 
         public override string CommunicationType() {
-            return "J1939 Communication";
+            return "CAN Communication";
         }
 
         protected override Type GetNavPaneType() {
