@@ -41,9 +41,6 @@ namespace canlibCLSNET
         /// <summary>The device on the bus: gets every frame written (id, data, dlc, flag).</summary>
         public static Action<int, byte[], int, int> Responder { get; set; }
 
-        /// <summary>Bit rate constant last set on the channel.</summary>
-        public static int BusFrequency { get; private set; }
-
         /// <summary>A frame arrives from the bus (flag 2 = standard, 4 = extended).</summary>
         public static void Receive(int id, byte[] data, int dlc, int flag)
         {
@@ -81,7 +78,6 @@ namespace canlibCLSNET
         {
             if (!IsOpen(handle))
                 return canStatus.canERR_INVHANDLE;
-            BusFrequency = freq;
             return canStatus.canOK;
         }
 
