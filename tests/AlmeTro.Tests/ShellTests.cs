@@ -5,6 +5,7 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Input;
 using AlmeTro.Infrastructure.ModuleRequirements;
 using AlmeTro.Infrastructure.ProjectManagement;
@@ -101,6 +102,16 @@ namespace AlmeTro.Tests
             nextStart.LoadRecentFiles(null);
 
             Assert.Equal(new[] { kept }, nextStart.RecentFiles.Select(f => f.FileName));
+
+            // Opening or saving puts a file first (its callers show dialogs, so the list update is driven directly).
+            MethodInfo add = typeof(ShellFileManager).GetMethod("AddToRecentFilesList", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int i = 0; i < 11; i++)
+                add.Invoke(nextStart, new object[] { "/p/" + i + ".icf" });
+            add.Invoke(nextStart, new object[] { "/p/5.icf" });
+
+            Assert.Equal(10, nextStart.RecentFiles.Count);
+            Assert.Equal(new[] { "/p/5.icf", "/p/10.icf", "/p/9.icf" }, nextStart.RecentFiles.Take(3).Select(f => f.FileName));
+            Assert.DoesNotContain(nextStart.RecentFiles, f => f.FileName == kept);
         }
 
         [Fact]
