@@ -74,5 +74,19 @@ namespace AlmeTro.Tests
             Assert.Equal(0xA1, data[0]);
             Assert.Equal(0, Can.readExt(0x18FE0321, ref data, ref size, 0xFFFFFF));
         }
+
+        [Fact]
+        public void MaskedReadSkipsAFrameTwoSecondsOlderThanTheNewest()
+        {
+            Reply(0x18FE0121, 0xA1, 0, 0, 0, 0, 0, 0, 0);
+            System.Threading.Thread.Sleep(2100);
+            Reply(0x18FE0121, 0xB2, 0, 0, 0, 0, 0, 0, 0);
+            byte[] data = new byte[8];
+            int size = 0;
+
+            Assert.Equal(1, Can.readExt(0x18FE0121, ref data, ref size, 0xFFFFFF));
+            Assert.Equal(0xB2, data[0]);
+            Assert.Equal(0, Can.readExt(0x18FE0121, ref data, ref size, 0xFFFFFF));
+        }
     }
 }

@@ -167,7 +167,7 @@ namespace AlmeTro.CanCommunication.Devices.KVASER
 
         public void LoadBufferSTD(int id, ref byte[] data, int datasize, long time)
         {
-
+            TimeStamp = time;
             STDbuffer.Insert(0, new BufferEntry(id, datasize, ref data, time));
 
             // After an insert the list holds at most 101 entries, so removing index 100 drops the
@@ -215,7 +215,7 @@ namespace AlmeTro.CanCommunication.Devices.KVASER
 
         public void LoadBufferEXT(int id, byte[] data, int datasize, long time)
         {
-
+            TimeStamp = time;
             EXTbuffer.Insert(0, new BufferEntry(id, datasize, ref data, time));
 
             // A separate entry lets a TPCM search consume the frame without removing it from
