@@ -14,6 +14,8 @@ namespace AlmeTro.Modules.Efdr0201a.Enums
         ZeroToSixKOhms = 4,
         [Description("ERT120 Input")]
         ERT120Input = 5,
+        [Description("Digital Input")]
+        DigitalInput = 6,
         [Description("PWM input")]
         PwmInput = 9,
         [Description("Frequency Input")]

@@ -2,6 +2,8 @@ using System.ComponentModel;
 
 namespace AlmeTro.Modules.Efdr0201a.Enums
 {
+    // SPN.2.cs holds the SPN enum the module builds; this repeat of the same numbers under other names stays out of the build.
+#if false
     public enum SPN : uint
     {
         [Description("Low Target Speed")]                       LowTargetRPM = 520200,
@@ -68,6 +70,7 @@ namespace AlmeTro.Modules.Efdr0201a.Enums
         [Description("Reserved")]                               ReverseRpmSent = 520331,
         [Description("Reserved")]                               FaultStatus = 520332,
      }
+#endif
 
     public static class SPNExtensions
     {

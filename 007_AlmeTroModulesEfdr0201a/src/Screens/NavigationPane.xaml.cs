@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using AlmeTro.Modules.Efdr0201a.Model;
 using NLog;
 using System.ComponentModel.Composition;
 

@@ -26,22 +26,22 @@ namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
                     switch ((InputType)value)
                     {
                         case InputType.ZeroToFiveVolts:
-                            mode.DefaultValue = (int)InputConfigurationMode.VoltageInput0to5;
+                            mode.DefaultValue = (int)InputConfigurationMode.ZeroToFiveVolts;
                             break;
                         case InputType.ZeroToTenVolts:
-                            mode.DefaultValue = (int)InputConfigurationMode.VoltageInput0to10;
+                            mode.DefaultValue = (int)InputConfigurationMode.ZeroToTenVolts;
                             break;
                         case InputType.ZeroToTwentyMilliamps:
-                            mode.DefaultValue = (int)InputConfigurationMode.CurrentInput;
+                            mode.DefaultValue = (int)InputConfigurationMode.ZeroToTwentyMilliamps;
                             break;
                         case InputType.ZeroToSixKOhms:
-                            mode.DefaultValue = (int)InputConfigurationMode.ResistanceInput;
+                            mode.DefaultValue = (int)InputConfigurationMode.ZeroToSixKOhms;
                             break;
                         case InputType.ERT120Input:
                             mode.DefaultValue = (int)InputConfigurationMode.ERT120Input;
                             break;
                         case InputType.PwmInput:
-                            if (PullUpChecked)
+                            if (PullDownChecked)
                             {
                                 mode.DefaultValue = (int)InputConfigurationMode.PwmInputSourcing;
                             }
@@ -52,7 +52,7 @@ namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
 
                             break;
                         case InputType.FrequencyInput:
-                            if (PullUpChecked)
+                            if (PullDownChecked)
                             {
                                 mode.DefaultValue = (int)InputConfigurationMode.FrequencyInputSourcing;
                             }

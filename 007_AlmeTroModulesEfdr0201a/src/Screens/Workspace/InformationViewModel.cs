@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using AlmeTro.Infrastructure;
-using AlmeTro.Infrastructure.Bases;
 using AlmeTro.Modules.Efdr0201a.Device;
 
 namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace

@@ -2,22 +2,13 @@ using System;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows.Input;
-using DmcLib.Services;
-using DmcLib.Utils;
 using DmcLib.Wpf.Commands;
 using AlmeTro.Infrastructure;
-using AlmeTro.Infrastructure.Ribbon.File;
 using AlmeTro.Modules.Efdr0201a.Enums;
-using AlmeTro.Modules.Efdr0201a.Parameters;
-using AlmeTro.Modules.Efdr0201a.ProgramMemoryInformationBlock;
-using AlmeTro.Modules.Efdr0201a.Screens.Menu;
 using AlmeTro.Modules.Efdr0201a.XmlSerializer;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
 using NLog;
-using AlmeTro.Modules.Efdr0201a.Screens.Workspace.Information.Controls;
-using AlmeTro.Modules.Efdr0201a.Services;
-using AlmeTro.Modules.Efdr0201a.XmlSerializer.Enums;
 
 namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
 {
@@ -80,18 +71,18 @@ namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
             ProjectData.ProjectRefresh();
 
 			var infoScreen = ServiceLocator.Current.GetInstance<InformationScreen>();
-		    var infoRegion = RegionManager.Regions.First(r => r.Name == PrismRegions.InformationScreenRegion.ToString());
+		    var infoRegion = RegionManager.Regions.First(r => r.Name == PrismRegions.WorkspaceRegion.ToString());
 			if (!infoRegion.Views.Contains(infoScreen))
 			{
-				RegionManager.RegisterViewWithRegion(PrismRegions.ProfilesScreenRegion.ToString(), typeof (NavigationPane));
-				RegionManager.RegisterViewWithRegion(PrismRegions.MenuScreenRegion.ToString(), typeof (RibbonTab));
-				RegionManager.RegisterViewWithRegion(PrismRegions.BottomAreaRegion.ToString(), typeof (StatusBar));
-				RegionManager.RegisterViewWithRegion(PrismRegions.InformationScreenRegion.ToString(), typeof (InformationScreen));
+				RegionManager.RegisterViewWithRegion(PrismRegions.NavigationRegion.ToString(), typeof (NavigationPane));
+				RegionManager.RegisterViewWithRegion(PrismRegions.RibbonRegion.ToString(), typeof (RibbonTab));
+				RegionManager.RegisterViewWithRegion(PrismRegions.StatusRegion.ToString(), typeof (StatusBar));
+				RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof (InformationScreen));
 			}
 
-			RegionManager.RequestNavigate(PrismRegions.ProfilesScreenRegion.ToString(), new Uri("NavigationPane", UriKind.Relative));
-			RegionManager.RequestNavigate(PrismRegions.BottomAreaRegion.ToString(), new Uri("StatusBar", UriKind.Relative));
-			RegionManager.RequestNavigate(PrismRegions.InformationScreenRegion.ToString(), new Uri(string.Format("{0}Screen", infoScreen.Name), UriKind.Relative));
+			RegionManager.RequestNavigate(PrismRegions.NavigationRegion.ToString(), new Uri("NavigationPane", UriKind.Relative));
+			RegionManager.RequestNavigate(PrismRegions.StatusRegion.ToString(), new Uri("StatusBar", UriKind.Relative));
+			RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri(string.Format("{0}Screen", infoScreen.Name), UriKind.Relative));
 
 			var selectMainMenuTabService = ServiceLocator.Current.GetInstance<RibbonTab>();
             if (selectMainMenuTabService != null)

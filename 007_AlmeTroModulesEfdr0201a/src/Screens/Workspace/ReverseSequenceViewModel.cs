@@ -23,17 +23,17 @@ namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
                 XmlSerializer.Parm tempParm = GetAndMonitorParameter(SPN.ReverseFunction, "ReverseTriggerType");
                 if (tempParm != null)
                 {
-                    if (tempParm.DefaultValue == (decimal)ReverseTypeMode.J1939)
+                    if (tempParm.DefaultValue == (decimal)ReverseTrigger.J1939_Trigger)
                     {
-                        B_InputMode = (decimal)InputMode.CoilB_J1939;
+                        B_InputMode = (decimal)CoilInputType.J1939;
                     }
-                    else if (tempParm.DefaultValue == (decimal)ReverseTypeMode.NoReverse)
+                    else if (tempParm.DefaultValue == (decimal)ReverseTrigger.Disabled)
                     {
-                        B_InputMode = (decimal)InputMode.CoilB_NoReverse;
+                        B_InputMode = (decimal)CoilInputType.Disabled;
                     }
                     else
                     {
-                        B_InputMode = (decimal)InputMode.CoilB_Reverse;
+                        B_InputMode = (decimal)CoilInputType.SignalIn;
                     }
 
                     return (int)tempParm.DefaultValue;
@@ -49,20 +49,19 @@ namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
                 XmlSerializer.Parm tempParm = GetAndMonitorParameter(SPN.ReverseFunction, "ReverseTriggerType");
                 if (tempParm != null)
                 {
-                    if (tempParm.DefaultValue == (decimal)ReverseTypeMode.J1939)
+                    tempParm.DefaultValue = (decimal)value;
+                    if (tempParm.DefaultValue == (decimal)ReverseTrigger.J1939_Trigger)
                     {
-                        B_InputMode = (decimal)InputMode.CoilB_J1939;
+                        B_InputMode = (decimal)CoilInputType.J1939;
                     }
-                    else if (tempParm.DefaultValue == (decimal)ReverseTypeMode.NoReverse)
+                    else if (tempParm.DefaultValue == (decimal)ReverseTrigger.Disabled)
                     {
-                        B_InputMode = (decimal)InputMode.CoilB_NoReverse;
+                        B_InputMode = (decimal)CoilInputType.Disabled;
                     }
                     else
                     {
-                        B_InputMode = (decimal)InputMode.CoilB_Reverse;
+                        B_InputMode = (decimal)CoilInputType.SignalIn;
                     }
-
-                    tempParm.DefaultValue = (decimal)value;
 
                     // Tell the screen that the visible fields have changed and need a repaint.
                     this.FirePropertyChanged("SwitchVisible");
@@ -81,8 +80,8 @@ namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
                 XmlSerializer.Parm tempParm = GetAndMonitorParameter(SPN.ReverseFunction, "OverTemperatureVisible");
                 if (tempParm != null)
                 {
-                    if ((tempParm.DefaultValue == (decimal)ReverseTypeMode.Accelerometer) || 
-                        (tempParm.DefaultValue == (decimal)ReverseTypeMode.Device2))
+                    if ((tempParm.DefaultValue == (decimal)ReverseTrigger.Over_Temperature_Continuous) || 
+                        (tempParm.DefaultValue == (decimal)ReverseTrigger.Over_Temperature_Once))
                     {
                         return Visibility.Visible;
                     }
@@ -105,7 +104,7 @@ namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
                 XmlSerializer.Parm tempParm = GetAndMonitorParameter(SPN.ReverseFunction, "J1939TriggerVisible");
                 if (tempParm != null)
                 {
-                    if (tempParm.DefaultValue == (decimal)ReverseTypeMode.J1939)
+                    if (tempParm.DefaultValue == (decimal)ReverseTrigger.J1939_Trigger)
                     {
                         return Visibility.Visible;
                     }
@@ -163,7 +162,7 @@ namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
                 XmlSerializer.Parm tempParm = GetAndMonitorParameter(SPN.ReverseFunction, "PeriodicReverseVisible");
                 if (tempParm != null)
                 {
-                    if (tempParm.DefaultValue == (decimal)ReverseTypeMode.ALWAYS)
+                    if (tempParm.DefaultValue == (decimal)ReverseTrigger.Periodic_Reverse)
                     {
                         return Visibility.Visible;
                     }

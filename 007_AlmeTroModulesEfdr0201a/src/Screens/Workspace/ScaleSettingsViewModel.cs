@@ -32,6 +32,7 @@ namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
                 Parm parm = GetAndMonitorParameter(SPN.AInputMode, "InputType");
                 if (parm != null)
                 {
+                    CheckLimits(value, parm.LowLimit, parm.HighLimit);
                     parm.DefaultValue = value;
                 }
                 FirePropertyChanged("InputUnits");
