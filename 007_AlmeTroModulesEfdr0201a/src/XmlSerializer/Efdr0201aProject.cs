@@ -90,6 +90,7 @@ namespace AlmeTro.Modules.Efdr0201a.XmlSerializer
         /// </summary>
         public void CreateNewProject()
         {
+            PropertyChanged -= OnProjectPropertyChanged;
             General = new GeneralInfo()
             {
                 Info = new Info()
@@ -188,6 +189,7 @@ namespace AlmeTro.Modules.Efdr0201a.XmlSerializer
                     SA = 34
                 }
             };
+            ProjectChanged = false;
             AddChangeListeners();
             Log.Trace("New project created");
         }
@@ -241,6 +243,8 @@ namespace AlmeTro.Modules.Efdr0201a.XmlSerializer
                     ser.Serialize(writer, this);
                 }
             }
+            ProjectFile = fileLocation;
+            ProjectChanged = false;
             Log.Trace("Project successfully saved to file");
         }
 
