@@ -1,10 +1,8 @@
 using System.ComponentModel.Composition;
-using RenvarelLib.Events;
-using RenvarelLib.Logging.RenvarelObject;
+using DmcLib.Events;
+using DmcLib.Logging;
 using AlmeTro.Infrastructure;
-using AlmeTro.Infrastructure.Messaging;
 using AlmeTro.Modules.Evdr0201.Resources.Strings;
-using AlmeTro.Modules.Evdr0201.Services;
 using AlmeTro.Modules.Evdr0201.XmlSerializer;
 using AlmeTro.Modules.Evdr0201.Firmware;
 

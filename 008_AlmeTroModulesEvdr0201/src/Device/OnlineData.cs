@@ -86,7 +86,7 @@ namespace AlmeTro.Modules.Evdr0201.Device
             Array.Clear(Data, 0, 8);                                 // 数据发送缓存器
 
             var t = (command1 << (int)(bit1 - 1)) + (command2 << (int)(bit2 - 1));
-            Data = BitConverter.GetBytes(t << (int)(bit1 - 1));    // 左移数据段 待发数值
+            Data = BitConverter.GetBytes(t);
 
             A[1] = PGN;
             A[2] = (A[1] << 8);

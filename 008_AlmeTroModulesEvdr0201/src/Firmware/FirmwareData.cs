@@ -181,9 +181,9 @@ namespace AlmeTro.Modules.Evdr0201.Firmware
             int datalen = ((_FirmwareData.Count -1 - _CurrentPtr) * _FirmwareData[0].Data.Length) +
                         _FirmwareData[_FirmwareData.Count - 1].Data.Length;
             if (datalen >= 1024)
-                datalen = 1025;
+                datalen = 1024;
 
-            byte[] data = new byte[datalen];
+            byte[] data = new byte[datalen + 1];
             data[0] = 0xFF;
             int data_ptr = 1;
             int fr_len;

@@ -53,7 +53,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens
             if (regionManager != null)
             {
                 NavigationItems = new ObservableCollection<KeyValuePair<string, UserControl>>();
-                var wp = ServiceLocator.Current.GetInstance<InformationScreen>();
+                UserControl wp = ServiceLocator.Current.GetInstance<InformationScreen>();
                 this.NavigationItems.Add(new KeyValuePair<string, UserControl>(Evdr0201Text.NavPane_Information, wp));
 
                 wp = ServiceLocator.Current.GetInstance<ExternalInputSettingsScreen>();
@@ -111,7 +111,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens
 
                     // get the existing navigatable views already registered in the region
                     var topRegion = RegionManager.Regions.First(
-                        r => r.Name == PrismRegions.WorkPane.ToString());
+                        r => r.Name == PrismRegions.WorkspaceRegion.ToString());
 
                     // now check if they are a match for any of our requirements
                     // if the view has not been navigated before then add it
@@ -120,17 +120,17 @@ namespace AlmeTro.Modules.Evdr0201.Screens
                         if (!topRegion.Views.Contains(value))
                         {
                             if (!topRegion.Views.Any(v => v is InformationScreen))
-                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkPane.ToString(), typeof(InformationScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(InformationScreen));
                             if (!topRegion.Views.Any(v => v is CommunicationEvdr0201Screen))
-                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkPane.ToString(), typeof(CommunicationEvdr0201Screen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkPane.ToString(), typeof(ExternalInputSettingsScreen));                            
-                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkPane.ToString(), typeof(J1939MessageScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkPane.ToString(), typeof(MonitorScreen));                            
-                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkPane.ToString(), typeof(OutputSettingsScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkPane.ToString(), typeof(ScaleSettingsScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(CommunicationEvdr0201Screen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(ExternalInputSettingsScreen));                            
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(J1939MessageScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(MonitorScreen));                            
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(OutputSettingsScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(ScaleSettingsScreen));
                         }
 
-                        RegionManager.RequestNavigate(PrismRegions.WorkPane.ToString(), new Uri(string.Format("{0}Screen",value.Name), UriKind.Relative));
+                        RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri(string.Format("{0}Screen",value.Name), UriKind.Relative));
                     }
 
                     // restore our navigating state

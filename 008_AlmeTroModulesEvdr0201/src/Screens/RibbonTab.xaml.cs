@@ -6,7 +6,6 @@ namespace AlmeTro.Modules.Evdr0201.Screens
     using System.Windows.Controls;
     using Microsoft.Practices.Prism.Regions;
     using AlmeTro.Infrastructure.ModuleRequirements;
-    using AlmeTro.Modules.Evdr0201.Common;
     using Microsoft.Windows.Controls.Ribbon;
     using AlmeTro.Infrastructure.ProjectManagement;
     #endregion

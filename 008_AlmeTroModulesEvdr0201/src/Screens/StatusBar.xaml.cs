@@ -13,8 +13,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens
     using AlmeTro.Modules.Evdr0201.Device;
     using AlmeTro.Modules.Evdr0201.Resources.Strings;
     using Microsoft.Practices.Prism.Regions;
-    using DmcLib.Logging.DmcObject;
-    using DmcLib.Wpf.Converters;
+    using DmcLib.Logging;
     using DmcLib.Events;
 
     #endregion

@@ -71,7 +71,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens
 
         private void ShowCommunicationsScreen(object obj)
         {
-            var topRegion = RegionManager.Regions.First(r => r.Name == PrismRegions.WorkPane.ToString());
+            var topRegion = RegionManager.Regions.First(r => r.Name == PrismRegions.WorkspaceRegion.ToString());
 
 
             var xx = ServiceLocator.Current.GetInstance<CommunicationEvdr0201Screen>();
@@ -79,10 +79,10 @@ namespace AlmeTro.Modules.Evdr0201.Screens
             {
                 if (!topRegion.Views.Contains(xx))
                 {
-                    RegionManager.RegisterViewWithRegion(PrismRegions.WorkPane.ToString(), typeof(CommunicationEvdr0201Screen));
+                    RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(CommunicationEvdr0201Screen));
                 }
 
-                RegionManager.RequestNavigate(PrismRegions.WorkPane.ToString(), new System.Uri(string.Format("{0}Screen", xx.Name), System.UriKind.Relative));
+                RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new System.Uri(string.Format("{0}Screen", xx.Name), System.UriKind.Relative));
             }
         }
 

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using DmcLib.Logging.DmcObject;
+using DmcLib.Logging;
 using AlmeTro.Infrastructure.XmlSerializer;
 using System.Security.Cryptography;
 using AlmeTro.Modules.Evdr0201.Enums;
@@ -135,7 +135,50 @@ namespace AlmeTro.Modules.Evdr0201.XmlSerializer
                     new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BPeriodBeforePulsing }, //291
                     new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BTotalCoilPulsingTime }, //292
                     new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BHardOutputLimitLower }, //293
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BHardOutputLimitUpper } //294
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BHardOutputLimitUpper }, //294
+
+                    // The module's own parameters: types, limits and defaults as the sibling EVDR-0201A module gives them
+                    new Parm() { DefaultValue = 34, HighLimit = 240, LowLimit = 1, DataType = 5, Spn = (uint)SPN.J1939Address },
+                    new Parm() { DefaultValue = 3, HighLimit = 3, LowLimit = 2, DataType = 5, Spn = (uint)SPN.BaudRate },
+                    new Parm() { DefaultValue = 1, HighLimit = 12, LowLimit = 1, DataType = 5, Spn = (uint)SPN.InputConfigurationMode },
+                    new Parm() { DefaultValue = 0, HighLimit = 1, LowLimit = 0, DataType = 5, Spn = (uint)SPN.TxExternalInputEnable },
+                    new Parm() { DefaultValue = 61450, HighLimit = 65535, LowLimit = 61440, DataType = 6, Spn = (uint)SPN.TxExternalInputPGN },
+                    new Parm() { DefaultValue = 0, HighLimit = 255, LowLimit = 0, DataType = 5, Spn = (uint)SPN.TxExternalInputStartBit },
+                    new Parm() { DefaultValue = 100, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.TxExternalInputTransmissionRate },
+                    new Parm() { DefaultValue = 1, HighLimit = 2, LowLimit = 1, DataType = 5, Spn = (uint)SPN.AInputMode },
+                    new Parm() { DefaultValue = 61440, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.APGN },
+                    new Parm() { DefaultValue = 1, HighLimit = 48, LowLimit = 1, DataType = 5, Spn = (uint)SPN.AStartBit },
+                    new Parm() { DefaultValue = 1000, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.ATimeout },
+                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalMin },
+                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalStart },
+                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalBreakpoint1 },
+                    new Parm() { DefaultValue = 8000, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalEnd },
+                    new Parm() { DefaultValue = 9500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalMax },
+                    new Parm() { DefaultValue = 200, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ACurrentStart },
+                    new Parm() { DefaultValue = 200, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ACurrentBreakpoint1 },
+                    new Parm() { DefaultValue = 1200, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ACurrentEnd },
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AInputRampUp },
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AInputRampDown },
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AOutputDither },
+                    new Parm() { DefaultValue = 20, HighLimit = 400, LowLimit = 40, DataType = 5, Spn = (uint)SPN.AOutputFrequency },
+                    new Parm() { DefaultValue = 0, HighLimit = 2, LowLimit = 0, DataType = 5, Spn = (uint)SPN.BInputMode },
+                    new Parm() { DefaultValue = 61440, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BPGN },
+                    new Parm() { DefaultValue = 1, HighLimit = 48, LowLimit = 1, DataType = 5, Spn = (uint)SPN.BStartBit },
+                    new Parm() { DefaultValue = 1000, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.BTimeout },
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalMin },
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalStart },
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalBreakpoint1 },
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalEnd },
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalMax },
+                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BCurrentStart },
+                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BCurrentBreakpoint1 },
+                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BCurrentEnd },
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BInputRampUp },
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BInputRampDown },
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BOutputDither },
+                    new Parm() { DefaultValue = 20, HighLimit = 400, LowLimit = 40, DataType = 5, Spn = (uint)SPN.BOutputFrequency },
+                    new Parm() { DefaultValue = 0, HighLimit = 10000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.InputErrorMin },
+                    new Parm() { DefaultValue = 10000, HighLimit = 10000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.InputErrorMax }
 
                 };
             this.J1939Data = new J1939Data()

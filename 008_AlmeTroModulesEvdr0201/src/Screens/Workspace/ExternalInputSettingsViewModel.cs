@@ -1,25 +1,12 @@
-using DmcLib.Wpf.Controls;
-using DmcLib.Wpf.ViewModels;
 using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Evdr0201;
-using AlmeTro.Modules.Evdr0201.Configuration.Interfaces;
 using AlmeTro.Modules.Evdr0201.Device;
-using AlmeTro.Modules.Evdr0201.Device.Interfaces;
-using AlmeTro.Modules.Evdr0201.Diagnostics;
 using AlmeTro.Modules.Evdr0201.Enums;
-using AlmeTro.Modules.Evdr0201.ExceptionHandling;
-using AlmeTro.Modules.Evdr0201.ExternalServices;
-using AlmeTro.Modules.Evdr0201.Handlers;
-using AlmeTro.Modules.Evdr0201.Handlers.Comm;
-using AlmeTro.Modules.Evdr0201.Handlers.Logic;
-using AlmeTro.Modules.Evdr0201.Handlers.ReadWrite;
-using AlmeTro.Modules.Evdr0201.Screens.Root;
 using AlmeTro.Modules.Evdr0201.XmlSerializer;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Threading;
 
 namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
@@ -52,16 +39,16 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
           switch ((InputType)value)
           {
             case InputType.ZeroToFiveVolts:
-              parm.DefaultValue = (decimal)InputConfigurationMode.AnalogInput0to5Volts;
+              parm.DefaultValue = (decimal)InputConfigurationMode.ZeroToFiveVolts;
               break;
             case InputType.ZeroToTenVolts:
-              parm.DefaultValue = (decimal)InputConfigurationMode.AnalogInput0to10Volts;
+              parm.DefaultValue = (decimal)InputConfigurationMode.ZeroToTenVolts;
               break;
             case InputType.ZeroToTwentyMilliamps:
-              parm.DefaultValue = (decimal)InputConfigurationMode.AnalogInput0to20mA;
+              parm.DefaultValue = (decimal)InputConfigurationMode.ZeroToTwentyMilliamps;
               break;
             case InputType.ZeroToFiveKOhms:
-              parm.DefaultValue = (decimal)InputConfigurationMode.AnalogInput0to5KOhms;
+              parm.DefaultValue = (decimal)InputConfigurationMode.ZeroToFiveKOhms;
               break;
             case InputType.DigitalInput:
               if (PullUpChecked)
@@ -73,15 +60,15 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
               break;
             case InputType.PwmInput:
               if (PullUpChecked)
-                parm.DefaultValue = (decimal)InputConfigurationMode.PwmInputSourcing;
-              else
                 parm.DefaultValue = (decimal)InputConfigurationMode.PwmInputSinking;
+              else
+                parm.DefaultValue = (decimal)InputConfigurationMode.PwmInputSourcing;
               break;
             case InputType.FrequencyInput:
               if (PullUpChecked)
-                parm.DefaultValue = (decimal)InputConfigurationMode.FrequencyInputSourcing;
-              else
                 parm.DefaultValue = (decimal)InputConfigurationMode.FrequencyInputSinking;
+              else
+                parm.DefaultValue = (decimal)InputConfigurationMode.FrequencyInputSourcing;
               break;
           }
         }

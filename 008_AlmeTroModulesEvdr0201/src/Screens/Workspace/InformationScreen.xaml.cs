@@ -1,9 +1,7 @@
-using AlmeTro.Modules.Evdr0201.Screens.Root;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using DmcLib.Wpf.Controls;
 
 namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
 {

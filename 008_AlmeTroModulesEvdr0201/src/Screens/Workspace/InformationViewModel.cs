@@ -1,15 +1,7 @@
-using DmcLib.Wpf.Controls;
-using DmcLib.Wpf.ViewModels;
 using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Evdr0201;
-using AlmeTro.Modules.Evdr0201.Configuration.Interfaces;
 using AlmeTro.Modules.Evdr0201.Device;
-using AlmeTro.Modules.Evdr0201.Device.Interfaces;
-using AlmeTro.Modules.Evdr0201.Diagnostics;
 using AlmeTro.Modules.Evdr0201.Enums;
-using AlmeTro.Modules.Evdr0201.ExceptionHandling;
-using AlmeTro.Modules.Evdr0201.ExternalServices;
-using AlmeTro.Modules.Evdr0201.Handlers.Logic;
 using AlmeTro.Modules.Evdr0201.XmlSerializer;
 using System.ComponentModel.Composition;
 using System.Windows;

@@ -13,7 +13,6 @@ using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Evdr0201.Device;
 using AlmeTro.Modules.Evdr0201.Enums;
 using Microsoft.Win32;
-using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 
 namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
@@ -616,7 +615,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
                         }
 
                     }
-                    if (B_ManualControlChecked && !(_APgn == _BPgn && _ACoilInputType == CoilInputType.J1939))// for time outs
+                    if (B_ManualControlChecked && !(A_ManualControlChecked && _APgn == _BPgn && _ACoilInputType == CoilInputType.J1939))// for time outs
                     {
                         if (B_TimeCount >= 0.6*_BTimeout)
                         {

@@ -99,18 +99,18 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
 
             var informationScreen = ServiceLocator.Current.GetInstance<InformationScreen>();
 
-            if (!RegionManager.Regions.First(r => r.Name == PrismRegions.InformationScreen.ToString()).Views.Contains(informationScreen))
+            if (!RegionManager.Regions.First(r => r.Name == PrismRegions.WorkspaceRegion.ToString()).Views.Contains(informationScreen))
             {
-                RegionManager.RegisterViewWithRegion(PrismRegions.NavigationPane.ToString(), typeof (NavigationPane));
+                RegionManager.RegisterViewWithRegion(PrismRegions.NavigationRegion.ToString(), typeof (NavigationPane));
                 
-                RegionManager.RegisterViewWithRegion(PrismRegions.RibbonBar.ToString(), typeof (RibbonTab));
-                RegionManager.RegisterViewWithRegion(PrismRegions.StatusBar.ToString(), typeof (StatusBar));
-                RegionManager.RegisterViewWithRegion(PrismRegions.InformationScreen.ToString(), typeof (InformationScreen));
+                RegionManager.RegisterViewWithRegion(PrismRegions.RibbonRegion.ToString(), typeof (RibbonTab));
+                RegionManager.RegisterViewWithRegion(PrismRegions.StatusRegion.ToString(), typeof (StatusBar));
+                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof (InformationScreen));
             }
-            RegionManager.RequestNavigate(PrismRegions.NavigationPane.ToString(), new Uri("NavigationPane", UriKind.Relative));
+            RegionManager.RequestNavigate(PrismRegions.NavigationRegion.ToString(), new Uri("NavigationPane", UriKind.Relative));
             
-            RegionManager.RequestNavigate(PrismRegions.StatusBar.ToString(), new Uri("StatusBar", UriKind.Relative));
-            RegionManager.RequestNavigate(PrismRegions.InformationScreen.ToString(), new Uri(String.Format("{0}Screen", informationScreen.Name), UriKind.Relative));
+            RegionManager.RequestNavigate(PrismRegions.StatusRegion.ToString(), new Uri("StatusBar", UriKind.Relative));
+            RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri(String.Format("{0}Screen", informationScreen.Name), UriKind.Relative));
 
             var ribbonTab = ServiceLocator.Current.GetInstance<RibbonTab>();
             if (ribbonTab != null)

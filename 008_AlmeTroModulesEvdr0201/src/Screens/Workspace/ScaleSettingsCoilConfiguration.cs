@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DmcLib.Events;
 using AlmeTro.Modules.Evdr0201.Enums;
-using AlmeTro.Modules.Evdr0201.Resources;
+using Strings = AlmeTro.Modules.Evdr0201.Resources.Strings;
 using System.Runtime.CompilerServices;
 using AlmeTro.Modules.Evdr0201.XmlSerializer;
 using Telerik.Windows.Data;
@@ -49,15 +49,15 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
                 // when voltage input type was selected and the input type is switched to digital 
                 if (GetAndMonitorInputConfigurationMode().ToUiType() == Enums.InputType.DigitalInput && InputType == 1)
                 {
-                    var parm = GetAndMonitorParameter(SPN.ASignalMin);
+                    var parm = GetAndMonitorParameter(_IsB ? SPN.BSignalMin : SPN.ASignalMin);
                     if (parm != null) parm.DefaultValue = 0;
-                    parm = GetAndMonitorParameter(SPN.ASignalStart);
+                    parm = GetAndMonitorParameter(_IsB ? SPN.BSignalStart : SPN.ASignalStart);
                     if (parm != null) parm.DefaultValue = 0;
-                    parm = GetAndMonitorParameter(SPN.ASignalBreakpoint1);
+                    parm = GetAndMonitorParameter(_IsB ? SPN.BSignalBreakpoint1 : SPN.ASignalBreakpoint1);
                     if (parm != null) parm.DefaultValue = 5000;
-                    parm = GetAndMonitorParameter(SPN.ASignalEnd);
+                    parm = GetAndMonitorParameter(_IsB ? SPN.BSignalEnd : SPN.ASignalEnd);
                     if (parm != null) parm.DefaultValue = 10000;
-                    parm = GetAndMonitorParameter(SPN.ASignalMax);
+                    parm = GetAndMonitorParameter(_IsB ? SPN.BSignalMax : SPN.ASignalMax);
                     if (parm != null) parm.DefaultValue = 10000;
                 }
                 return (GetAndMonitorInputConfigurationMode().ToUiType() != Enums.InputType.DigitalInput || InputType == 2) ? Visibility.Collapsed : Visibility.Visible;
@@ -67,14 +67,14 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
         {
             get
             {
-                var parm = GetAndMonitorParameter(_IsB ? SPN.Pressure2InputType : SPN.Pressure1InputType, string.Empty);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BInputMode : SPN.AInputMode, string.Empty);
                 if (parm != null) return (int)parm.DefaultValue;
                 return 0;
 
             }
             set
             {
-                var parm = GetAndMonitorParameter(_IsB ? SPN.Pressure2InputType : SPN.Pressure1InputType, string.Empty);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BInputMode : SPN.AInputMode, string.Empty);
                 if (parm != null)
                 {
                     parm.DefaultValue = value;
@@ -169,11 +169,11 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
                 var parm = GetAndMonitorParameter(SPN.InputConfigurationMode);
                 if (parm != null)
                 {
-                    if (parm.DefaultValue == (decimal)InputConfigurationMode.BatteryToBatteryOrOpen)
+                    if (parm.DefaultValue == (decimal)InputConfigurationMode.DigitalInputPullCenter)
                     {
                         return  Visibility.Visible;
                     }
-                    else if (parm.DefaultValue == (decimal)InputConfigurationMode.GroundToGroundOrOpen || parm.DefaultValue == (decimal)InputConfigurationMode.BatteryToGroundOrOpen)
+                    else if (parm.DefaultValue == (decimal)InputConfigurationMode.DigitalInputPullUp || parm.DefaultValue == (decimal)InputConfigurationMode.DigitalInputPullDown)
                     {
                         // hide breakpoint1 when ground or battery or open selected as input mode
                         return Visibility.Collapsed;
@@ -190,7 +190,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
             {
                 if (InputType == 0) return 0;
 
-                var parm = GetAndMonitorParameter(_IsB ? SPN.ASignalMin2 : SPN.ASignalMin);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BSignalMin : SPN.ASignalMin);
                 if (parm != null)
                 {
                     return Math.Round((decimal)parm.DefaultValue * MaxScale / 10000, DecimalPlaces);
@@ -200,7 +200,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
             set
             {
                 CheckLimits(value, 0, SignalStart);
-                var parm = GetAndMonitorParameter(_IsB ? SPN.ASignalMin2 : SPN.ASignalMin);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BSignalMin : SPN.ASignalMin);
                 if (parm != null)
                 {
                     parm.DefaultValue = value * 10000 / MaxScale;
@@ -215,13 +215,13 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
             {
                 if (InputType == 0) return 0;
 
-                var parm = GetAndMonitorParameter(_IsB ? SPN.ASignalStart2 : SPN.ASignalStart);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BSignalStart : SPN.ASignalStart);
                 if (parm != null) return Math.Round((decimal)parm.DefaultValue * MaxScale / 10000, DecimalPlaces);
                 return 0;
             }
             set
             {
-                var parm = GetAndMonitorParameter(_IsB ? SPN.ASignalStart2 : SPN.ASignalStart);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BSignalStart : SPN.ASignalStart);
                 if (parm != null)
                 {
                     CheckLimits(value, SignalMin, BreakpointCount > 0 ? SignalBreakpoint1 : SignalEnd);
@@ -245,13 +245,13 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
             {
                 if (InputType == 0) return 0;
 
-                var parm = GetAndMonitorParameter(_IsB ? SPN.ASignalBreakpoint12 : SPN.ASignalBreakpoint1);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BSignalBreakpoint1 : SPN.ASignalBreakpoint1);
                 if (parm != null) return Math.Round((decimal)parm.DefaultValue * MaxScale / 10000, DecimalPlaces);
                 return 0;
             }
             set
             {
-                var parm = GetAndMonitorParameter(_IsB ? SPN.ASignalBreakpoint12 : SPN.ASignalBreakpoint1);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BSignalBreakpoint1 : SPN.ASignalBreakpoint1);
                 if (parm != null)
                 {
                     CheckLimits(value, SignalStart, SignalEnd);
@@ -271,13 +271,13 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
             {
                 if (InputType == 0) return 0;
 
-                var parm = GetAndMonitorParameter(_IsB ? SPN.ASignalEnd2 : SPN.ASignalEnd);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BSignalEnd : SPN.ASignalEnd);
                 if (parm != null) return Math.Round((decimal)parm.DefaultValue * MaxScale / 10000, DecimalPlaces);
                 return 0;
             }
             set
             {
-                var parm = GetAndMonitorParameter(_IsB ? SPN.ASignalEnd2 : SPN.ASignalEnd);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BSignalEnd : SPN.ASignalEnd);
                 if (parm != null)
                 {
                     CheckLimits(value, BreakpointCount > 0 ? SignalBreakpoint1 : SignalStart, SignalMax);
@@ -297,13 +297,13 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
             {
                 if (InputType == 0) return 0;
 
-                var parm = GetAndMonitorParameter(_IsB ? SPN.ASignalMax2 : SPN.ASignalMax);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BSignalMax : SPN.ASignalMax);
                 if (parm != null) return Math.Round((decimal)parm.DefaultValue * MaxScale / 10000, DecimalPlaces);
                 return 0;
             }
             set
             {
-                var parm = GetAndMonitorParameter(_IsB ? SPN.ASignalMax2 : SPN.ASignalMax);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BSignalMax : SPN.ASignalMax);
                 if (parm != null)
                 {
                     CheckLimits(value, SignalEnd, MaxScale);
@@ -327,13 +327,13 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
                 }
 
 
-                var parm = GetAndMonitorParameter(_IsB ? SPN.CurrentStart2 : SPN.CurrentStart);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BCurrentStart : SPN.ACurrentStart);
                 if (parm != null) return (uint)parm.DefaultValue;
                 return 0;
             }
             set
             {
-                 var parm = GetAndMonitorParameter(_IsB ? SPN.CurrentStart2 : SPN.CurrentStart);
+                 var parm = GetAndMonitorParameter(_IsB ? SPN.BCurrentStart : SPN.ACurrentStart);
                 if (parm != null)
                 {
                     CheckLimits(value, parm.LowLimit, parm.HighLimit);
@@ -357,13 +357,13 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
                 {
                     return 0;
                 }
-                var parm = GetAndMonitorParameter(_IsB ? SPN.CurrentBreakpoint12 : SPN.CurrentBreakpoint1);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BCurrentBreakpoint1 : SPN.ACurrentBreakpoint1);
                 if (parm != null) return (uint)parm.DefaultValue;
                 return 0;
             }
             set
             {
-                var parm = GetAndMonitorParameter(_IsB ? SPN.CurrentBreakpoint12 : SPN.CurrentBreakpoint1);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BCurrentBreakpoint1 : SPN.ACurrentBreakpoint1);
                 if (parm != null)
                 {
                     CheckLimits(value, parm.LowLimit, parm.HighLimit);
@@ -382,13 +382,13 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
                 {
                     return 0;
                 }
-                var parm = GetAndMonitorParameter(_IsB ? SPN.CurrentEnd2 : SPN.CurrentEnd);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BCurrentEnd : SPN.ACurrentEnd);
                 if (parm != null) return (uint)parm.DefaultValue;
                 return 0;
             }
             set
             {
-                var parm = GetAndMonitorParameter(_IsB ? SPN.CurrentEnd2 : SPN.CurrentEnd);
+                var parm = GetAndMonitorParameter(_IsB ? SPN.BCurrentEnd : SPN.ACurrentEnd);
                 if (parm != null)
                 {
                     CheckLimits(value, parm.LowLimit, parm.HighLimit);
@@ -406,7 +406,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
                 var parm = GetAndMonitorParameter(SPN.InputConfigurationMode);
                 if (parm != null)
                 {
-                    if (parm.DefaultValue == (decimal)InputConfigurationMode.BatteryToGroundOrOpen)
+                    if (parm.DefaultValue == (decimal)InputConfigurationMode.DigitalInputPullDown)
                     {
                         return Strings.Evdr0201Text.ScaleScreen_DigitalOpen;
                     }
@@ -428,7 +428,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
                 var parm = GetAndMonitorParameter(SPN.InputConfigurationMode);
                 if (parm != null)
                 {
-                    if (parm.DefaultValue == (decimal)InputConfigurationMode.GroundToGroundOrOpen)
+                    if (parm.DefaultValue == (decimal)InputConfigurationMode.DigitalInputPullUp)
                     {
                         return Strings.Evdr0201Text.ScaleScreen_DigitalOpen;
                     }
@@ -528,7 +528,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
                 var parm = GetAndMonitorParameter(SPN.InputConfigurationMode);
                 if (parm != null)
                 {
-                    if (parm.DefaultValue == (decimal)InputConfigurationMode.BatteryToBatteryOrOpen)
+                    if (parm.DefaultValue == (decimal)InputConfigurationMode.DigitalInputPullCenter)
                     {
                         return new[]
                         {

@@ -8,7 +8,6 @@ namespace AlmeTro.Infrastructure.ModuleRequirements
     using System.Windows.Controls;
     using AlmeTro.Infrastructure;
     using AlmeTro.Infrastructure.ProjectManagement;
-    using AlmeTro.Modules.Evdr0201.Common;
     using AlmeTro.Modules.Evdr0201.Resources.Strings;
     using AlmeTro.Modules.Evdr0201.Screens;
     using AlmeTro.Modules.Evdr0201.Screens.Workspace;
@@ -16,8 +15,7 @@ namespace AlmeTro.Infrastructure.ModuleRequirements
     using Microsoft.Practices.Prism.Regions;
     using Microsoft.Practices.ServiceLocation;
     using Microsoft.Windows.Controls.Ribbon;
-    using DmcLib.Logging.DmcObject;
-    using DmcLib.Wpf.Checksum;
+    using DmcLib.Logging;
     #endregion
 
     /// <summary>
