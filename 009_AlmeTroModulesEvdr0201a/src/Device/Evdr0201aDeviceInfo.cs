@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
-using DmcLib.CommunicationData.Can;
-using DmcLib.Communication;
-using DmcLib.Logging.DmcObject;
+using DmcLib.Logging;
 using DmcLib.Events;
 
 using AlmeTro.Infrastructure;

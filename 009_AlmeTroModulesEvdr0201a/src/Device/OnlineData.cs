@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using DmcLib.CommunicationData.Can;
-using DmcLib.Communication;
 using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Evdr0201a.Resources.Strings;
 

@@ -16,7 +16,7 @@ namespace AlmeTro.Modules.Evdr0201a.Firmware
                 int size = moduleCommunication.J1939ProprietaryRead(0x7EFB8, ref buffer, 200, 4);
                 if (size > 0)
                 {
-                    id = (UInt32)DataConverter.ConvertFromNetworkData(DataType.UInt32, buffer);
+                    id = (UInt32)DataConverter.ConvertFromNetworkData(DataType.type_UDINT, buffer);
                 }
                 else
                 {

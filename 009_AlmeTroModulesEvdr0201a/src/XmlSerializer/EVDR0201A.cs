@@ -112,6 +112,7 @@ namespace AlmeTro.Modules.Evdr0201a.XmlSerializer
 
         public void CreateNewProject()
         {
+            PropertyChanged -= OnProjectPropertyChanged;
             General = new GeneralInfo
                         {
                             Info = new Info { ModuleType = "EVDR-0201A", ProjectName = "New Project" }
@@ -647,6 +648,7 @@ namespace AlmeTro.Modules.Evdr0201a.XmlSerializer
                                 }
                             };
 
+            ProjectChanged = false;
             AddChangeListeners();
 
             Log.Trace("New project created");

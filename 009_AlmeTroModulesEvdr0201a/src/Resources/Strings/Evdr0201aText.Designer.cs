@@ -156,6 +156,16 @@ namespace AlmeTro.Modules.Evdr0201a.Resources.Strings {
                 return ResourceManager.GetString("Evdr0201a_Firmware_File_Dialog_Filter", resourceCulture);
             }
         }
+        public static string Evdr0201a_Firmware_Logon_Error_Caption {
+            get {
+                return ResourceManager.GetString("Evdr0201a_Firmware_Logon_Error_Caption", resourceCulture);
+            }
+        }
+        public static string Evdr0201a_Firmware_Download_Failed_Error_Caption {
+            get {
+                return ResourceManager.GetString("Evdr0201a_Firmware_Download_Failed_Error_Caption", resourceCulture);
+            }
+        }
         public static string Evdr0201aDisplayText {
             get {
                 return ResourceManager.GetString("Evdr0201aDisplayText", resourceCulture);

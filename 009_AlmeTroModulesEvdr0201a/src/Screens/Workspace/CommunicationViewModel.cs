@@ -425,7 +425,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                                             serNumData[2] = data[0]; // High Byte
                                             serNumData[3] = data[1];
 
-                                            serialNum = (uint)DataConverter.ConvertFromNetworkData(DataType.Uint16, serNumData);
+                                            serialNum = (uint)DataConverter.ConvertFromNetworkData(DataType.type_UINT, serNumData);
                                         }
                                     }
                                 }
@@ -435,7 +435,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                                     nBytes = ModuleCommunication.J1939ProprietaryRead(520120, ref data, 200, 2);
                                     if (nBytes > 0)
                                     {
-                                        serialNum = (uint)DataConverter.ConvertFromNetworkData(DataType.Uint16, data);
+                                        serialNum = (uint)DataConverter.ConvertFromNetworkData(DataType.type_UINT, data);
                                     }
                                 }
                                 progressInfo.FoundName = String.Format("{0} {1} SN:{2}", address, String.Format("  {0}", strIdent), serialNum == uint.MaxValue ? "---------" : serialNum.ToString());
@@ -478,7 +478,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                                                 serNumData[2] = data[0]; // High Byte
                                                 serNumData[3] = data[1];
 
-                                                serialNum = (uint)DataConverter.ConvertFromNetworkData(DataType.Uint16, serNumData);
+                                                serialNum = (uint)DataConverter.ConvertFromNetworkData(DataType.type_UINT, serNumData);
                                             }
                                         }
                                     }
@@ -488,7 +488,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                                         nBytes = ModuleCommunication.J1939ProprietaryRead(520120, ref data, 200, 2);
                                         if (nBytes > 0)
                                         {
-                                            serialNum = (uint)DataConverter.ConvertFromNetworkData(DataType.Uint16, data);
+                                            serialNum = (uint)DataConverter.ConvertFromNetworkData(DataType.type_UINT, data);
                                         }
                                     }
                                     progressInfo.FoundName = String.Format("{0} {1} SN:{2}", address, String.Format("  {0}", strIdent), serialNum == uint.MaxValue ? "---------" : serialNum.ToString());

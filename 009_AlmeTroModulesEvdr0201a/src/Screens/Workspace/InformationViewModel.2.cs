@@ -4,8 +4,7 @@ using System.ComponentModel.Composition.Hosting;
 
 namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
 {
-    [Export]
-    public class InformationViewModel : Evdr0201aWorkspaceBaseViewModel
+    public partial class InformationViewModel : Evdr0201aWorkspaceBaseViewModel
     {
         private IModuleCommunicationInfo _ModuleCommunication;
         [Import]

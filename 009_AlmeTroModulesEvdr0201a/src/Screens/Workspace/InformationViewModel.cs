@@ -11,7 +11,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
 
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public class InformationViewModel : Evdr0201aWorkspaceBaseViewModel
+    public partial class InformationViewModel : Evdr0201aWorkspaceBaseViewModel
     {
     }
 }

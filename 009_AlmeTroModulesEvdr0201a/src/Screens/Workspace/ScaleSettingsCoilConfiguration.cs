@@ -45,12 +45,12 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             // 0 = None, 1 = Analog, 2 = Digital
             get
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBInputType : SPN.InputAInputType, string.Empty);
+                var param = GetAndMonitorParameter(_IsB ? SPN.BInputMode : SPN.AInputMode, string.Empty);
                 return param != null ? (int)param.DefaultValue : 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBInputType : SPN.InputAInputType, string.Empty);
+                var param = GetAndMonitorParameter(_IsB ? SPN.BInputMode : SPN.AInputMode, string.Empty);
                 if (param == null) return;
 
                 param.DefaultValue = value;
@@ -78,7 +78,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                 if (InputType == 1) return GetAndMonitorInputConfigurationMode(string.Empty).GetMaxScale();
                 if (InputType == 2)
                 {
-                    var param = GetAndMonitorParameter(_IsB ? SPN.InputBMessageLength : SPN.InputAMessageLength, string.Empty);
+                    var param = GetAndMonitorParameter(_IsB ? SPN.BDataLength : SPN.ADataLength, string.Empty);
                     if (param != null) return (1 << (int)param.DefaultValue) - 1;
                 }
                 return 0;
@@ -181,7 +181,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             get
             {
                 if (InputType == 0) return 0;                                                                                   // Hide for No input
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBLowerVoltageBound : SPN.InputALowerVoltageBound, "SignalMin");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalMin : SPN.ASignalMin, "SignalMin");
                 if (param != null)
                     return Math.Round(param.DefaultValue * MaxScale / 10000, DecimalPlaces);
                 return 0;
@@ -189,8 +189,8 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             set
             {
                 CheckLimits(value, 0, SignalStart);
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBLowerVoltageBound : SPN.InputALowerVoltageBound, "SignalMin");
-                if (param != null)
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalMin : SPN.ASignalMin, "SignalMin");
+                if (param != null && InputType != 0)
                 {
                     param.DefaultValue = value * 10000 / MaxScale;
                     FirePropertyChanged("AnalogSeries");
@@ -203,14 +203,14 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             get
             {
                 if (InputType == 0) return 0;
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBVoltageStartScaling : SPN.InputAVoltageStartScaling, "SignalStart");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalStart : SPN.ASignalStart, "SignalStart");
                 if (param != null) return Math.Round(param.DefaultValue * MaxScale / 10000, DecimalPlaces);
                 return 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBVoltageStartScaling : SPN.InputAVoltageStartScaling, "SignalStart");
-                if (param != null)
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalStart : SPN.ASignalStart, "SignalStart");
+                if (param != null && InputType != 0)
                 {
                     CheckLimits(value, SignalMin, BreakpointCount > 0 ? SignalBreakpoint1 : SignalEnd);
                     if (param.DefaultValue != value * 10000 / MaxScale)
@@ -231,14 +231,14 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             get
             {
                 if (InputType == 0) return 0;
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBVoltageBreakpoint1 : SPN.InputAVoltageBreakpoint1, "SignalBreakpoint1");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalBreakpoint1 : SPN.ASignalBreakpoint1, "SignalBreakpoint1");
                 if (param != null) return Math.Round(param.DefaultValue * MaxScale / 10000, DecimalPlaces);
                 return 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBVoltageBreakpoint1 : SPN.InputAVoltageBreakpoint1, "SignalBreakpoint1");
-                if (param != null)
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalBreakpoint1 : SPN.ASignalBreakpoint1, "SignalBreakpoint1");
+                if (param != null && InputType != 0)
                 {
                     CheckLimits(value, SignalStart, BreakpointCount > 1 ? SignalBreakpoint2 : SignalEnd);
                     if (param.DefaultValue != value * 10000 / MaxScale)
@@ -259,14 +259,14 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             get
             {
                 if (InputType == 0) return 0;
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBVoltageBreakpoint2 : SPN.InputAVoltageBreakpoint2, "SignalBreakpoint2");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalBreakpoint2 : SPN.ASignalBreakpoint2, "SignalBreakpoint2");
                 if (param != null) return Math.Round(param.DefaultValue * MaxScale / 10000, DecimalPlaces);
                 return 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBVoltageBreakpoint2 : SPN.InputAVoltageBreakpoint2, "SignalBreakpoint2");
-                if (param != null)
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalBreakpoint2 : SPN.ASignalBreakpoint2, "SignalBreakpoint2");
+                if (param != null && InputType != 0)
                 {
                     CheckLimits(value, SignalBreakpoint1, BreakpointCount > 2 ? SignalBreakpoint3 : SignalEnd);
                     if (param.DefaultValue != value * 10000 / MaxScale)
@@ -287,14 +287,14 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             get
             {
                 if (InputType == 0) return 0;
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBVoltageBreakpoint3 : SPN.InputAVoltageBreakpoint3, "SignalBreakpoint3");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalBreakpoint3 : SPN.ASignalBreakpoint3, "SignalBreakpoint3");
                 if (param != null) return Math.Round(param.DefaultValue * MaxScale / 10000, DecimalPlaces);
                 return 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBVoltageBreakpoint3 : SPN.InputAVoltageBreakpoint3, "SignalBreakpoint3");
-                if (param != null)
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalBreakpoint3 : SPN.ASignalBreakpoint3, "SignalBreakpoint3");
+                if (param != null && InputType != 0)
                 {
                     CheckLimits(value, SignalBreakpoint2, SignalEnd);
                     if (param.DefaultValue != value * 10000 / MaxScale)
@@ -311,14 +311,14 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             get
             {
                 if (InputType == 0) return 0;
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBVoltageEndScaling : SPN.InputAVoltageEndScaling, "SignalEnd");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalEnd : SPN.ASignalEnd, "SignalEnd");
                 if (param != null) return Math.Round(param.DefaultValue * MaxScale / 10000, DecimalPlaces);
                 return 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBVoltageEndScaling : SPN.InputAVoltageEndScaling, "SignalEnd");
-                if (param != null)
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalEnd : SPN.ASignalEnd, "SignalEnd");
+                if (param != null && InputType != 0)
                 {
                     CheckLimits(value, BreakpointCount > 0 ? SignalBreakpoint3 : SignalStart, SignalMax);
                     if (param.DefaultValue != value * 10000 / MaxScale)
@@ -335,14 +335,14 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             get
             {
                 if (InputType == 0) return 0;
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBUpperVoltageBound : SPN.InputAUpperVoltageBound, "SignalMax");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalMax : SPN.ASignalMax, "SignalMax");
                 if (param != null) return Math.Round(param.DefaultValue * MaxScale / 10000, DecimalPlaces);
                 return 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBUpperVoltageBound : SPN.InputAUpperVoltageBound, "SignalMax");
-                if (param != null)
+                var param = GetAndMonitorParameter(_IsB ? SPN.BSignalMax : SPN.ASignalMax, "SignalMax");
+                if (param != null && InputType != 0)
                 {
                     CheckLimits(value, SignalEnd, MaxScale);
                     if (param.DefaultValue != value * 10000 / MaxScale)
@@ -360,13 +360,13 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             {
                 if (InputType == 0)
                     return 0;
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBCurrentStart : SPN.InputACurrentStart, "CurrentStart");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BCurrentStart : SPN.ACurrentStart, "CurrentStart");
                 if (param != null) return (uint)param.DefaultValue;
                 return 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBCurrentStart : SPN.InputACurrentStart, "CurrentStart");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BCurrentStart : SPN.ACurrentStart, "CurrentStart");
                 if (param != null)
                 {
                     CheckLimits(value, param.LowLimit, param.HighLimit);
@@ -387,13 +387,13 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             {
                 if (InputType == 0)
                     return 0;
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBCurrentBreakpoint1 : SPN.InputACurrentBreakpoint1, "CurrentBreakpoint1");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BCurrentBreakpoint1 : SPN.ACurrentBreakpoint1, "CurrentBreakpoint1");
                 if (param != null) return (uint)param.DefaultValue;
                 return 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBCurrentBreakpoint1 : SPN.InputACurrentBreakpoint1, "CurrentBreakpoint1");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BCurrentBreakpoint1 : SPN.ACurrentBreakpoint1, "CurrentBreakpoint1");
                 if (param != null)
                 {
                     CheckLimits(value, param.LowLimit, param.HighLimit);
@@ -414,13 +414,13 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             {
                 if (InputType == 0)
                     return 0;
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBCurrentBreakpoint2 : SPN.InputACurrentBreakpoint2, "CurrentBreakpoint2");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BCurrentBreakpoint2 : SPN.ACurrentBreakpoint2, "CurrentBreakpoint2");
                 if (param != null) return (uint)param.DefaultValue;
                 return 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBCurrentBreakpoint2 : SPN.InputACurrentBreakpoint2, "CurrentBreakpoint2");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BCurrentBreakpoint2 : SPN.ACurrentBreakpoint2, "CurrentBreakpoint2");
                 if (param != null)
                 {
                     CheckLimits(value, param.LowLimit, param.HighLimit);
@@ -440,13 +440,13 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             {
                 if (InputType == 0)
                     return 0;
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBCurrentBreakpoint3 : SPN.InputACurrentBreakpoint3, "CurrentBreakpoint3");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BCurrentBreakpoint3 : SPN.ACurrentBreakpoint3, "CurrentBreakpoint3");
                 if (param != null) return (uint)param.DefaultValue;
                 return 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBCurrentBreakpoint3 : SPN.InputACurrentBreakpoint3, "CurrentBreakpoint3");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BCurrentBreakpoint3 : SPN.ACurrentBreakpoint3, "CurrentBreakpoint3");
                 if (param != null)
                 {
                     CheckLimits(value, param.LowLimit, param.HighLimit);
@@ -462,13 +462,13 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
             {
                 if (InputType == 0)
                     return 0;
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBCurrentEnd : SPN.InputACurrentEnd, "CurrentEnd");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BCurrentEnd : SPN.ACurrentEnd, "CurrentEnd");
                 if (param != null) return (uint)param.DefaultValue;
                 return 0;
             }
             set
             {
-                var param = GetAndMonitorParameter(_IsB ? SPN.InputBCurrentEnd : SPN.InputACurrentEnd, "CurrentEnd");
+                var param = GetAndMonitorParameter(_IsB ? SPN.BCurrentEnd : SPN.ACurrentEnd, "CurrentEnd");
                 if (param != null)
                 {
                     CheckLimits(value, param.LowLimit, param.HighLimit);
@@ -534,7 +534,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                 }
                 if (InputType == 2)
                 {
-                    var param = GetAndMonitorParameter(_IsB ? SPN.InputBMessageLength : SPN.InputAMessageLength, "XMax");
+                    var param = GetAndMonitorParameter(_IsB ? SPN.BDataLength : SPN.ADataLength, "XMax");
                     if (param != null) return (1 << (int)param.DefaultValue) - 1;
                 }
                 return 0;
@@ -553,7 +553,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                 }
                 if (InputType == 2)
                 {
-                    var param = GetAndMonitorParameter(_IsB ? SPN.InputBMessageLength : SPN.InputAMessageLength, "XInterval");
+                    var param = GetAndMonitorParameter(_IsB ? SPN.BDataLength : SPN.ADataLength, "XInterval");
                     if (param != null) return ((1 << (int)param.DefaultValue) - 1) / 5.0M;
                 }
                 return 0;
