@@ -46,7 +46,7 @@ namespace AlmeTro.Modules.Evdr0201a.Device
       test2 = command2 << (int)(bit2 - 1);
       test3 = test1 + test2;
 
-      TX_Data = BitConverter.GetBytes(test3 << (int)(bit1 - 1));
+      TX_Data = BitConverter.GetBytes(test3);
 
       ID[1] = PGN;
       ID[2] = ID[1] << 8;

@@ -34,6 +34,7 @@ namespace AlmeTro.Modules.Evdr0201a.Firmware
                     // data record
                     if(record.Type == 0)
                     {
+                        record.Address |= _FullAddress[0] << 24 | _FullAddress[1] << 16;
                         _FirmwareData.Add(record);
                     }
                     // extended linear address record
@@ -147,13 +148,14 @@ namespace AlmeTro.Modules.Evdr0201a.Firmware
                 }
 
                 _CurrentPtr++;
-            } while (index < 1024 && baseAddress <= curAddress && _CurrentPtr < _FirmwareData.Count);
+            } while (index < 1024 && _CurrentPtr < _FirmwareData.Count && _FirmwareData[_CurrentPtr].Address == curAddress + _FirmwareData[_CurrentPtr - 1].Data.Length);
+            Array.Resize(ref buffer, index);
 
             byte[] request = new byte[] { 0, 0x85, 0, 0, 0, 0, 0xFF, 0xFF };
             request[2] = dataOut[0];
             request[3] = dataOut[1];
             request[4] = dataOut[2];
-            request[5] = _FullAddress[0];
+            request[5] = (byte)((baseAddress >> 24) & 0xff);
             _ModuleCommunication.writeExt(_ModuleCommunication.CreateIdOutgoing(0xD900), ref request, 8);
 
             //completion

@@ -157,7 +157,8 @@ namespace AlmeTro.Modules.Evdr0201a.Screens
 						//set fault status to 1 for reconfig
 						byte[] data = new byte[4];
 						data[0] = 1;
-						ModuleCommunication.J1939ProprietaryWriteRam(520332, data, 200, TaskType.TRANSPORT_LAYER);
+						if (transferSuccess)
+							ModuleCommunication.J1939ProprietaryWriteRam(520332, data, 200, TaskType.TRANSPORT_LAYER);
 					}
 				}
 				DeviceInfo.LogOff();

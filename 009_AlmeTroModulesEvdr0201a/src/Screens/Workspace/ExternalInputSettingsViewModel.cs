@@ -49,15 +49,15 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                             break;
                         case InputType.PwmInput:
                             if (this.PullUpChecked)
-                                parameter.DefaultValue = 10;
-                            else
                                 parameter.DefaultValue = 9;
+                            else
+                                parameter.DefaultValue = 10;
                             break;
                         case InputType.FrequencyInput:
                             if (this.PullUpChecked)
-                                parameter.DefaultValue = 12;
-                            else
                                 parameter.DefaultValue = 11;
+                            else
+                                parameter.DefaultValue = 12;
                             break;
                     }
                 }
