@@ -76,6 +76,8 @@ namespace AlmeTro.Tests
             Assert.True(project.ProjectChanged);
             project.J1939Data.J1939Info.SA = 40;
             project.SerializeToFile(file);
+            Assert.Equal(file, project.ProjectFile);
+            Assert.False(project.ProjectChanged);
 
             var opened = new Evdr0201Project();
             int refreshed = 0;
@@ -91,6 +93,8 @@ namespace AlmeTro.Tests
             Assert.False(opened.ProjectChanged);
             Get(opened, SPN.BOutputDither).DefaultValue = 5;
             Assert.True(opened.ProjectChanged);
+            opened.CreateNewProject();
+            Assert.False(opened.ProjectChanged);
         }
 
         [Fact]
@@ -121,6 +125,10 @@ namespace AlmeTro.Tests
             b.SignalEnd = 4;
 
             Assert.Throws<ArgumentException>(() => b.SignalStart = 4.5m);
+            var refreshed = new List<string>();
+            b.PropertyChanged += (s, e) => refreshed.Add(e.PropertyName);
+            project.ProjectRefresh();                           // a project read or opened: the coil's view reads every value again
+            Assert.Contains(string.Empty, refreshed);
             b.SignalStart = 1;
             Assert.Equal(2000, Get(project, SPN.BSignalStart).DefaultValue);
             Assert.Equal(2000, Get(project, SPN.BSignalBreakpoint1).DefaultValue);   // no breakpoint: it follows the start

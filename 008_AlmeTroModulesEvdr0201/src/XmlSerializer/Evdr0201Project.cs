@@ -189,6 +189,7 @@ namespace AlmeTro.Modules.Evdr0201.XmlSerializer
                             SA = 34
                         }
                 };
+            this.ProjectChanged = false;
             this.AddChangeListeners();
             Log.Trace("New project created");
         }
@@ -223,6 +224,8 @@ namespace AlmeTro.Modules.Evdr0201.XmlSerializer
                 var serializer = new global::System.Xml.Serialization.XmlSerializer(typeof(Evdr0201Project), new XmlRootAttribute("Impulse"));
                 serializer.Serialize(writer, this);
             }
+            this.ProjectFile = fileLocation;
+            this.ProjectChanged = false;
             Log.Trace("Project successfully saved to file");
         }
 

@@ -28,6 +28,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
         public void ProjectRefresh()
         {
             _BreakpointCount = -1;
+            FirePropertyChanged(string.Empty);
         }
 
         public Visibility AnalogVisible
