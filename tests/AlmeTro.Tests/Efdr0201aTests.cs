@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using AlmeTro.Infrastructure.ProjectManagement;
 using AlmeTro.Modules.Efdr0201a.Enums;
 using AlmeTro.Modules.Efdr0201a.Screens.Workspace;
 using AlmeTro.Modules.Efdr0201a.XmlSerializer;
@@ -79,6 +80,8 @@ namespace AlmeTro.Tests
             Assert.Equal(50m, Value(opened, SPN.AOutputRampUp));
             Assert.Equal(file, opened.ProjectFile);
             Assert.False(opened.ProjectChanged);
+            // The shell opens a file with the module whose HfModuleName is the file's moduleType.
+            Assert.Equal(opened.ModuleType, typeof(Modules.Efdr0201a.OpenViewModel).GetCustomAttribute<HfModuleNameAttribute>().HfModuleName);
 
             new OutputSettingsViewModel { ProjectData = opened }.BOutputFrequency = 300;
             Assert.Equal(30m, Value(opened, SPN.BOutputFrequency));
