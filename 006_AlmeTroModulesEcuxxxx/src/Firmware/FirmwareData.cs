@@ -3,8 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Can;
-using Exdr;
 using AlmeTro.Infrastructure;
 using DmcLib.Logging;
 using System.Threading;

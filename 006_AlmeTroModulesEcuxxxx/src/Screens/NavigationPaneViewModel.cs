@@ -8,7 +8,6 @@ using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Ecuxxxx.Resources.Strings;
 using AlmeTro.Modules.Ecuxxxx.Screens.Configuration;
 using AlmeTro.Modules.Ecuxxxx.Screens.Workspace;
-using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Regions;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -203,7 +202,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens
                 {
                     bool was = _navigating;
                     _navigating = true;
-                    IRegion AlmeTroMainView = RegionManager.Regions.First(r => r.Name == PrismRegions.AlmeTroMainView.ToString());
+                    IRegion AlmeTroMainView = RegionManager.Regions.First(r => r.Name == PrismRegions.WorkspaceRegion.ToString());
                     if (value != null)
                     {
                         if (!AlmeTroMainView.Views.Contains(value))
@@ -211,30 +210,30 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens
                             if (!ConfigurationEnabled)
                             {
                                 if (!AlmeTroMainView.Views.Any(v => v is InformationScreen))
-                                    RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(InformationScreen));
+                                    RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(InformationScreen));
 
                                 if (!AlmeTroMainView.Views.Any(v => v is CommunicationEcuxxxxScreen))
-                                    RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(CommunicationEcuxxxxScreen));
+                                    RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(CommunicationEcuxxxxScreen));
 
-                                RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(ParametersScreen));
-                                RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(ActiveFaultsScreen));
-                                RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(FaultHistoryScreen));
-                                RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(MonitorScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(ParametersScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(ActiveFaultsScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(FaultHistoryScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(MonitorScreen));
                             }
                             else
                             {
                                 if (!AlmeTroMainView.Views.Any(v => v is ProjectScreen))
-                                    RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(ProjectScreen));
+                                    RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(ProjectScreen));
 
-                                RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(SettingsScreen));
-                                RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(ControlParametersScreen));
-                                RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(MonitorParametersScreen));
-                                RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(ProprietaryFaultsScreen));
-                                RegionManager.RegisterViewWithRegion(PrismRegions.AlmeTroMainView.ToString(), typeof(SecurityScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(SettingsScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(ControlParametersScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(MonitorParametersScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(ProprietaryFaultsScreen));
+                                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(SecurityScreen));
                             }
                         }
 
-                        RegionManager.RequestNavigate(PrismRegions.AlmeTroMainView.ToString(), new Uri(String.Format("{0}Screen", value.Name), UriKind.Relative));
+                        RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri(String.Format("{0}Screen", value.Name), UriKind.Relative));
                     }
                     _navigating = was;
                 }

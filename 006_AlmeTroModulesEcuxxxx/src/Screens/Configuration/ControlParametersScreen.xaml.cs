@@ -9,7 +9,6 @@ using System.Windows.Controls;
 
 namespace AlmeTro.Modules.Ecuxxxx.Screens.Configuration
 {
-    using AlmeTro.Infrastructure.Commands;
     using AlmeTro.Modules.Ecuxxxx.XmlSerializer;
     using Telerik.Windows.Controls;
 

@@ -9,7 +9,6 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Configuration
     using System.Windows;
     using System.Windows.Controls;
 
-    using AlmeTro.Infrastructure.Commands;
     using AlmeTro.Modules.Ecuxxxx.XmlSerializer;
     using Telerik.Windows.Controls;
 

@@ -2,11 +2,8 @@ using System.ComponentModel.Composition;
 using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Ecuxxxx.Resources.Strings;
 using AlmeTro.Modules.Ecuxxxx.XmlSerializer;
-using Microsoft.Practices.Prism.Logging;
 using System.Windows.Controls;
-using AlmeTro.Modules.Ecuxxxx.Model;
 using System.Windows;
-using Microsoft.Xml.Serialization.GeneratedAssembly;
 using Microsoft.Practices.ServiceLocation;
 
 namespace AlmeTro.Modules.Ecuxxxx.Screens.Configuration

@@ -8,7 +8,6 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Configuration
     using System.ComponentModel.Composition;
     using System.Windows;
     using System.Windows.Controls;
-    using AlmeTro.Infrastructure.Commands;
     using AlmeTro.Modules.Ecuxxxx.XmlSerializer;
     using Telerik.Windows.Controls;
     using Telerik.Windows.Controls.GridView;

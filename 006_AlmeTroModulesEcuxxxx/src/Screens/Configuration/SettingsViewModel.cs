@@ -1,9 +1,6 @@
 using AlmeTro.Infrastructure;
-using AlmeTro.Modules.Ecuxxxx.Model;
 using AlmeTro.Modules.Ecuxxxx.Resources.Strings;
 using AlmeTro.Modules.Ecuxxxx.XmlSerializer;
-using Microsoft.Practices.Prism.Logging;
-using Microsoft.Xml.Serialization.GeneratedAssembly;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Windows;

@@ -3,8 +3,6 @@ using System.IO.Ports;
 using System.Windows;
 using System.Windows.Controls;
 using AlmeTro.Infrastructure;
-using Microsoft.Practices.Prism.Logging;
-using RibbonControlsLibrary;
 
 
 

@@ -3,8 +3,6 @@ using System.ComponentModel.Composition;
 using System.IO.Ports;
 using System.Text;
 using AlmeTro.Infrastructure;
-using Microsoft.Practices.Prism.Logging;
-using RibbonControlsLibrary;
 
 
 namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace

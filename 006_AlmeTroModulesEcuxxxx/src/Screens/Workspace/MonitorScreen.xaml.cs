@@ -2,9 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel.Composition;
-using RibbonControlsLibrary;
-using DmcLib.Dialogs;
-using DmcLib.Wpf.Dialogs;
 
 namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
 {

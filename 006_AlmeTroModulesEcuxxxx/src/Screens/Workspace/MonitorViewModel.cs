@@ -7,7 +7,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using DmcLib.Logging.DmcObject;
+using DmcLib.Logging;
 using DmcLib.Wpf.Commands;
 
 using AlmeTro.Infrastructure;

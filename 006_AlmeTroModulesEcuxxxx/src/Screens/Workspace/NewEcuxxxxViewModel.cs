@@ -60,18 +60,18 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                 var informationScreen = ServiceLocator.Current.GetInstance<InformationScreen>();
 
                 // Wenn der aktive InformationScreen nicht der Workspace ist, auf den gewechselt werden soll
-                if (!RegionManager.Regions.First(r => r.Name == PrismRegions.Content.ToString()).Views.Contains(informationScreen))
+                if (!RegionManager.Regions.First(r => r.Name == PrismRegions.WorkspaceRegion.ToString()).Views.Contains(informationScreen))
                 {
-                    RegionManager.RegisterViewWithRegion(PrismRegions.NavigationPane.ToString(), typeof(NavigationPane));
-                    RegionManager.RegisterViewWithRegion(PrismRegions.Ribbon.ToString(), typeof(RibbonTab));
-                    RegionManager.RegisterViewWithRegion(PrismRegions.StatusBar.ToString(), typeof(StatusBar));
-                    RegionManager.RegisterViewWithRegion(PrismRegions.Content.ToString(), typeof(InformationScreen));
+                    RegionManager.RegisterViewWithRegion(PrismRegions.NavigationRegion.ToString(), typeof(NavigationPane));
+                    RegionManager.RegisterViewWithRegion(PrismRegions.RibbonRegion.ToString(), typeof(RibbonTab));
+                    RegionManager.RegisterViewWithRegion(PrismRegions.StatusRegion.ToString(), typeof(StatusBar));
+                    RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(InformationScreen));
                 }
 
 
-                RegionManager.RequestNavigate(PrismRegions.NavigationPane.ToString(), new Uri("NavigationPane", UriKind.Relative));
-                RegionManager.RequestNavigate(PrismRegions.StatusBar.ToString(), new Uri("StatusBar", UriKind.Relative));
-                RegionManager.RequestNavigate(PrismRegions.Content.ToString(), new Uri(string.Format("{0}Screen",informationScreen.Name),UriKind.Relative));
+                RegionManager.RequestNavigate(PrismRegions.NavigationRegion.ToString(), new Uri("NavigationPane", UriKind.Relative));
+                RegionManager.RequestNavigate(PrismRegions.StatusRegion.ToString(), new Uri("StatusBar", UriKind.Relative));
+                RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri(string.Format("{0}Screen",informationScreen.Name),UriKind.Relative));
                 
                 //navigiert zum Tab des anderen Projekts
                 RibbonTab otherRibbonTab = ServiceLocator.Current.GetInstance<RibbonTab>();
@@ -88,17 +88,17 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                 var projectScreen = ServiceLocator.Current.GetInstance<AlmeTro.Modules.Ecuxxxx.Screens.Configuration.ProjectScreen>();
 
                 // Wenn der aktive ProjektScreen nicht der Konfigurations-ProjektScreen ist, auf den gewechselt werden soll
-                if (!RegionManager.Regions.First(r => r.Name == PrismRegions.Content.ToString()).Views.Contains(projectScreen))
+                if (!RegionManager.Regions.First(r => r.Name == PrismRegions.WorkspaceRegion.ToString()).Views.Contains(projectScreen))
                 {
-                    RegionManager.RegisterViewWithRegion(PrismRegions.NavigationPane.ToString(), typeof(NavigationPane));
-                    RegionManager.RegisterViewWithRegion(PrismRegions.Ribbon.ToString(), typeof(RibbonTab));
-                    RegionManager.RegisterViewWithRegion(PrismRegions.StatusBar.ToString(), typeof(StatusBar));
-                    RegionManager.RegisterViewWithRegion(PrismRegions.Content.ToString(), typeof(AlmeTro.Modules.Ecuxxxx.Screens.Configuration.ProjectScreen));
+                    RegionManager.RegisterViewWithRegion(PrismRegions.NavigationRegion.ToString(), typeof(NavigationPane));
+                    RegionManager.RegisterViewWithRegion(PrismRegions.RibbonRegion.ToString(), typeof(RibbonTab));
+                    RegionManager.RegisterViewWithRegion(PrismRegions.StatusRegion.ToString(), typeof(StatusBar));
+                    RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(AlmeTro.Modules.Ecuxxxx.Screens.Configuration.ProjectScreen));
                 }
 
-                RegionManager.RequestNavigate(PrismRegions.NavigationPane.ToString(), new Uri("NavigationPane", UriKind.Relative));
-                RegionManager.RequestNavigate(PrismRegions.StatusBar.ToString(), new Uri("StatusBar", UriKind.Relative));
-                RegionManager.RequestNavigate(PrismRegions.Content.ToString(), new Uri(string.Format("{0}Screen", projectScreen.Name), UriKind.Relative));
+                RegionManager.RequestNavigate(PrismRegions.NavigationRegion.ToString(), new Uri("NavigationPane", UriKind.Relative));
+                RegionManager.RequestNavigate(PrismRegions.StatusRegion.ToString(), new Uri("StatusBar", UriKind.Relative));
+                RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri(string.Format("{0}Screen", projectScreen.Name), UriKind.Relative));
 
                 //navigiert zum Tab des anderen Projekts
                 RibbonTab otherRibbonTab = ServiceLocator.Current.GetInstance<RibbonTab>();

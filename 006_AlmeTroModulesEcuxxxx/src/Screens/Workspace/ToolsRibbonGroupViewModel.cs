@@ -46,17 +46,17 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
         #region Private methods
         private void ShowCommunicationsScreen(object obj)
         {
-            var region = RegionManager.Regions.First(r => r.Name == PrismRegions.PropertyScreen.ToString());
+            var region = RegionManager.Regions.First(r => r.Name == PrismRegions.WorkspaceRegion.ToString());
             var communicationEcuxxxxScreen = ServiceLocator.Current.GetInstance<CommunicationEcuxxxxScreen>();
 
             if (communicationEcuxxxxScreen != null)
             {
                 // Add screen to the region
                 if(!region.Views.Contains(communicationEcuxxxxScreen))
-                    RegionManager.RegisterViewWithRegion(PrismRegions.PropertyScreen.ToString(), typeof(CommunicationEcuxxxxScreen));
+                    RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(CommunicationEcuxxxxScreen));
 
                 // Set the selected screen
-                RegionManager.RequestNavigate(PrismRegions.PropertyScreen.ToString(), new Uri(string.Format("{0}Screen", communicationEcuxxxxScreen.Name), UriKind.Relative));
+                RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri(string.Format("{0}Screen", communicationEcuxxxxScreen.Name), UriKind.Relative));
             }
         }
         #endregion

@@ -1,0 +1,19 @@
+// Stand-in for Telerik UI for WPF's GridViewCell (a control suite): a plain WPF DataGrid cell.
+using System.Windows.Controls;
+
+namespace Telerik.Windows.Controls.GridView
+{
+    public class GridViewCell : DataGridCell
+    {
+        public GridViewCell()
+        {
+        }
+
+        public GridViewCell(DataGridColumn column)
+        {
+            Column = column;
+        }
+
+        public new DataGridColumn Column { get; }
+    }
+}
