@@ -126,8 +126,8 @@ namespace AlmeTro.Modules.Ecuxxxx.Device
 				if (ProjectData.CANOpenData[0] == null) ProjectData.CANOpenData[0] = new CANopen();
 				if (e.PropertyName == "J1939Address") ProjectData.J1939Data.J1939Info.SA = ModuleCommunication.J1939Address;
 				if (e.PropertyName == "BaudRate") ProjectData.CANOpenData[0].Baud = ModuleCommunication.BaudRate;
-				if (e.PropertyName == "nodeId") ProjectData.CANOpenData[0].NodeId = ModuleCommunication.CanNodeId;
-				if (e.PropertyName == "id") ProjectData.CANOpenData[0].id = ModuleCommunication.CoDeSysId;
+				if (e.PropertyName == "CanNodeId") ProjectData.CANOpenData[0].NodeId = ModuleCommunication.CanNodeId;
+				if (e.PropertyName == "CoDeSysId") ProjectData.CANOpenData[0].id = ModuleCommunication.CoDeSysId;
 			}
 		}
 

@@ -213,7 +213,6 @@ namespace AlmeTro.Modules.Ecuxxxx.Device
 		{
 			switch (type)
 			{
-				case 1:
 				case 5:
 					{
 						data[0] = Convert.ToByte(value);
@@ -222,7 +221,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Device
 					}
 				case 10:
 					{
-						data[0] = Convert.ToByte(Convert.ToDouble(value) + 127);
+						data[0] = Convert.ToByte(value);
 						datasize = 1;
 						break;
 					}
@@ -234,7 +233,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Device
 					}
 				case 11:
 					{
-						Array.Copy(BitConverter.GetBytes(Convert.ToInt16(value)), data, 2);
+						Array.Copy(BitConverter.GetBytes(Convert.ToUInt16(value)), data, 2);
 						datasize = 2;
 						break;
 					}
@@ -246,7 +245,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Device
 					}
 				case 12:
 					{
-						Array.Copy(BitConverter.GetBytes(Convert.ToInt32(value)), data, 4);
+						Array.Copy(BitConverter.GetBytes(Convert.ToUInt32(value)), data, 4);
 						datasize = 4;
 						break;
 					}
@@ -256,6 +255,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Device
 						datasize = 1;
 						break;
 					}
+				case 1:
 				case 3:
 					{
 						Array.Copy(BitConverter.GetBytes(Convert.ToInt16(value)), data, 2);

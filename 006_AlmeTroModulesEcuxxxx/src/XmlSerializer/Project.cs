@@ -180,6 +180,8 @@ namespace AlmeTro.Modules.Ecuxxxx.XmlSerializer
             this.Description = new Description { File = string.Empty, Info = string.Empty };
             this.Monitor = new Parm[0];
             this.Control = new Parm[0];
+            this.Monitor_OC = new ObservableCollection<Parm>();
+            this.Control_OC = new ObservableCollection<Parm>();
             this.CANOpenData = new[] { new CANopen { Baud = 250, NodeId = 1} };
             this.J1939Data = new J1939Data { J1939Info = new J1939Info { id = 0, SA = 0x22} };
             this.ProprietaryFaults = new ProprietaryFault[0];
@@ -437,7 +439,8 @@ namespace AlmeTro.Modules.Ecuxxxx.XmlSerializer
                 }
             }
 
-            if (moduleType.Equals("ECU-2415", StringComparison.CurrentCultureIgnoreCase) ||
+            if (moduleType.Equals("ECU-xxxx", StringComparison.CurrentCultureIgnoreCase) ||
+                moduleType.Equals("ECU-2415", StringComparison.CurrentCultureIgnoreCase) ||
                 moduleType.Equals("ECU-2032", StringComparison.CurrentCultureIgnoreCase) ||
                 moduleType.Equals("ECU-2820", StringComparison.CurrentCultureIgnoreCase) ||
                 moduleType.Equals("ECU-0710R", StringComparison.CurrentCultureIgnoreCase) ||
@@ -534,6 +537,8 @@ namespace AlmeTro.Modules.Ecuxxxx.XmlSerializer
                 element => element.Include == "True"));
             this.Control_OC = new ObservableCollection<Parm>(Array.FindAll(this.Control.ToArray(),
                 element => element.Include == "True"));
+            this.ProprietaryFaults_OC = new ObservableCollection<ProprietaryFault>(this.ProprietaryFaults ?? new ProprietaryFault[0]);
+            this.Security_OC = new ObservableCollection<Entry>(this.Security ?? new Entry[0]);
         }
 
         public void ProjectRefresh()

@@ -106,7 +106,8 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Configuration
                     {
                         ProjectData.CANOpenData[CANBusSelectedIndex].NodeId = value;
                     }
-                    ProjectData.CANOpenData[0].NodeId = value;
+                    else
+                        ProjectData.CANOpenData[0].NodeId = value;
                 }
             }
         }
@@ -149,7 +150,8 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Configuration
                     {
                         ProjectData.CANOpenData[CANBusSelectedIndex].Baud = value;
                     }
-                    ProjectData.CANOpenData[0].Baud = value;
+                    else
+                        ProjectData.CANOpenData[0].Baud = value;
 
                 }
             }

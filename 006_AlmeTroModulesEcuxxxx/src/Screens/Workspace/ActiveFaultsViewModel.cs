@@ -248,7 +248,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
             byte DTC_Occ = 0;
             int faultCount = 0;
 
-            for (int i = 2; i <= 1785; i += 4)    // DM1 Buffer goes up to 1785
+            for (int i = 2; i + 3 < DM1_inData.Length; i += 4)    // DM1 Buffer goes up to 1785
             {
                 if (i > 2)
                 {

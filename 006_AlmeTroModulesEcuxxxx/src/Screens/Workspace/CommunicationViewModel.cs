@@ -620,7 +620,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                     FirmwareProgress = 0;
                     return;
                 }
-                ret = ModuleCommunication.NMTReset(NewNodeID, NodeIDentry);
+                ret = ModuleCommunication.NMTReset(NodeIDentry, NodeIDentry);
                 FirmwareProgressText = "Download Complete";
                 FirmwareProgress = 0;
 
@@ -634,7 +634,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
             else if (e.Error != null)
                 SearchResultsProgressText = EcuxxxxText.CommScreen_SearchFailed;
             else
-                SearchResultsProgressText= EcuxxxxText.CommScreen_SearchComplete;
+                SearchResultsProgressText= String.Format(EcuxxxxText.CommScreen_SearchComplete, SearchResults.Count);
             System.Windows.Input.CommandManager.InvalidateRequerySuggested();
             DeviceInfo.LogOff();
         }
@@ -671,11 +671,11 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
             CommunicationEcuSearchProgressInfo info = e.UserState as CommunicationEcuSearchProgressInfo;
             if (info != null)
             {
-                SearchResultsProgressText= String.Format(EcuxxxxText.CommScreen_SearchProgress_0_1, info.CurrentAddress, info.TotalAddresses);
                 if (info.FoundEcu)
                 {
                     SearchResults.Add(info);
                 }
+                SearchResultsProgressText= String.Format(EcuxxxxText.CommScreen_SearchProgress_0_1, e.ProgressPercentage, SearchResults.Count);
             }
         }
 
@@ -720,7 +720,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                      {
                         // query OD index 0x1018.1 for manufacture code
                         ret = ModuleCommunication.ReadSDO(adr, 0x1018, 0x01, ref data, ref dataLength);
-                        if (ret > 0) manufactureCode = (uint)(data[0] | (data[1] << 8) | ((data[2] & 0x1f) << 16) | (data[3] & 0x1f));
+                        if (ret > 0) manufactureCode = (uint)(data[0] | (data[1] << 8) | ((data[2] & 0x1f) << 16) | ((data[3] & 0x1f) << 24));
                         else manufactureCode = 0;
 
                         // query OD index 0x1018.4 for serial number
@@ -736,7 +736,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                         }
                         // query OD index 0x1018.2 for model code
                         ret = ModuleCommunication.ReadSDO(adr, 0x1018, 0x02, ref data, ref dataLength);
-                        if (ret > 0) modelCode = (uint)(data[0] | (data[1] << 8) | ((data[2] & 0x1f) << 16) | (data[3] & 0x1f));
+                        if (ret > 0) modelCode = (uint)(data[0] | (data[1] << 8) | ((data[2] & 0x1f) << 16) | ((data[3] & 0x1f) << 24));
                         else modelCode = 0;
 
                         ////////////////////////////////////////////////////
@@ -1416,9 +1416,9 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
             EraseProgress = 0;
             int state = 0;
             int _eraseState = 1;
-            EraseProgressText = "Erasing Parameters";
+            EraseProgressText = "Erasing Communication";
             EraseFailed = false;
-            if (MessageBox.Show("Erase parameters?", "", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+            if (MessageBox.Show("Erase communication?", "", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
             {
                 DmcObject.Log.Trace("Erase cancelled by user");
                 return;
@@ -1552,7 +1552,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                 }
                 if (state == -1)
                 {
-                    EraseProgressText = "Erasing Parameters Failed:" + 
+                    EraseProgressText = "Erasing Communication Failed:" + 
                                                 Convert.ToChar(13) + Convert.ToChar(10) + "Write to ECU Failed";
                     EraseFailed = true;
                     EraseProgress = 0;
@@ -1560,26 +1560,26 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                 else if (state == -2)
                 {                   
 
-                    EraseProgressText = "Erasing Parameters Failed:" + 
+                    EraseProgressText = "Erasing Communication Failed:" + 
                                                 Convert.ToChar(13) + Convert.ToChar(10) + "ECU failed to respond";
                     EraseFailed = true;
                     EraseProgress = 0;
                 }
                 else if (state == -3)
                 {
-                    EraseProgressText = "Erasing Parameters Failed:";
+                    EraseProgressText = "Erasing Communication Failed:";
                     EraseFailed = true;
                     EraseProgress = 0;
                 }
                 else
                 {
-                    EraseProgressText = "Parameters Erased";
+                    EraseProgressText = "Communication Erased";
                     EraseProgress = 0;
                 }
             }
             else
             {
-               EraseProgressText = "Erasing Parameters Failed:" + 
+               EraseProgressText = "Erasing Communication Failed:" + 
                                             Convert.ToChar(13) + Convert.ToChar(10) + "ECU failed to respond";
                 EraseFailed = true;
             }
@@ -1645,7 +1645,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                        EraseFailed = true;
                        EraseProgress = 0;
                    }
-                   else if (state == -3)
+                   else if (state < 0)
                    {
                        EraseProgressText = "Erasing Application Failed:";
                        EraseFailed = true;

@@ -270,7 +270,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
 
             int currentRow = 0;
 
-            for (int i = 2; i <= (255 * 7); i = i + 4) //Per specs the the first 2 byte are red lamp status and amber lamp status
+            for (int i = 2; i + 3 < DM2_inData.Length; i = i + 4) //Per specs the the first 2 byte are red lamp status and amber lamp status
             {
                 if ((i > 2) && (DM2_inData[i] == 0 || DM2_inData[i] == 255) && (DM2_inData[i + 1] == 0 || DM2_inData[i + 1] == 255) && (DM2_inData[i + 2] == 0 || DM2_inData[i + 2] == 255) && (DM2_inData[i + 3] == 0 || DM2_inData[i + 3] == 255))
                 {

@@ -638,16 +638,8 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace {
                           OnlineData.Read(MonitorParms[MonitorParm3], ref Data3, ModuleCommunication) <= 0 ||
                           OnlineData.Read(MonitorParms[MonitorParm4], ref Data4, ModuleCommunication) <= 0)
                         {
-                            try
-                            {
-                                throw new Etdr0201a.Device.CanCommunicationFaultException();
-                            }
-                            catch
-                            {
-
-                            }
                             LoggedOff(this, null);
-                            DeviceInfo.LogOff();
+                            throw new Etdr0201a.Device.CanCommunicationFaultException();
                           }
                           else
                           {
