@@ -259,13 +259,18 @@ namespace AlmeTro.Tests
         }
 
         [Fact]
-        public void FaultHistoryIsRequestedDecodedAndCleared()
+        public void FaultHistoryIsRequestedDecodedClearedAndRefreshed()
         {
             const int ToEcuCm = 0x18EC00F9 | Ecu << 8, FromEcuCm = 0x18ECF900 | Ecu, FromEcuDt = 0x18EBF900 | Ecu;
             byte[] dm2 = { 0x00, 0xFF, 158, 0, 4, 2, 0x00, 0xF0, 0xE5, 7 };   // SPN 158 FMI 4, SPN 520192 FMI 5
+            bool cleared = false;
             Device = (id, d) =>
             {
-                if (id == (0x18EA00F9 | Ecu << 8) && d[0] == 0xCB && d[1] == 0xFE)      // request DM2
+                if (id == (0x18EA00F9 | Ecu << 8) && d[0] == 0xCC)                     // DM3 clears the history
+                    cleared = true;
+                else if (id == (0x18EA00F9 | Ecu << 8) && d[0] == 0xCB && cleared)     // request DM2: none left
+                    Reply(0x18FECB00 | Ecu, 0x00, 0xFF, 0, 0, 0, 0, 0xFF, 0xFF);
+                else if (id == (0x18EA00F9 | Ecu << 8) && d[0] == 0xCB && d[1] == 0xFE)
                     Reply(FromEcuCm, 0x10, 10, 0, 2, 0xFF, 0xCB, 0xFE, 0x00);
                 else if (id == ToEcuCm && d[0] == 0x11)                                // CTS
                 {
@@ -287,6 +292,10 @@ namespace AlmeTro.Tests
             Assert.Equal(new byte[] { 0xCC, 0xFE, 0x00 }, Sent.Last().Data.Take(3));
             Assert.Equal(0x18EA00F9 | Ecu << 8, Sent.Last().Id);
             Assert.Empty(history.FaultHistory);
+
+            history.RefreshFaultHistoryCommand.Execute(null);
+            WaitFor(() => history.FaultHistory.Count == 1);
+            Assert.Equal("No Faults", history.FaultHistory[0].SpnDescription);
             device.LogOff();
         }
 

@@ -117,12 +117,12 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
 
                 int success = ModuleCommunication.J1939Receive(65227, ref ReceivedData, ref ReceivedDataLen);
                 ReceivedData.CopyTo(DM2_inData, 0);
-                if (success > 1)
+                if (success > 0)
                 {
                     DM2_Response = success;
                     RunCommunication = false;
                 }  
-                if ((success > 1) || (success < 0))
+                if ((success > 0) || (success < 0))
                 {
                     DM2_Response = success;
                     RunCommunication = false;
@@ -226,7 +226,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                 case 2:
                     if (DM2_Response < 0)
                         State = 4;
-                    else if (DM2_Response > 1)
+                    else if (DM2_Response > 0)
                         State = 3;
                     result = 0;
                     DM2_Response = 0;
