@@ -1,4 +1,4 @@
-// Stand-in for Telerik UI for WPF's RadObservableCollection (a control suite): a plain observable collection.
+// Stand-in for Telerik UI for WPF's RadObservableCollection<T> (a control suite): a plain ObservableCollection<T>.
 using System.Collections.ObjectModel;
 
 namespace Telerik.Windows.Data
