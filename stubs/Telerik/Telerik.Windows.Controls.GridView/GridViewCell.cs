@@ -5,15 +5,5 @@ namespace Telerik.Windows.Controls.GridView
 {
     public class GridViewCell : DataGridCell
     {
-        public GridViewCell()
-        {
-        }
-
-        public GridViewCell(DataGridColumn column)
-        {
-            Column = column;
-        }
-
-        public new DataGridColumn Column { get; }
     }
 }

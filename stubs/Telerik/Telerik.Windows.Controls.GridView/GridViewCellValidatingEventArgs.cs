@@ -1,20 +1,14 @@
-// Stand-in for Telerik UI for WPF's GridViewCellValidatingEventArgs (a control suite): the edited cell and its new value.
+// Stand-in for Telerik UI for WPF's GridViewCellValidatingEventArgs: the edited cell, its new value and the handler's verdict.
 using System;
+using System.Windows.Controls;
 
 namespace Telerik.Windows.Controls.GridView
 {
     public class GridViewCellValidatingEventArgs : EventArgs
     {
-        public GridViewCellValidatingEventArgs(GridViewCell cell, object newValue)
-        {
-            Cell = cell;
-            NewValue = newValue;
-            IsValid = true;
-        }
-
-        public GridViewCell Cell { get; }
-        public object NewValue { get; }
-        public bool IsValid { get; set; }
+        public DataGridCell Cell { get; set; }
+        public object NewValue { get; set; }
+        public bool IsValid { get; set; } = true;
         public string ErrorMessage { get; set; }
     }
 }

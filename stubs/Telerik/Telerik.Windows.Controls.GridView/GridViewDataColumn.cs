@@ -1,4 +1,4 @@
-// Stand-in for Telerik UI for WPF's GridViewDataColumn (a control suite): a plain WPF text column.
+// Stand-in for Telerik UI for WPF's GridViewDataColumn: a plain WPF DataGridTextColumn bound through DataMemberBinding.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -7,13 +7,13 @@ namespace Telerik.Windows.Controls
 {
     public class GridViewDataColumn : DataGridTextColumn
     {
-        public string UniqueName { get; set; }
-
-        public Binding DataMemberBinding
+        public BindingBase DataMemberBinding
         {
-            get { return (Binding)Binding; }
+            get { return Binding; }
             set { Binding = value; }
         }
+
+        public string UniqueName { get; set; }
 
         public bool IsVisible
         {

@@ -1,5 +1,5 @@
 // Stand-in for Telerik UI for WPF's GridViewDataControl (a control suite): a plain WPF DataGrid that
-// raises the grid's cell events, keeps its columns by unique name and asks a keyboard command provider.
+// raises the cell edit-ended event, keeps its columns by unique name and asks a keyboard command provider.
 using System;
 using System.Linq;
 using System.Windows.Controls;
@@ -18,7 +18,6 @@ namespace Telerik.Windows.Controls.GridView
 
         public DefaultKeyboardCommandProvider KeyboardCommandProvider { get; set; }
 
-        public event EventHandler<GridViewCellValidatingEventArgs> CellValidating;
         public event EventHandler<GridViewCellEditEndedEventArgs> CellEditEnded;
         public event EventHandler<GridViewGroupedEventArgs> Grouped;
         public event EventHandler<GroupRowEventArgs> GroupRowIsExpandedChanged;
@@ -26,19 +25,8 @@ namespace Telerik.Windows.Controls.GridView
         protected override void OnCellEditEnding(DataGridCellEditEndingEventArgs e)
         {
             base.OnCellEditEnding(e);
-            if (e.Cancel || e.EditAction != DataGridEditAction.Commit)
-                return;
-            var editor = e.EditingElement as TextBox;
-            var args = new GridViewCellValidatingEventArgs(new GridViewCell(e.Column), editor == null ? null : editor.Text);
-            CellValidating?.Invoke(this, args);
-            if (!args.IsValid)
-            {
-                e.Cancel = true;
-                if (editor != null)
-                    editor.ToolTip = args.ErrorMessage;
-                return;
-            }
-            Dispatcher.BeginInvoke(new Action(() => CellEditEnded?.Invoke(this, new GridViewCellEditEndedEventArgs())));
+            if (!e.Cancel && e.EditAction == DataGridEditAction.Commit)
+                Dispatcher.BeginInvoke(new Action(() => CellEditEnded?.Invoke(this, new GridViewCellEditEndedEventArgs())));
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
