@@ -228,7 +228,7 @@ namespace AlmeTro.Tests
 
             Reply(0x18FECA00 | Ecu, 0x04, 0xFF, 158, 0, 3, 1, 0xFF, 0xFF);    // SPN 158, FMI 3, once
 
-            WaitFor(() => active.ActiveFaults != null && active.ActiveFaults.Count > 0 && status.FaultDescription != null);
+            WaitFor(() => active.ActiveFaults?.FirstOrDefault()?.SPN == 158 && status.FaultDescription != null);
             var fault = active.ActiveFaults[0];
             Assert.Equal((158u, "Keyswitch battery potential", (byte)3, "Voltage above normal, or shorted to high source", (byte)1),
                          (fault.SPN, fault.SpnDescription, fault.FMI, fault.FmiDescription, fault.Occ));
@@ -250,9 +250,9 @@ namespace AlmeTro.Tests
 
             active.ActiveFaultsScreenHandler(true);
             WaitFor(() => active.ActiveFaults != null && active.ActiveFaults.Count >= 445);
+            var fault = active.ActiveFaults[444];
             active.ActiveFaultsScreenIsVisible = false;
 
-            var fault = active.ActiveFaults[444];
             Assert.Equal((520192u, "Pump overheated", (byte)5, "Current below normal or open circuit", (byte)2),
                          (fault.SPN, fault.SpnDescription, fault.FMI, fault.FmiDescription, fault.Occ));
             Thread.Sleep(200);
