@@ -1,9 +1,6 @@
 using AlmeTro.Infrastructure;
-using AlmeTro.Modules.Ecuxxxx.Model;
 using AlmeTro.Modules.Ecuxxxx.Resources.Strings;
 using AlmeTro.Modules.Ecuxxxx.XmlSerializer;
-using Microsoft.Practices.Prism.Logging;
-using Microsoft.Xml.Serialization.GeneratedAssembly;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Windows;
@@ -109,7 +106,8 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Configuration
                     {
                         ProjectData.CANOpenData[CANBusSelectedIndex].NodeId = value;
                     }
-                    ProjectData.CANOpenData[0].NodeId = value;
+                    else
+                        ProjectData.CANOpenData[0].NodeId = value;
                 }
             }
         }
@@ -152,7 +150,8 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Configuration
                     {
                         ProjectData.CANOpenData[CANBusSelectedIndex].Baud = value;
                     }
-                    ProjectData.CANOpenData[0].Baud = value;
+                    else
+                        ProjectData.CANOpenData[0].Baud = value;
 
                 }
             }

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using DmcLib.Logging.DmcObject;
+using DmcLib.Logging;
 using DmcLib.Wpf.Commands;
 
 using AlmeTro.Infrastructure;
@@ -638,16 +638,8 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace {
                           OnlineData.Read(MonitorParms[MonitorParm3], ref Data3, ModuleCommunication) <= 0 ||
                           OnlineData.Read(MonitorParms[MonitorParm4], ref Data4, ModuleCommunication) <= 0)
                         {
-                            try
-                            {
-                                throw new Etdr0201a.Device.CanCommunicationFaultException();
-                            }
-                            catch
-                            {
-
-                            }
                             LoggedOff(this, null);
-                            DeviceInfo.LogOff();
+                            throw new Etdr0201a.Device.CanCommunicationFaultException();
                           }
                           else
                           {
