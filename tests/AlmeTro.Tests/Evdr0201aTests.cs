@@ -102,6 +102,7 @@ namespace AlmeTro.Tests
             _Project.SerializeToFile(_Project.ProjectFile);
             Control(SPN.BTimeout).DefaultValue = 500;
             _Project.SerializeToFile(_Project.ProjectFile);
+            Assert.False(_Project.ProjectChanged);
 
             var opened = new Evdr0201aProject();
             opened.DeserializeFromFile(file);

@@ -694,6 +694,7 @@ namespace AlmeTro.Modules.Evdr0201a.XmlSerializer
                 xsl.Serialize(sw, this);
             }
 
+            ProjectChanged = false;
             Log.Trace("Project successfully saved to file");
         }
 
