@@ -361,7 +361,7 @@ namespace AlmeTro.Modules.Ecdr0506a.CustomDiagramItems
             this.Background = Brushes.Transparent;
             this.Padding = margin;
 
-            InBlockSelect_SPN = SPN.ALL;
+            InBlockSelect_SPN = SPN.None;
 
             Connectors.Clear();
 

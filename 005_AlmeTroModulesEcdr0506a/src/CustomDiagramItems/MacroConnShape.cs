@@ -254,7 +254,7 @@ namespace AlmeTro.Modules.Ecdr0506a.CustomDiagramItems
             BorderBrush = System.Windows.Media.Brushes.Transparent;
             Background = System.Windows.Media.Brushes.Transparent;
             Padding = th1;
-            InBlockSelect_SPN = SPN.Unknown;
+            InBlockSelect_SPN = SPN.None;
 
             Connectors.Clear();
             _CustomText = "";

@@ -1,6 +1,5 @@
 using System;
 using DmcLib.Logging;
-using DmcLib.Logging.DmcObject;
 
 namespace AlmeTro.Modules.Ecdr0506a.Device
 {

@@ -1,13 +1,11 @@
 using System;
 using System.ComponentModel.Composition;
-using DmcLib.Communication;
 using DmcLib.Events;
 using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Ecdr0506a.Firmware;
-using AlmeTro.Modules.Ecdr0506a.Messages;
 using AlmeTro.Modules.Ecdr0506a.Resources.Strings;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
-using DmcLib.Logging.DmcObject;
+using DmcLib.Logging;
 
 namespace AlmeTro.Modules.Ecdr0506a.Device
 {

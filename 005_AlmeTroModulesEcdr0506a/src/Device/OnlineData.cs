@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.IO.Ports;
 using AlmeTro.Infrastructure.Utilities;
-using AlmeTro.Infrastructure.Converter;
 using AlmeTro.Infrastructure.Enums;
 using Telerik.Windows.Data;
 using AlmeTro.Infrastructure;

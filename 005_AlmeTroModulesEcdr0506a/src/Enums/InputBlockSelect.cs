@@ -53,5 +53,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Enums
         FaultBlock1 = 0x1500,
         [DescriptionAttribute("Invalid Block 1")]
         InvalidBlock = 0x1600,
+        [DescriptionAttribute("Comment")]
+        Comment = 0xFF00,
+        LoopbackMask = 0xFF00,
     }
 }

@@ -1,21 +1,5 @@
 namespace AlmeTro.Modules.Ecdr0506a.Enums
 {
-    public enum InputConfigurationMode
-    {
-        ZeroToFiveVolts = 0,
-        ZeroToTenVolts = 1,
-        ZeroToTwentyMilliamps = 2,
-        ZeroToSixKOhms = 3,
-        ERT120Input = 4,
-        DigitalInputPullCenter = 5,
-        PwmInputSinking = 6,
-        PwmInputSourcing = 7,
-        FrequencyInputSinking = 8,
-        FrequencyInputSourcing = 9,
-        DigitalInputPullUp = 10,
-        DigitalInputPullDown = 11,
-    }
-
     public static class InputTypeExtensions
     {
         public static InputType ToUiType(this InputConfigurationMode value)

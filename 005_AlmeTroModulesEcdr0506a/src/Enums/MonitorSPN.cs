@@ -15,6 +15,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Enums
         [Description("Output 2")] Output2    = 520333,
         [Description("Output 3")] Output3    = 520334,
         [Description("Output 4")] Output4    = 520335,
+        [Description("--------")] Unused15   = 520336,
         [Description("Monitor 1")] Monitor1  = 520337,
         [Description("Monitor 2")] Monitor2  = 520338,
         [Description("Monitor 3")] Monitor3  = 520339,

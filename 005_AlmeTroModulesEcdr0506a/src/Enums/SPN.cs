@@ -4,6 +4,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Enums
 {
     public enum SPN : uint
     {
+        [Description("None")]                   None                               = 0,
         [Description("J1939 Address")]          J1939Address                       = 520200,
         [Description("Baud Rate")]              BaudRate                           = 520201,
         [Description("NAME 1")]                 Name1                              = 520202,

@@ -27,7 +27,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Firmware
                             rxData[2] = txData[0];
                             rxData[3] = txData[1];
 
-                            productionID = (uint)Data.ConvertFromNetworkData(AlmeTro.Infrastructure.Enums.DataType.UnsignedLong, rxData);
+                            productionID = (uint)Data.ConvertFromNetworkData(AlmeTro.Infrastructure.Enums.DataType.type_UDINT, rxData);
                         }
                         else
                         {

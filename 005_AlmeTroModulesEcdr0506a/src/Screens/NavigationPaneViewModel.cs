@@ -5,14 +5,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using AlmeTro.Infrastructure;
-using AlmeTro.Infrastructure.Commands;
 using AlmeTro.Infrastructure.ModuleRequirements;
 using AlmeTro.Modules.Ecdr0506a.Resources.Strings;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.ServiceLocation;
-using Microsoft.Practices.Prism.Events;
 using System.Timers;
 using System.Collections.ObjectModel;
 

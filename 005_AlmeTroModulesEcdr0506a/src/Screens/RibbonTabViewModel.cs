@@ -22,10 +22,8 @@ using AlmeTro.Modules.Ecdr0506a.Device;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.Firmware;
 using AlmeTro.Modules.Ecdr0506a.Resources.Strings;
-using AlmeTro.Modules.Ecdr0506a.Resources.Toolbox;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
-using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.ServiceLocation;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
@@ -213,17 +211,17 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                 DmcObject.Log.Trace("Write cancelled by user");
                 return;
             }
-            lock_param = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.PasswordLock);
+            lock_param = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.SecurityKey);
             if (lock_param != null)
             {
-                if (lock_param.Spn == (uint)SPN.PasswordLock) lock_val = (ushort)lock_param.DefaultValue;
+                if (lock_param.Spn == (uint)SPN.SecurityKey) lock_val = (ushort)lock_param.DefaultValue;
                 lock_param = null;
             }
             ProjectData.CreateNewProject();
-            lock_param = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.PasswordLock);
+            lock_param = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.SecurityKey);
             if (lock_param != null)
             {
-                if (lock_param.Spn != (uint)SPN.PasswordLock) lock_param = null;
+                if (lock_param.Spn != (uint)SPN.SecurityKey) lock_param = null;
             }
             if (DeviceInfo.LogOnFirmwareCheck(false, ref device) && ModuleCommunication.IsConnected())
             {
@@ -237,18 +235,18 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                 foreach (Parm parm in ProjectData.Control)
                 {
                     Array.Clear(rxMsgData, 0, 255);
-                    if ((parm.Spn < (uint)SPN.Password) || (parm.Spn >= (uint)SPN.Diagnostic))
+                    if ((parm.Spn < (uint)SPN.NumCanRxBlocks) || (parm.Spn >= (uint)SPN.J1939Address))
                     {
-                        int lengthRead = ModuleCommunication.J1939ProprietaryRead(parm.Spn, ref rxMsgData);
+                        int lengthRead = ModuleCommunication.J1939ProprietaryRead(parm.Spn, ref rxMsgData, 200, 2);
                         if (lengthRead > 0)
                         {
-                            if (parm.Spn >= (uint)SPN.Diagnostic || lock_param.DefaultValue == (decimal)65535)
-                                parm.DefaultValue = DataConverter.ConvertFromNetworkData(parm.DataType, rxMsgData);
+                            if (parm.Spn >= (uint)SPN.J1939Address || lock_param.DefaultValue == (decimal)65535)
+                                parm.DefaultValue = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
                             else if (lock_param != null)
                             {
                                 if ((ushort)lock_val == lock_param.DefaultValue)
                                 {
-                                    decimal readVal = DataConverter.ConvertFromNetworkData(parm.DataType, rxMsgData);
+                                    decimal readVal = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
                                     shiftRightCount = (int)((parm.Spn * 3) % 16);
                                     shiftRightInverseCount = shiftRightCount % 16;
                                     shiftLeftCount = 16 - shiftRightInverseCount;
@@ -271,10 +269,10 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                         {
                             spn1000 = parm.Spn;
                             num_params = 0;
-                            int lengthRead = ModuleCommunication.J1939ProprietaryRead(parm.Spn, ref rxMsgData);
+                            int lengthRead = ModuleCommunication.J1939ProprietaryRead(parm.Spn, ref rxMsgData, 200, 2);
                             if (lengthRead > 0)
                             {
-                                decimal readVal = DataConverter.ConvertFromNetworkData(parm.DataType, rxMsgData);
+                                decimal readVal = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
                                 if (lock_param.DefaultValue == (decimal)65535)
                                 {
                                     if ((readVal > parm.HighLimit) || (readVal < parm.LowLimit))
@@ -322,15 +320,15 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                         {
                             if ((parm.Spn <= spn1000 + num_params) && (parm.Spn > spn1000))
                             {
-                                int lengthRead = ModuleCommunication.J1939ProprietaryRead(parm.Spn, ref rxMsgData);
+                                int lengthRead = ModuleCommunication.J1939ProprietaryRead(parm.Spn, ref rxMsgData, 200, 2);
                                 if (lengthRead > 0)
                                 {
-                                    if (lock_param.DefaultValue == (decimal)65535) parm.DefaultValue = DataConverter.ConvertFromNetworkData(parm.DataType, rxMsgData);
+                                    if (lock_param.DefaultValue == (decimal)65535) parm.DefaultValue = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
                                     else if (lock_param != null)
                                     {
                                         if ((ushort)lock_val == lock_param.DefaultValue)
                                         {
-                                            decimal readVal = DataConverter.ConvertFromNetworkData(parm.DataType, rxMsgData);
+                                            decimal readVal = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
                                             //calculate inverse value to unlock on read
                                             shiftRightCount = (int)((parm.Spn * 3) % 16);
                                             shiftRightInverseCount = shiftRightCount % 16;
@@ -353,7 +351,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                 }
                 if (success)
                 {
-                    lock_param = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.PasswordLock);
+                    lock_param = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.SecurityKey);
                     if (lock_param != null)
                     {
                         ProjectData.ProjectRefresh();
@@ -404,10 +402,10 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                 DmcObject.Log.Trace("Write cancelled by user");
                 return;
             }
-            var currentFile = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.PasswordLock);
+            var currentFile = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.SecurityKey);
             if (currentFile != null)
             {
-                if (currentFile.Spn == (uint)SPN.PasswordLock && currentFile.DefaultValue != (decimal)65535 && ProjectData.General.Info.ProjectName == "New Project")
+                if (currentFile.Spn == (uint)SPN.SecurityKey && currentFile.DefaultValue != (decimal)65535 && ProjectData.General.Info.ProjectName == "New Project")
                 {
                     MessageBox.Show("Save icf file first!!!", "", MessageBoxButton.OK,
                             MessageBoxImage.Exclamation);
@@ -429,21 +427,21 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                 UInt32 spn1000 = 0;
                 UInt32 num_params = 0;
                 txmsgData[0] = 0x0F;
-                ModuleCommunication.J1939ProprietaryWriteRam(520336, txmsgData, 200);
+                ModuleCommunication.J1939ProprietaryWriteRam(520336, txmsgData, 200, 2);
                 foreach (Parm parm in ProjectData.Control)
                 {
-                    if ((parm.Spn >= (uint)SPN.MinifluxSetup && parm.Spn <= (uint)SPN.Miniflux8Setup) || parm.Spn > 520324)
+                    if ((parm.Spn >= (uint)SPN.Name1 && parm.Spn <= (uint)SPN.Name8) || parm.Spn > 520324)
                         continue;
-                    else if ((parm.Spn < (uint)SPN.Password) || (parm.Spn >= (uint)SPN.Diagnostic)) // select data conversion based on data type and desired output type
+                    else if ((parm.Spn < (uint)SPN.NumCanRxBlocks) || (parm.Spn >= (uint)SPN.J1939Address)) // select data conversion based on data type and desired output type
                     {
                         if ((uint)parm.Spn == (uint)SPN.J1939Address) devicenum = (uint)parm.DefaultValue;
-                        if((uint)parm.Spn == (uint)SPN.TimeStamp)
+                        if((uint)parm.Spn == (uint)SPN.ActivationDate)
                         {
                             var today = DateTime.Today;
                             parm.DefaultValue = (uint)((today.Day & 31) | ((today.Month<<5) &480) | (((today.Year%100)<<9) & 0xFE00));
                         }
-                        txmsgData = DataConverter.ConvertToNetworkData(parm.DataType, parm.DefaultValue);
-                        if (ModuleCommunication.J1939ProprietaryWriteRam(parm.Spn, txmsgData, 200) <= 0)
+                        txmsgData = DataConverter.ConvertToNetworkData((DataType)parm.DataType, parm.DefaultValue);
+                        if (ModuleCommunication.J1939ProprietaryWriteRam(parm.Spn, txmsgData, 200, 2) <= 0)
                         {
                             success = false;
                             break;
@@ -455,8 +453,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                         {
                             spn1000 = parm.Spn;
                             num_params = ((uint)parm.DefaultValue) * params_per_block[spn1000 / 1000];
-                            txmsgData = DataConverter.ConvertToNetworkData(parm.DataType, parm.DefaultValue);
-                            if (ModuleCommunication.J1939ProprietaryWriteRam(parm.Spn, txmsgData, 200) <= 0)
+                            txmsgData = DataConverter.ConvertToNetworkData((DataType)parm.DataType, parm.DefaultValue);
+                            if (ModuleCommunication.J1939ProprietaryWriteRam(parm.Spn, txmsgData, 200, 2) <= 0)
                             {
                                 success = false;
                                 break;
@@ -466,8 +464,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                         {
                             if ((parm.Spn <= spn1000 + num_params) && (parm.Spn > spn1000))
                             {
-                                txmsgData = DataConverter.ConvertToNetworkData(parm.DataType, parm.DefaultValue);
-                                if (ModuleCommunication.J1939ProprietaryWriteRam(parm.Spn, txmsgData, 200) <= 0)
+                                txmsgData = DataConverter.ConvertToNetworkData((DataType)parm.DataType, parm.DefaultValue);
+                                if (ModuleCommunication.J1939ProprietaryWriteRam(parm.Spn, txmsgData, 200, 2) <= 0)
                                 {
                                     success = false;
                                     break;
@@ -481,7 +479,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                 {
                     txmsgData = new byte[8];
                     txmsgData[0] = 0x01;
-                    if (ModuleCommunication.J1939ProprietaryWriteRam(520336, txmsgData, 200) <= 0)
+                    if (ModuleCommunication.J1939ProprietaryWriteRam(520336, txmsgData, 200, 2) <= 0)
                     {
                         success = false;
                     }
@@ -490,7 +488,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                         int dataReceived = 0;
                         int readResult = 0;
                         int counter = 0;
-                        while (((readResult = ModuleCommunication.readExt(0x00EE00FF | (ModuleCommunication.J1939Address << 8), ref txmsgData,ref dataReceived)) != 1) && (counter < 20) )
+                        while (((readResult = ModuleCommunication.readExt(0x00EE00FF | (ModuleCommunication.J1939Address << 8), ref txmsgData,ref dataReceived, 0xFFFFFF)) != 1) && (counter < 20) )
                         {
                             Thread.Sleep(10);
                             counter++;
@@ -518,7 +516,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                 txmsgData[0] = 0x10;
                 do
                 {
-                    success = ModuleCommunication.J1939ProprietaryWriteRam(520336, txmsgData, 400) == 1;
+                    success = ModuleCommunication.J1939ProprietaryWriteRam(520336, txmsgData, 400, 2) == 1;
                     counter--;
                 } while (success == false && counter > 0);
                 DeviceInfo.LogOff();
@@ -556,10 +554,10 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
         }
         private bool VerifyDeviceSettings()
         {
-            var currentFile = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.PasswordLock);
+            var currentFile = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.SecurityKey);
             if (currentFile != null)
             {
-                if (currentFile.Spn == (uint)SPN.PasswordLock && currentFile.DefaultValue != (decimal)65535 && ProjectData.General.Info.ProjectName == "New Project")
+                if (currentFile.Spn == (uint)SPN.SecurityKey && currentFile.DefaultValue != (decimal)65535 && ProjectData.General.Info.ProjectName == "New Project")
                 {
                     MessageBox.Show("Load icf file to verify!!!", "", MessageBoxButton.OK,
                             MessageBoxImage.Exclamation);
@@ -573,7 +571,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
             UInt16 lock_val_low, lock_val = 0xFFFF;
             
             Thread.Sleep(500);
-            var lock_param = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.PasswordLock);
+            var lock_param = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.SecurityKey);
             if (lock_param != null)
             {
                 if ((decimal)lock_param.DefaultValue != (decimal)65535) lock_val = (ushort) lock_param.DefaultValue;
@@ -590,27 +588,27 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                 foreach (Parm parm in ProjectData.Control)
                 {
                     Array.Clear(rxMsgData, 0, 8);
-                    if ((parm.Spn >= (uint)SPN.MinifluxSetup && parm.Spn <= (uint)SPN.Miniflux8Setup) || parm.Spn > 520324)
+                    if ((parm.Spn >= (uint)SPN.Name1 && parm.Spn <= (uint)SPN.Name8) || parm.Spn > 520324)
                         continue;
-                    else if ((parm.Spn < (uint)SPN.Password) || (parm.Spn >= (uint)SPN.Diagnostic))
+                    else if ((parm.Spn < (uint)SPN.NumCanRxBlocks) || (parm.Spn >= (uint)SPN.J1939Address))
                     {
                         int dataReceived = 0;
                         Array.Clear(rxMsgData, 0, 8);
                         rxMsgData[3] = (byte)((parm.Spn >> 16) & 0x7);
                         rxMsgData[2] = (byte)((parm.Spn >> 8) & 0xff);
                         rxMsgData[1] = (byte)(parm.Spn & 0xff);
-                        ModuleCommunication.writeExt(0x18EF00F9 | (orig_J1939Address << 8), ref rxMsgData, 8);
+                        ModuleCommunication.writeExt((int)(0x18EF00F9 | (orig_J1939Address << 8)), ref rxMsgData, 8);
                         Array.Clear(rxMsgData, 0, 8);
                         DateTime start_time = DateTime.Now;
-                        while (((readResult = ModuleCommunication.readExt(0x18EFF900 | orig_J1939Address, ref rxMsgData, ref dataReceived)) != 1) && (DateTime.Now < start_time.AddMilliseconds(200))) Thread.Sleep(10);
+                        while (((readResult = ModuleCommunication.readExt((int)(0x18EFF900 | orig_J1939Address), ref rxMsgData, ref dataReceived, 0xFFFFFF)) != 1) && (DateTime.Now < start_time.AddMilliseconds(200))) Thread.Sleep(10);
                         rxMsgData[0] = rxMsgData[4];
                         rxMsgData[1] = rxMsgData[5];
                         Array.Clear(rxMsgData, 2, 6);
                         if (readResult > 0)
                         {
-                            decimal readVal = DataConverter.ConvertFromNetworkData(parm.DataType, rxMsgData);
+                            decimal readVal = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
 
-                            if ((parm.Spn < (uint)SPN.Password) && (lock_val != 65535))
+                            if ((parm.Spn < (uint)SPN.NumCanRxBlocks) && (lock_val != 65535))
                             {
                                 shiftRightCount = (int)((parm.Spn * 3) % 16);
                                 shiftRightInverseCount = shiftRightCount % 16;
@@ -618,7 +616,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                                 lock_val_low = (ushort)((((lock_val & 0xFFFF) >> shiftRightInverseCount) | (lock_val << shiftLeftCount)) & 0xFFFF);
                                 readVal = (decimal)((ushort)readVal ^ lock_val_low);
                             }
-                            if (parm.Spn != (uint)SPN.TimeStamp) result = (parm.DefaultValue == readVal);
+                            if (parm.Spn != (uint)SPN.ActivationDate) result = (parm.DefaultValue == readVal);
                             if (!result)
                             {
                                 DmcObject.Log.Error("Failed to verify configuration. SPN = " + ((int)parm.Spn).ToString());
@@ -642,16 +640,16 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                             rxMsgData[3] = (byte)((parm.Spn >> 16) & 0x7);
                             rxMsgData[2] = (byte)((parm.Spn >> 8) & 0xff);
                             rxMsgData[1] = (byte)(parm.Spn & 0xff);
-                            ModuleCommunication.writeExt(0x18EF00F9 | (orig_J1939Address << 8), ref rxMsgData, 8);
+                            ModuleCommunication.writeExt((int)(0x18EF00F9 | (orig_J1939Address << 8)), ref rxMsgData, 8);
                             Array.Clear(rxMsgData, 0, 8);
                             DateTime start_time = DateTime.Now;
-                            while (((readResult = ModuleCommunication.readExt(0x18EFF900 | orig_J1939Address, ref rxMsgData, ref dataReceived)) != 1) && (DateTime.Now < start_time.AddMilliseconds(200))) Thread.Sleep(10);
+                            while (((readResult = ModuleCommunication.readExt((int)(0x18EFF900 | orig_J1939Address), ref rxMsgData, ref dataReceived, 0xFFFFFF)) != 1) && (DateTime.Now < start_time.AddMilliseconds(200))) Thread.Sleep(10);
                             rxMsgData[0] = rxMsgData[4];
                             rxMsgData[1] = rxMsgData[5];
                             Array.Clear(rxMsgData, 2, 6);
                             if (readResult > 0)
                             {
-                                decimal readVal = DataConverter.ConvertFromNetworkData(parm.DataType, rxMsgData);
+                                decimal readVal = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
                                 if (lock_val != 65535)
                                 {
                                     shiftRightCount = (int)((parm.Spn * 3) % 16);
@@ -660,14 +658,14 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                                     lock_val_low = (ushort)((((lock_val & 0xFFFF) >> shiftRightInverseCount) | (lock_val << shiftLeftCount)) & 0xFFFF);
                                     readVal = (decimal)((ushort)readVal ^ lock_val_low);
                                 }
-                                if (((readVal > parm.HighLimit) || (readVal < parm.LowLimit)) && (parm.Spn != (uint)SPN.BlockCount))
+                                if (((readVal > parm.HighLimit) || (readVal < parm.LowLimit)) && (parm.Spn != (uint)SPN.NumConnectorBlocks))
                                 {
                                     parm.DefaultValue = 0;
                                     result = false;
                                     DmcObject.Log.Error("Failed to read configuration. SPN = " + ((int)parm.Spn).ToString() + "Value = " + readVal.ToString());
                                     break;
                                 }
-                                if (parm.Spn != (uint)SPN.BlockCount) result = parm.DefaultValue == readVal;
+                                if (parm.Spn != (uint)SPN.NumConnectorBlocks) result = parm.DefaultValue == readVal;
                                 if (result)
                                 {
                                     num_params = ((uint)parm.DefaultValue) * params_per_block[spn1000 / 1000];
@@ -694,17 +692,17 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                                 rxMsgData[3] = (byte)((parm.Spn >> 16) & 0x7);
                                 rxMsgData[2] = (byte)((parm.Spn >> 8) & 0xff);
                                 rxMsgData[1] = (byte)(parm.Spn & 0xff);
-                                ModuleCommunication.writeExt(0x18EF00F9 | (orig_J1939Address << 8), ref rxMsgData, 8);
+                                ModuleCommunication.writeExt((int)(0x18EF00F9 | (orig_J1939Address << 8)), ref rxMsgData, 8);
                                 Array.Clear(rxMsgData, 0, 8);
                                 DateTime start_time = DateTime.Now;
-                                while (((readResult = ModuleCommunication.readExt(0x18EFF900 | orig_J1939Address, ref rxMsgData, ref dataReceived)) != 1) && (DateTime.Now < start_time.AddMilliseconds(200))) Thread.Sleep(10);
+                                while (((readResult = ModuleCommunication.readExt((int)(0x18EFF900 | orig_J1939Address), ref rxMsgData, ref dataReceived, 0xFFFFFF)) != 1) && (DateTime.Now < start_time.AddMilliseconds(200))) Thread.Sleep(10);
                                 rxMsgData[0] = rxMsgData[4];
                                 rxMsgData[1] = rxMsgData[5];
                                 Array.Clear(rxMsgData, 2, 6);
                                 if (readResult > 0)
                                 {
-                                    decimal readVal = DataConverter.ConvertFromNetworkData(parm.DataType, rxMsgData);
-                                    if (parm.Spn >= (uint)SPN.Diagnostic || lock_val == 65535) ;
+                                    decimal readVal = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
+                                    if (parm.Spn >= (uint)SPN.J1939Address || lock_val == 65535) ;
                                     else
                                     {
                                         shiftRightCount = (int)((parm.Spn * 3) % 16);
@@ -757,7 +755,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                 {
                     byte[] txmsgData = new byte[4];
                     txmsgData[0] = 0x10;
-                    success = ModuleCommunication.J1939ProprietaryWriteRam(520336, txmsgData, 400) == 1;
+                    success = ModuleCommunication.J1939ProprietaryWriteRam(520336, txmsgData, 400, 2) == 1;
                 }
             }
             DeviceInfo.LogOff();
@@ -806,12 +804,12 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
             ProjectMacro = new Ecdr0506aMacro();
             ProjectMacro.CreateNewMacro();
             //Add Macro header
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.MacroHeader + ((CurrentMacroIndex - 1) * 12)));
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.MacroHeader + 1 + ((CurrentMacroIndex - 1) * 12)));
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.MacroHeader + 2 + ((CurrentMacroIndex - 1) * 12)));
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.MacroHeader + 3 + ((CurrentMacroIndex - 1) * 12)));
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.MacroHeader + 4 + ((CurrentMacroIndex - 1) * 12)));
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.MacroHeader + 5 + ((CurrentMacroIndex - 1) * 12)));
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + ((CurrentMacroIndex - 1) * 12)));
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 1 + ((CurrentMacroIndex - 1) * 12)));
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 2 + ((CurrentMacroIndex - 1) * 12)));
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 3 + ((CurrentMacroIndex - 1) * 12)));
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 4 + ((CurrentMacroIndex - 1) * 12)));
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 5 + ((CurrentMacroIndex - 1) * 12)));
 
             //Add all macro shapes/connectors
             switch (CurrentMacroIndex)

@@ -2,8 +2,6 @@ using System.ComponentModel.Composition;
 using Microsoft.Practices.Prism.Regions;
 using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Ecdr0506a.Device;
-using DmcLib.Modbus;
-using DmcLib.Communications;
 using System;
 using AlmeTro.Infrastructure.ModuleRequirements;
 using System.Windows.Threading;

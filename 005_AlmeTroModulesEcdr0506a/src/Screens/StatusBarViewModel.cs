@@ -3,8 +3,6 @@ using Microsoft.Practices.Prism.Regions;
 using AlmeTro.Infrastructure;
 using System.ComponentModel;
 using AlmeTro.Modules.Ecdr0506a.Device;
-using DmcLib.Modbus;
-using DmcLib.Communications;
 using System;
 using System.Collections.Generic;
 using AlmeTro.Infrastructure.ModuleRequirements;

@@ -2,10 +2,8 @@ using System.ComponentModel.Composition;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
-using AlmeTro.Modules.Ecdr0506a.Macros;
 
 using AlmeTro.Infrastructure;
-using AlmeTro.Infrastructure.ModuleNavigation;
 using System.Windows.Threading;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 

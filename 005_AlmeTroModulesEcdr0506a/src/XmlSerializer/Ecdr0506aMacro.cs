@@ -1,11 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
-using DmcLib.Utilities;
 using DmcLib.Events;
-using DmcLib.Logging.DmcObject;
-using Ha.Hco;
-using Ha.Hco.Interfaces;
+using DmcLib.Logging;
 using AlmeTro.Infrastructure.XmlSerializer;
 using System.IO;
 using System.Xml.Serialization;

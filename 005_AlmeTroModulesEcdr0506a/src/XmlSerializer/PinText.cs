@@ -2,15 +2,11 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using DmcLib.Events;
-using DmcLib.Logging.DmcObject;
-using DmcLib.Utilities;
-using Ha.Hco;
-using Ha.Hco.Interfaces;
+using DmcLib.Logging;
 using AlmeTro.Infrastructure.XmlSerializer;
 using Microsoft.Practices.ServiceLocation;
 using System.Xml.Serialization;
 using System.IO;
-using AlmeTro.Modules.Ecdr0506a001.Classes;
 
 namespace AlmeTro.Modules.Ecdr0506a.XmlSerializer
 {

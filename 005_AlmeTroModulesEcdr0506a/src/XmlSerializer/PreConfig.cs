@@ -3,12 +3,9 @@ using System.ComponentModel;
 using System.Xml;
 using System.Xml.Serialization;
 using DmcLib.Events;
-using DmcLib.Services;
 using AlmeTro.Infrastructure;
-using AlmeTro.Infrastructure.MessageBoxHelper;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using AlmeTro.Modules.Ecdr0506a.Enums;
-using AlmeTro.Modules.Ecdr0506a.Macros;
 using AlmeTro.Modules.Ecdr0506a.Screens;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 namespace AlmeTro.Modules.Ecdr0506a.XmlSerializer

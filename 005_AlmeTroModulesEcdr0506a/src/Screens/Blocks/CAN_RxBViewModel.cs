@@ -5,7 +5,6 @@ using Telerik.Windows.Controls.Diagrams;
 using Microsoft.Practices.ServiceLocation;
 using System.ComponentModel.Composition;
 using Telerik.Windows.Diagrams.Core;
-using AlmeTro.Library;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;

@@ -6,7 +6,6 @@ using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 using DmcLib;
-using Microsoft.Practices.Prism.Composition;
 using Microsoft.Practices.Prism.MefExtensions;
 using DmcLib.Wpf.Commands;
 

@@ -8,7 +8,6 @@ using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using AlmeTro.Modules.Ecdr0506a;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 using DmcLib;
-using Microsoft.Practices.Prism.Composition;
 using Microsoft.Practices.Prism.MefExtensions;
 using DmcLib.Wpf.Commands;
 using Microsoft.Practices.ServiceLocation;
@@ -162,7 +161,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12));
                 PinText pText = GetAndMonitorPinText(selector, "Pin0");
                 if (pText != null)
                     pText.DefaultValue = value;
@@ -186,7 +185,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12 + 1));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12 + 1));
                 PinText pText = GetAndMonitorPinText(selector, "Pin1");
                 if (pText != null)
                     pText.DefaultValue = value;
@@ -210,7 +209,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12 + 2));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12 + 2));
                 PinText pText = GetAndMonitorPinText(selector, "Pin2");
                 if (pText != null)
                     pText.DefaultValue = value;
@@ -234,7 +233,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12 + 3));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12 + 3));
                 PinText pText = GetAndMonitorPinText(selector, "Pin3");
                 if (pText != null)
                     pText.DefaultValue = value;
@@ -258,7 +257,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12 + 4));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12 + 4));
                 PinText pText = GetAndMonitorPinText(selector, "Pin4");
                 if (pText != null)
                     pText.DefaultValue = value;
@@ -282,7 +281,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12 + 5));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12 + 5));
                 PinText pText = GetAndMonitorPinText(selector, "Pin5");
                 if (pText != null)
                     pText.DefaultValue = value;
@@ -306,7 +305,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12 + 6));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12 + 6));
                 PinText pText = GetAndMonitorPinText(selector, "Pin6");
                 if (pText != null)
                     pText.DefaultValue = value;
@@ -330,7 +329,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12 + 7));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12 + 7));
                 PinText pText = GetAndMonitorPinText(selector, "Pin7");
                 if (pText != null)
                     pText.DefaultValue = value;
@@ -354,7 +353,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12 + 8));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12 + 8));
                 PinText pText = GetAndMonitorPinText(selector, "Pin8");
                 if (pText != null)
                     pText.DefaultValue = value;
@@ -378,7 +377,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12 + 9));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12 + 9));
                 PinText pText = GetAndMonitorPinText(selector, "Pin9");
                 if (pText != null)
                     pText.DefaultValue = value;
@@ -402,7 +401,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12 + 10));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12 + 10));
                 PinText pText = GetAndMonitorPinText(selector, "Pin10");
                 if (pText != null)
                     pText.DefaultValue = value;
@@ -426,7 +425,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 // Look for overwrite warning first
                 //
-                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.MacroPin0) + (_ele * 12 + 11));
+                InputBlockSelect selector = (InputBlockSelect)(((int)InputBlockSelect.ConnectorBlock1) + (_ele * 12 + 11));
                 PinText pText = GetAndMonitorPinText(selector, "Pin11");
                 if (pText != null)
                     pText.DefaultValue = value;

@@ -6,7 +6,6 @@ using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 using DmcLib;
-using Microsoft.Practices.Prism.Composition;
 using Microsoft.Practices.Prism.MefExtensions;
 using DmcLib.Wpf.Commands;
 using NLog;
@@ -74,7 +73,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_ele != 255)
                 {
-                    int parmSequence = (int)UniqueSignalNum.MathMathLimtOutputFirst + (_ele * 5);
+                    int parmSequence = (int)SPN.MathBlock1LimitOutput + (_ele * 5);
                     Parm p = this.GetAndMonitorParameter((SPN)parmSequence, "LimitOutput");
                     if (p != null)
                         return p.DefaultValue == 0 ? false : true;
@@ -90,7 +89,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
 
                 if (_ele != 255)
                 {
-                    int parmSequence = (int)UniqueSignalNum.MathMathLimtOutputFirst + (_ele * 5);
+                    int parmSequence = (int)SPN.MathBlock1LimitOutput + (_ele * 5);
                     p = this.GetAndMonitorParameter((SPN)parmSequence, "LimitOutput");
                 }
 

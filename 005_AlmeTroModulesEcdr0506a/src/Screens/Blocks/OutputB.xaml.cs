@@ -4,7 +4,6 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
 {
     using System.ComponentModel.Composition;
     using System.Windows.Controls;
-    using Ecdr0506a.Screens.Workspace;
      
 
     /// <summary>

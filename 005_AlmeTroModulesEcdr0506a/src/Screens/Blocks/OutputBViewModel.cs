@@ -35,7 +35,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
         private SPN OBResSPN(int elem)
         {
             if (elem == 4) return SPN.Output5Resistance;
-            else return SPN.NotUsed;
+            else return SPN.None;
         }
 
         public int OutputSelect

@@ -10,20 +10,13 @@ using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using System.ComponentModel.Composition;
 using Microsoft.Practices.ServiceLocation;
-using AlmeTro.Library;
-using AlmeTro.Modules.Ecdr0506a.ViewModels;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
-using AlmeTro.Modules.Ecdr0506a.GatewayApp;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
-using Microsoft.Practices.Prism.Events;
 using Microsoft.Win32;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Diagrams.Core;
 using System.Windows.Threading;
-using AlmeTro.Hardware.Can;
-using AlmeTro.Modules.Ecdr0506a.Log;
-using Ecdr0506a.Log;
 
 namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
 {

@@ -11,18 +11,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 
-using AlmeTro.Infrastructure.Core.BusinessLogic;
-using AlmeTro.Infrastructure.Core.DataType;
-using AlmeTro.Infrastructure.Core.Model.Modbusmaster;
-using AlmeTro.Infrastructure.Core.ProjectData;
-using AlmeTro.Infrastructure.Core.ThirdParty;
-using AlmeTro.Infrastructure.Core.ViewModel;
-using AlmeTro.Infrastructure.Core.Xml;
-using AlmeTro.Modules.Ecdr0506a.BusinessLogic.Interfaces;
 using AlmeTro.Modules.Ecdr0506a.Enums;
-using AlmeTro.Modules.Ecdr0506a.ProjectData.Interface;
-using AlmeTro.Modules.Ecdr0506a.Screens.Input;
-using AlmeTro.Modules.Ecdr0506a.Screens.SolenoidController;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 using Telerik.Windows.Data;
 

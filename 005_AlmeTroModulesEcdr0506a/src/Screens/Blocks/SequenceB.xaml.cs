@@ -11,8 +11,6 @@ using Telerik.Windows.Controls.Input;
 using Telerik.Windows.Controls.GridView;
 
 using AlmeTro.Modules.Ecdr0506a.Enums;
-using AlmeTro.Modules.Ecdr0506a.Dll;
-using AlmeTro.Modules.Ecdr0506a.Config;
 
 namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
 {

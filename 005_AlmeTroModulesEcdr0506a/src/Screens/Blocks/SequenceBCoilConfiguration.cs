@@ -20,7 +20,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit!=0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T1 + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Period1 + _Unit*14));
                     if (parm != null) return parm.DefaultValue;
                 }
                 return 0;
@@ -29,11 +29,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T1I + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current1 + _Unit*14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
-                        var XTimePeriod = GetAndMonitorParameter((SPN)(SPN.T1 + _Unit * 14));
+                        var XTimePeriod = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Period1 + _Unit * 14));
                         if (XTimePeriod != null)
                         {
                             if (XTimePeriod.DefaultValue != value)
@@ -43,7 +43,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                                 FirePropertyChanged(nameof(XMax));
                                 FirePropertyChanged(nameof(XInterval));
                                 FirePropertyChanged(nameof(AnalogSeries));
-                                FirePropertyChanged(nameof(TimerBlock));
+                                FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                             }
 
                         }
@@ -59,7 +59,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit!=0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T2 + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Period2 + _Unit*14));
                     if (parm != null) return parm.DefaultValue;
                 }
                 return 0;
@@ -68,12 +68,12 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN)(SPN.T2I + _Unit * 14));
+                    var parm = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Current2 + _Unit * 14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
 
-                        var XTimePeriod = GetAndMonitorParameter((SPN) (SPN.T2 + _Unit * 14));
+                        var XTimePeriod = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Period2 + _Unit * 14));
                         if (XTimePeriod != null)
                         {
                             if (XTimePeriod.DefaultValue != value)
@@ -83,7 +83,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                                 FirePropertyChanged(nameof(XMax));
                                 FirePropertyChanged(nameof(XInterval));
                                 FirePropertyChanged(nameof(AnalogSeries));
-                                FirePropertyChanged(nameof(TimerBlock));
+                                FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                            }
 
                         }
@@ -98,7 +98,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit!=0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T3 + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Period3 + _Unit*14));
                     if (parm != null) return parm.DefaultValue;
                 }
                 return 0;
@@ -107,11 +107,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN)(SPN.T3I + _Unit * 14));
+                    var parm = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Current3 + _Unit * 14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
-                        var XTimePeriod = GetAndMonitorParameter((SPN) (SPN.T3 + _Unit * 14));
+                        var XTimePeriod = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Period3 + _Unit * 14));
                         if (XTimePeriod != null)
                         {
                             if (XTimePeriod.DefaultValue != value)
@@ -121,7 +121,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                                 FirePropertyChanged(nameof(XMax));
                                 FirePropertyChanged(nameof(XInterval));
                                 FirePropertyChanged(nameof(AnalogSeries));
-                                FirePropertyChanged(nameof(TimerBlock));
+                                FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                             }
 
                         }
@@ -136,7 +136,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit!=0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T4 + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Period4 + _Unit*14));
                     if (parm != null) return parm.DefaultValue;
                 }
                 return 0;
@@ -145,11 +145,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN)(SPN.T4I + _Unit * 14));
+                    var parm = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Current4 + _Unit * 14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
-                        var XTimePeriod = GetAndMonitorParameter((SPN) (SPN.T4 + _Unit * 14));
+                        var XTimePeriod = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Period4 + _Unit * 14));
                         if (XTimePeriod != null)
                         {
                             if (XTimePeriod.DefaultValue != value)
@@ -159,7 +159,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                                 FirePropertyChanged(nameof(XMax));
                                 FirePropertyChanged(nameof(XInterval));
                                 FirePropertyChanged(nameof(AnalogSeries));
-                                FirePropertyChanged(nameof(TimerBlock));
+                                FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                            }
 
                         }
@@ -174,7 +174,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit!=0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T5 + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Period5 + _Unit*14));
                     if (parm != null) return parm.DefaultValue;
                 }
                 return 0;
@@ -183,11 +183,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN)(SPN.T5I + _Unit * 14));
+                    var parm = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Current5 + _Unit * 14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
-                        var XTimePeriod = GetAndMonitorParameter((SPN) (SPN.T5 + _Unit * 14));
+                        var XTimePeriod = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Period5 + _Unit * 14));
                         if (XTimePeriod != null)
                         {
                             if (XTimePeriod.DefaultValue != value)
@@ -197,7 +197,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                                 FirePropertyChanged(nameof(XMax));
                                 FirePropertyChanged(nameof(XInterval));
                                 FirePropertyChanged(nameof(AnalogSeries));
-                                FirePropertyChanged(nameof(TimerBlock));
+                                FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                            }
 
                         }
@@ -212,7 +212,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit!=0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T6 + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Period6 + _Unit*14));
                     if (parm != null) return parm.DefaultValue;
                 }
                 return 0;
@@ -221,11 +221,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN)(SPN.T6I + _Unit * 14));
+                    var parm = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Current6 + _Unit * 14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
-                        var XTimePeriod = GetAndMonitorParameter((SPN) (SPN.T6 + _Unit * 14));
+                        var XTimePeriod = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Period6 + _Unit * 14));
                         if (XTimePeriod != null)
                         {
                             if (XTimePeriod.DefaultValue != value)
@@ -235,7 +235,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                                 FirePropertyChanged(nameof(XMax));
                                 FirePropertyChanged(nameof(XInterval));
                                 FirePropertyChanged(nameof(AnalogSeries));
-                                FirePropertyChanged(nameof(TimerBlock));
+                                FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                            }
 
                         }
@@ -250,7 +250,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T1I + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current1 + _Unit*14));
                     if (parm != null) return (uint) parm.DefaultValue;
                 }
                 return 0;
@@ -259,11 +259,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN)(SPN.T1 + _Unit * 14));
+                    var parm = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Period1 + _Unit * 14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
-                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.T1I + _Unit * 14), nameof(CurrentPeriod1));
+                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current1 + _Unit * 14), nameof(CurrentPeriod1));
                         if (YCurrent != null)
                         {
                             YCurrent.DefaultValue = value;
@@ -271,7 +271,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                             FirePropertyChanged(nameof(YMax));
                             FirePropertyChanged(nameof(YInterval));
                             FirePropertyChanged(nameof(AnalogSeries));
-                            FirePropertyChanged(nameof(TimerBlock));
+                            FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                         }
                     }
                 }
@@ -283,7 +283,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T2I + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current2 + _Unit*14));
                     if (parm != null) return (uint) parm.DefaultValue;
                 }
                 return 0;
@@ -292,11 +292,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN)(SPN.T2 + _Unit * 14));
+                    var parm = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Period2 + _Unit * 14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
-                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.T2I + _Unit * 14), nameof(CurrentPeriod2));
+                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current2 + _Unit * 14), nameof(CurrentPeriod2));
                         if (YCurrent != null)
                         {
                             YCurrent.DefaultValue = value;
@@ -304,7 +304,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                             FirePropertyChanged(nameof(YMax));
                             FirePropertyChanged(nameof(YInterval));
                            FirePropertyChanged(nameof(AnalogSeries));
-                           FirePropertyChanged(nameof(TimerBlock));
+                           FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                         }
                     }
                 }
@@ -316,7 +316,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T3I + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current3 + _Unit*14));
                     if (parm != null) return (uint) parm.DefaultValue;
                 }
                 return 0;
@@ -325,11 +325,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN)(SPN.T3 + _Unit * 14));
+                    var parm = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Period3 + _Unit * 14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
-                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.T3I + _Unit * 14), nameof(CurrentPeriod3));
+                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current3 + _Unit * 14), nameof(CurrentPeriod3));
                         if (YCurrent != null)
                         {
                             YCurrent.DefaultValue = value;
@@ -337,7 +337,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                             FirePropertyChanged(nameof(YMax));
                             FirePropertyChanged(nameof(YInterval));
                             FirePropertyChanged(nameof(AnalogSeries));
-                            FirePropertyChanged(nameof(TimerBlock));
+                            FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                         }
                     }
                 }
@@ -349,7 +349,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T4I + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current4 + _Unit*14));
                     if (parm != null) return (uint) parm.DefaultValue;
                 }
                 return 0;
@@ -358,11 +358,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN)(SPN.T4 + _Unit * 14));
+                    var parm = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Period4 + _Unit * 14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
-                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.T4I + _Unit * 14), nameof(CurrentPeriod4));
+                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current4 + _Unit * 14), nameof(CurrentPeriod4));
                         if (YCurrent != null)
                         {
                             YCurrent.DefaultValue = value;
@@ -370,7 +370,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                             FirePropertyChanged(nameof(YMax));
                             FirePropertyChanged(nameof(YInterval));
                             FirePropertyChanged(nameof(AnalogSeries));
-                            FirePropertyChanged(nameof(TimerBlock));
+                            FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                         }
                     }
                 }
@@ -382,7 +382,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T5I + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current5 + _Unit*14));
                     if (parm != null) return (uint) parm.DefaultValue;
                 }
                 return 0;
@@ -391,11 +391,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN)(SPN.T5 + _Unit * 14));
+                    var parm = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Period5 + _Unit * 14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
-                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.T5I + _Unit * 14), nameof(CurrentPeriod5));
+                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current5 + _Unit * 14), nameof(CurrentPeriod5));
                         if (YCurrent != null)
                         {
                             YCurrent.DefaultValue = value;
@@ -403,7 +403,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                             FirePropertyChanged(nameof(YMax));
                             FirePropertyChanged(nameof(YInterval));
                             FirePropertyChanged(nameof(AnalogSeries));
-                            FirePropertyChanged(nameof(TimerBlock));
+                            FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                         }
                     }
                 }
@@ -415,7 +415,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN) (SPN.T6I + _Unit*14));
+                    var parm = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current6 + _Unit*14));
                     if (parm != null) return (uint) parm.DefaultValue;
                 }
                 return 0;
@@ -424,11 +424,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 if (_Unit != 0xFF)
                 {
-                    var parm = GetAndMonitorParameter((SPN)(SPN.T6 + _Unit * 14));
+                    var parm = GetAndMonitorParameter((SPN)(SPN.SequenceBlock1Period6 + _Unit * 14));
                     if (parm != null)
                     {
                         _ViewModel.CheckLimits(value, 0, 65535);
-                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.T6I + _Unit * 14), nameof(CurrentPeriod6));
+                        var YCurrent = GetAndMonitorParameter((SPN) (SPN.SequenceBlock1Current6 + _Unit * 14), nameof(CurrentPeriod6));
                         if (YCurrent != null)
                         {
                             YCurrent.DefaultValue = value;
@@ -436,7 +436,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                             FirePropertyChanged(nameof(YMax));
                             FirePropertyChanged(nameof(YInterval));
                             FirePropertyChanged(nameof(AnalogSeries));
-                            FirePropertyChanged(nameof(TimerBlock));
+                            FirePropertyChanged(nameof(SequenceBViewModel.TimerBlock));
                         }
                     }
                 }

@@ -7,14 +7,9 @@ using Microsoft.Practices.ServiceLocation;
 
 using Telerik.Windows.Diagrams.Core;
 
-using AlmeTro.Common;
-using AlmeTro.Interfaces;
-using AlmeTro.Modules.Ecdr0506a.Dll;
-using AlmeTro.Modules.Ecdr0506a.Services;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 
-using AlmeTro.Modules.Ecdr0506a.Config;
 
 namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
 {

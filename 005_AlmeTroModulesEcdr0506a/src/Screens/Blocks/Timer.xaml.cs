@@ -1,6 +1,4 @@
 using System.ComponentModel.Composition;
-using AlmeTro.Modules.Ecdr0506a.BusinessLogic.Interfaces;
-using AlmeTro.Modules.Ecdr0506a.ProjectData.Interface;
 
 #region Using Directives
 

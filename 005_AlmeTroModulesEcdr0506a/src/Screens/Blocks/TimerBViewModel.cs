@@ -7,10 +7,6 @@ using System.ComponentModel.Composition;
 using Microsoft.Practices.ServiceLocation;
 using System.ComponentModel;
 
-using AlmeTro.Common;
-using AlmeTro.Interfaces;
-using AlmeTro.Modules.Ecdr0506a.Dll;
-using AlmeTro.Modules.Ecdr0506a.Services;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 using AlmeTro.Modules.Ecdr0506a.Screens.Blocks;

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using AlmeTro.Infrastructure;
-using AlmeTro.Infrastructure.Commands;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;

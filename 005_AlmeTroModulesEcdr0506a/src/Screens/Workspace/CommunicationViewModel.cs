@@ -337,13 +337,13 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                         rx[3] = 0x07;
                         rx[2] = 0xef;
                         rx[1] = 0xA4;
-                        _ModuleCommunication.writeExt((uint)(0x18EF00F9 | (((current + 126) % 247) + 1) << 8), ref rx, 0x8);
+                        _ModuleCommunication.writeExt((int)(0x18EF00F9 | (((current + 126) % 247) + 1) << 8), ref rx, 0x8);
 
                         System.Array.Clear(rx, 0, 8);
                         var start = DateTime.Now;
                         do
                         {
-                            ret = _ModuleCommunication.readExt((uint)(0x18EFF900 | (((current + 126) % 247) + 1)), ref rx, ref size, 0x00FFFFFF);
+                            ret = _ModuleCommunication.readExt((int)(0x18EFF900 | (((current + 126) % 247) + 1)), ref rx, ref size, 0x00FFFFFF);
                         } while (ret != 1 && DateTime.Now < start.AddMilliseconds(200));
 
                         int device_identity = (rx[4]) | (rx[5] << 8);
@@ -353,13 +353,13 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                         rx[3] = 0x07;
                         rx[2] = 0xef;
                         rx[1] = 0xB8;
-                        _ModuleCommunication.writeExt((uint)(0x18EF00F9 | (((current + 126) % 247) + 1) << 8), ref rx, 0x8);
+                        _ModuleCommunication.writeExt((int)(0x18EF00F9 | (((current + 126) % 247) + 1) << 8), ref rx, 0x8);
 
                         System.Array.Clear(rx, 0, 8);
                         start = DateTime.Now;
                         do
                         {
-                            ret = _ModuleCommunication.readExt((uint)(0x18EFF900 | (((current + 126) % 247) + 1)), ref rx, ref size, 0x00FFFFFF);
+                            ret = _ModuleCommunication.readExt((int)(0x18EFF900 | (((current + 126) % 247) + 1)), ref rx, ref size, 0x00FFFFFF);
                         } while (ret != 1 && DateTime.Now < start.AddMilliseconds(200));
                         int serial_number_LSW = rx[4] | (rx[5] << 8);
 
@@ -368,13 +368,13 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                         rx[3] = 0x07;
                         rx[2] = 0xef;
                         rx[1] = 0xB9;
-                        _ModuleCommunication.writeExt((uint)(0x18EF00F9 | (((current + 126) % 247) + 1) << 8), ref rx, 0x8);
+                        _ModuleCommunication.writeExt((int)(0x18EF00F9 | (((current + 126) % 247) + 1) << 8), ref rx, 0x8);
 
                         System.Array.Clear(rx, 0, 8);
                         start = DateTime.Now;
                         do
                         {
-                            ret = _ModuleCommunication.readExt((uint)(0x18EFF900 | (((current + 126) % 247) + 1)), ref rx, ref size, 0x00FFFFFF);
+                            ret = _ModuleCommunication.readExt((int)(0x18EFF900 | (((current + 126) % 247) + 1)), ref rx, ref size, 0x00FFFFFF);
                         } while (ret != 1 && DateTime.Now < start.AddMilliseconds(200));
                         int serial_number = serial_number_LSW | (rx[4] << 16) | (rx[5] << 24);
 

@@ -4,7 +4,6 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
     using System.Windows;
     using Telerik.Windows.Data;
 
-    using AlmeTro.Modules.Ecdr0506a.Converters;
     using AlmeTro.Modules.Ecdr0506a.Enums;
     using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 

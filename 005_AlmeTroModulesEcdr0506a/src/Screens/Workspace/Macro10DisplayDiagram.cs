@@ -209,7 +209,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                         DiagramScreen.GalleryItems[i].Shapes[j].Shape.CustomText = "";
                     }
 
-                    ToolboxGallery toolboxGallery = DiagramScreen.ToolboxGallery;
+                    CustomGalleryCollection toolboxGallery = DiagramScreen.ToolboxGallery;
                     System.Collections.ObjectModel.ObservableCollection<CustomGallery> galleryItems = toolboxGallery.GetGalleryItems();
                     if (galleryItems[i].Shapes[j].Shape.BlockID == item.BlockID)
                     {

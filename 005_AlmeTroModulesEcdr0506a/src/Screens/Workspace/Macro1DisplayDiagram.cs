@@ -1,4 +1,3 @@
-using AlmeTro.Infrastructure.Interfaces;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using Microsoft.Practices.ServiceLocation;

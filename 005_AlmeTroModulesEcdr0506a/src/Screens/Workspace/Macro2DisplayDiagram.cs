@@ -7,7 +7,6 @@ using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Diagrams.Core;
 using System.Windows.Input;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
-using AlmeTro.Modules.Ecdr0506a.ViewModels;
 using Microsoft.Practices.ServiceLocation;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 

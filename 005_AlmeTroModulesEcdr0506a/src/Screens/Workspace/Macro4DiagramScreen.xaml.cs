@@ -25,7 +25,6 @@ using AlmeTro.Modules.Ecdr0506a.Enums;
 using Telerik.Windows.Controls;
 using System.Xml.XPath;
 using Microsoft.Practices.ServiceLocation;
-using AlmeTro.Modules.Ecdr0506a.Constants;
 
 namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 {

@@ -10,8 +10,6 @@ using System.Windows;
 using System.Linq.Expressions;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Prism.Regions;
-using AlmeTro.Infrastructure.Interface.Services.Core;
-using AlmeTro.Modules.Ecdr0506a.ViewModels;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using Telerik.Windows.Diagrams.Core.Utilities;
 using Telerik.Windows;

@@ -24,12 +24,9 @@ using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using Telerik.Windows.Diagrams.Core;
 
-using AlmeTro.Infrastructure.Services;
 
 using AlmeTro.Modules.Ecdr0506a.Enums;
-using AlmeTro.Modules.Ecdr0506a.Properties;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
-using AlmeTro.Modules.Ecdr0506a.Menus;
 
 namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 {

@@ -322,9 +322,9 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             // Only Input, Output and QAMonitor blocks also store type key, custom text and input
             // SPN, because deserialization restores those kinds from the stored values instead of
             // configuring a new controller block.
-            if (((shape).BlockID & inputBlockSelectMod) == (UInt16)InputBlockSelect.Input ||
-                ((shape).BlockID & inputBlockSelectMod) == (UInt16)InputBlockSelect.Output  ||
-                ((shape).BlockID & inputBlockSelectMod) == (UInt16)InputBlockSelect.QAMonitor)
+            if (((shape).BlockID & inputBlockSelectMod) == (UInt16)InputBlockSelect.InputBlock1 ||
+                ((shape).BlockID & inputBlockSelectMod) == (UInt16)InputBlockSelect.OutputBlock1  ||
+                ((shape).BlockID & inputBlockSelectMod) == (UInt16)InputBlockSelect.FeedbackBlock1)
             {
                 serializationInfo["MyType"] = (shape).TypeKey.ToString();
                 serializationInfo["MyText"] = (shape).CustomText.ToString();
@@ -381,9 +381,9 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     (e.Shape as BlockShape).CommentText = "Comments Can Be\nPlaced Here";
                     (e.Shape as BlockShape).TypeKey = "Comment";
                 }
-                else if (((e.Shape as BlockShape).BlockID & inputBlockSelectMod) != (UInt16)InputBlockSelect.Input &&
-                        ((e.Shape as BlockShape).BlockID & inputBlockSelectMod) != (UInt16)InputBlockSelect.Output &&
-                        ((e.Shape as BlockShape).BlockID & inputBlockSelectMod) != (UInt16)InputBlockSelect.QAMonitor)
+                else if (((e.Shape as BlockShape).BlockID & inputBlockSelectMod) != (UInt16)InputBlockSelect.InputBlock1 &&
+                        ((e.Shape as BlockShape).BlockID & inputBlockSelectMod) != (UInt16)InputBlockSelect.OutputBlock1 &&
+                        ((e.Shape as BlockShape).BlockID & inputBlockSelectMod) != (UInt16)InputBlockSelect.FeedbackBlock1)
                 {
                     // For a pasted shape this runs inside diagram.Paste, after the first phase of
                     // Diagram_Paste has passed every assignment to SetFreeBlock.

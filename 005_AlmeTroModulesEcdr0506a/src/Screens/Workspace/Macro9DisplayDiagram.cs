@@ -1,5 +1,4 @@
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
-using AlmeTro.Modules.Ecdr0506a.ViewModels;
 using Microsoft.Practices.ServiceLocation;
 
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Microsoft.Practices.Prism.Regions;
 using System.ComponentModel.Composition;
-using AlmeTro.Modules.Ecdr0506a.ViewModels;
 
 namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 {

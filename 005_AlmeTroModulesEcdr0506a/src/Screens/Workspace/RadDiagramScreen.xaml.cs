@@ -23,8 +23,6 @@ using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using Telerik.Windows.Diagrams.Core;
 using Microsoft.Practices.ServiceLocation;
-using AlmeTro.Infrastructure.Screens.Messaging;
-using AlmeTro.Modules.Ecdr0506a.Screens.Messaging;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using System.Windows.Input;

@@ -4,7 +4,6 @@ using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Ecdr0506a;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using AlmeTro.Modules.Ecdr0506a.Enums;
-using AlmeTro.Modules.Ecdr0506a.ServiceTool;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 
 namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace

@@ -32,7 +32,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             if ((BShape.BlockID & 0xff00) == (int)InputBlockType.Macro)
             {
                 int macId = (BShape.BlockID & 0xff) * 12;
-                var macTxt = (InputBlockSelect)((int)InputBlockSelect.MacroConnBlockTxt + macId);
+                var macTxt = (InputBlockSelect)((int)InputBlockSelect.ConnectorBlock1 + macId);
                 // First macro connection name
                 PinText PText = GetAndMonitorPinText(macTxt++, "SetPinText");
                 if (PText != null)
@@ -101,7 +101,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             if ((BShape.Shape.BlockID & 0xff00) == (int)InputBlockType.Macro)
             {
                 int macId = (BShape.Shape.BlockID & 0xff) * 12;
-                var macTxt = (InputBlockSelect)((int)InputBlockSelect.MacroConnBlockTxt + macId);
+                var macTxt = (InputBlockSelect)((int)InputBlockSelect.ConnectorBlock1 + macId);
                 // First macro connection name
                 PinText PText = GetAndMonitorPinText(macTxt++, "GetPinText");
                 if (PText != null)
@@ -184,7 +184,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                 {
                     i = (i - 2*cntPerBlock) * 12 + 6;
                 }
-                var macTxt = (InputBlockSelect)((int)InputBlockSelect.MacroConnBlockTxt + i);
+                var macTxt = (InputBlockSelect)((int)InputBlockSelect.ConnectorBlock1 + i);
                 // First macro connection name
                 PinText PText = GetAndMonitorPinText(macTxt++, "GetPinText");
                 if (PText != null)

@@ -1,9 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Windows;
-using AlmeTro.Infrastructure.Dmc;
-using AlmeTro.Infrastructure.Models;
-using AlmeTro.Infrastructure.Services;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using Microsoft.Practices.ServiceLocation;
@@ -60,8 +57,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     connector1.Offset = new Point(1.0, 0.625);
                     connector1.Name = "a" + Convert.ToString(newShape.BlockID);
                     newShape.Connectors.Add(connector1);
-                    parm = GetAndMonitorParameter(SPN.CAN_RxType1 + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
-                    parm1 = GetAndMonitorParameter(SPN.ID1 + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
+                    parm = GetAndMonitorParameter(SPN.CANRx1Enable + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
+                    parm1 = GetAndMonitorParameter(SPN.CANRx1ID + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
                     if (newShape.BlockName.IndexOf("J1939 Rx") != -1)
                     {
                       newShape.BlockName = "J1939 Rx " + displayIndex;
@@ -154,7 +151,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     connector14.Name = "A" + Convert.ToString(9002 + index * ToolboxGallery.BlockNumParams[category]);
                     newShape.Connectors.Add(connector14);
                     // Check for General or Custom PID Selected         
-                    parm = GetAndMonitorParameter(SPN.PIDType1 + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
+                    parm = GetAndMonitorParameter(SPN.PIDBlock1_Mode + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
                     if (newShape.BlockName.IndexOf("General PID") != -1)
                     {
                       newShape.BlockName = "General PID";
@@ -169,14 +166,14 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     }                    
                     break;
                 case InputBlockSelect.CAN_TxBlock1:
-                    newShape.InBlockSelect_SPN = SPN.CAN_TxInSelect1 + (uint)(index * ToolboxGallery.BlockNumParams[category]);          
+                    newShape.InBlockSelect_SPN = SPN.CAN_TxBlock1InSelect + (uint)(index * ToolboxGallery.BlockNumParams[category]);          
                     RadDiagramConnector connector15 = new RadDiagramConnector();
                     connector15.Offset = new Point(0.0, 0.625);
                     connector15.Name = "A" + Convert.ToString((int)newShape.InBlockSelect_SPN);
                     newShape.Connectors.Add(connector15);
                     // Check for J1939 or CANopen Selected         
-                    parm = GetAndMonitorParameter(SPN.CAN_TxType1 + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
-                    parm1 = GetAndMonitorParameter(SPN.ID2 + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
+                    parm = GetAndMonitorParameter(SPN.CAN_TxBlock1Enable + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
+                    parm1 = GetAndMonitorParameter(SPN.CAN_TxBlock1ID + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
                     if (newShape.BlockName.IndexOf("J1939 Tx") != -1)
                     {
                       if (parm != null)
@@ -233,7 +230,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     connector23.Name = "A" + Convert.ToString(13002 + index * ToolboxGallery.BlockNumParams[category]);
                     newShape.Connectors.Add(connector23);
 
-                    parm = GetAndMonitorParameter(SPN.CompareOp1 + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
+                    parm = GetAndMonitorParameter(SPN.CompareBlock1Operator + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
                     if (newShape.BlockName.IndexOf("NE") != -1)
                     {
                       parm.DefaultValue = 0;
@@ -288,7 +285,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                       newShape.Connectors.Add(connector28);
                     }
 
-                    parm = GetAndMonitorParameter(SPN.BooleanBlockOp1 + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
+                    parm = GetAndMonitorParameter(SPN.BooleanBlock1Operator + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
                     if (newShape.BlockName.IndexOf("Bit XOR") != -1)
                     {
                       parm.DefaultValue = 14;
@@ -375,7 +372,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     connector34.Offset = new Point(0.0, 0.625);
                     connector34.Name = "A" + Convert.ToString((int)newShape.InBlockSelect_SPN);
                     newShape.Connectors.Add(connector34);
-                    parm = GetAndMonitorParameter(SPN.TimerMode1 + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
+                    parm = GetAndMonitorParameter(SPN.TimerBlock1Function + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
                     if (newShape.BlockName.IndexOf("TON") != -1)
                     {
                       parm.DefaultValue = 0;
@@ -407,9 +404,9 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     connector37.Offset = new Point(0.0, 0.75);
                     connector37.Name = "A" + Convert.ToString(17002 + index * ToolboxGallery.BlockNumParams[category]);
                     newShape.Connectors.Add(connector37);
-                    parm = GetAndMonitorParameter(SPN.MathBlockDecimals1 + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
+                    parm = GetAndMonitorParameter(SPN.MathBlock1LimitOutput + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
                     parm.DefaultValue = 0;
-                    parm = GetAndMonitorParameter(SPN.MathBlockOp1 + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
+                    parm = GetAndMonitorParameter(SPN.MathBlock1Operation + (uint)(index * ToolboxGallery.BlockNumParams[category]), "ConfigureNewBlockShape");
                     if (newShape.BlockName.IndexOf("Add") != -1)
                     {
                       parm.DefaultValue = 0;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
-using AlmeTro.Modules.Ecdr0506a.Dialogs;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 using Telerik.Windows.Diagrams.Core;
 using Telerik.Windows.Controls.Diagrams;
@@ -32,11 +31,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             {
                                 if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => q.Index == (((BlockShape)_CustomShape).BlockID & 0xFF) + 1));
                                 }
-                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1200)
+                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x0400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.First(q => q.Spn == 520337 + (((BlockShape)_CustomShape).BlockID & 0xFF)));
                                 }
                             }
                             catch (Exception Exc)
@@ -84,11 +83,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             {
                                 if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => q.Index == (((BlockShape)_CustomShape).BlockID & 0xFF) + 1));
                                 }
-                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1200)
+                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x0400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.First(q => q.Spn == 520337 + (((BlockShape)_CustomShape).BlockID & 0xFF)));
                                 }
                             }
                             catch (Exception Exc)
@@ -136,11 +135,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             {
                                 if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => q.Index == (((BlockShape)_CustomShape).BlockID & 0xFF) + 1));
                                 }
-                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1200)
+                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x0400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.First(q => q.Spn == 520337 + (((BlockShape)_CustomShape).BlockID & 0xFF)));
                                 }
                             }
                             catch (Exception Exc)
@@ -188,11 +187,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             {
                                 if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => q.Index == (((BlockShape)_CustomShape).BlockID & 0xFF) + 1));
                                 }
-                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1200)
+                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x0400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.First(q => q.Spn == 520337 + (((BlockShape)_CustomShape).BlockID & 0xFF)));
                                 }
                             }
                             catch (Exception Exc)
@@ -240,11 +239,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             {
                                 if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => q.Index == (((BlockShape)_CustomShape).BlockID & 0xFF) + 1));
                                 }
-                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1200)
+                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x0400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.First(q => q.Spn == 520337 + (((BlockShape)_CustomShape).BlockID & 0xFF)));
                                 }
                             }
                             catch (Exception Exc)
@@ -292,11 +291,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             {
                                 if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => q.Index == (((BlockShape)_CustomShape).BlockID & 0xFF) + 1));
                                 }
-                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1200)
+                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x0400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.First(q => q.Spn == 520337 + (((BlockShape)_CustomShape).BlockID & 0xFF)));
                                 }
                             }
                             catch (Exception Exc)
@@ -344,11 +343,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             {
                                 if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => q.Index == (((BlockShape)_CustomShape).BlockID & 0xFF) + 1));
                                 }
-                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1200)
+                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x0400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.First(q => q.Spn == 520337 + (((BlockShape)_CustomShape).BlockID & 0xFF)));
                                 }
                             }
                             catch (Exception Exc)
@@ -396,11 +395,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             {
                                 if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => q.Index == (((BlockShape)_CustomShape).BlockID & 0xFF) + 1));
                                 }
-                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1200)
+                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x0400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.First(q => q.Spn == 520337 + (((BlockShape)_CustomShape).BlockID & 0xFF)));
                                 }
                             }
                             catch (Exception Exc)
@@ -448,11 +447,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             {
                                 if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => q.Index == (((BlockShape)_CustomShape).BlockID & 0xFF) + 1));
                                 }
-                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1200)
+                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x0400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.First(q => q.Spn == 520337 + (((BlockShape)_CustomShape).BlockID & 0xFF)));
                                 }
                             }
                             catch (Exception Exc)
@@ -500,11 +499,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             {
                                 if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => q.Index == (((BlockShape)_CustomShape).BlockID & 0xFF) + 1));
                                 }
-                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x1200)
+                                else if ((((BlockShape)_CustomShape).BlockID & 0xFF00) == 0x0400)
                                 {
-                                    ServiceToolData.Retain.Remove(ServiceToolData.Retain.First(q => (Int32)q.BlockID == ((BlockShape)_CustomShape).BlockID));
+                                    ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.First(q => q.Spn == 520337 + (((BlockShape)_CustomShape).BlockID & 0xFF)));
                                 }
                             }
                             catch (Exception Exc)

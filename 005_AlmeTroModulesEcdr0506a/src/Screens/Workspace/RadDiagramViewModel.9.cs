@@ -6,15 +6,12 @@ using System.Xml.Serialization;
 
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using AlmeTro.Modules.Ecdr0506a.Enums;
-using AlmeTro.Modules.Ecdr0506a.Macros;
-using AlmeTro.Modules.Ecdr0506a.Properties;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
 
 using System.Windows.Input;
-using AlmeTro.Infrastructure.MessageBoxHelper;
 
 using System.Windows;
 using Telerik.Windows.Diagrams.Core.Extensions;

@@ -102,13 +102,13 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 			// RadDiagramViewModel.
 			get
 			{
-				(DataContext as RadDiagramViewModel).MemoryBarUpdate();
+				(DataContext as RadDiagramViewModel).MemoryBarUpdate(0);
 				return DataContext as RadDiagramViewModel;
 			}
 			set
 			{
 				DataContext = ServiceLocator.Current.GetInstance<RadDiagramViewModel>();
-				(DataContext as RadDiagramViewModel).MemoryBarUpdate();
+				(DataContext as RadDiagramViewModel).MemoryBarUpdate(0);
 			}
 		}
 
@@ -814,7 +814,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 			else
 			{
 				ViewModel.MemoryUsage = 0;
-				ViewModel.MemoryBarUpdate();
+				ViewModel.MemoryBarUpdate(0);
 			}
 		}
 		private void xDiagram_MouseWheel(object sender, MouseWheelEventArgs e)

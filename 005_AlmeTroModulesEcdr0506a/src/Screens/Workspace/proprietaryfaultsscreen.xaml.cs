@@ -1,7 +1,5 @@
 using AlmeTro.Infrastructure;
-using AlmeTro.Modules.Ecdr0506a.Xml;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
-using Microsoft.Practices.Prism.Commands;
 using Telerik.Windows.Controls;
 using Microsoft.Win32;
 using System;
