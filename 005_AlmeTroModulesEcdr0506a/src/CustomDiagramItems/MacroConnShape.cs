@@ -7,7 +7,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Telerik.Windows.Controls.Primitives;
 
 namespace AlmeTro.Modules.Ecdr0506a.CustomDiagramItems
 {

@@ -102,33 +102,33 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
 
                     _navigating = true;
 
-                    IRegion mainRegion = RegionManager.Regions.First(r => r.Name == PrismRegions.MainRegion.ToString());
+                    IRegion mainRegion = RegionManager.Regions.First(r => r.Name == PrismRegions.WorkspaceRegion.ToString());
 
                     if (value != null)
                     {
                         if (!mainRegion.Views.Contains(value))
                         {
-                            if (!mainRegion.Views.Any(v => v is InformationScreen)) RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(InformationScreen));
-                            if (!mainRegion.Views.Any(v => v is CommunicationEcdr0506aScreen)) RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(CommunicationEcdr0506aScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(J1939SettingsScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(MonitorScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(ServiceToolScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(ProprietaryFaultsScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(ActiveFaultsScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(FaultHistoryScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(RadDiagramScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(Macro1DiagramScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(Macro2DiagramScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(Macro3DiagramScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(Macro4DiagramScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(Macro5DiagramScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(Macro6DiagramScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(Macro7DiagramScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(Macro8DiagramScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(Macro9DiagramScreen));
-                            RegionManager.RegisterViewWithRegion(PrismRegions.MainRegion.ToString(), typeof(Macro10DiagramScreen));
+                            if (!mainRegion.Views.Any(v => v is InformationScreen)) RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(InformationScreen));
+                            if (!mainRegion.Views.Any(v => v is CommunicationEcdr0506aScreen)) RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(CommunicationEcdr0506aScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(J1939SettingsScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(MonitorScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(ServiceToolScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(ProprietaryFaultsScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(ActiveFaultsScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(FaultHistoryScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(RadDiagramScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Macro1DiagramScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Macro2DiagramScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Macro3DiagramScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Macro4DiagramScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Macro5DiagramScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Macro6DiagramScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Macro7DiagramScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Macro8DiagramScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Macro9DiagramScreen));
+                            RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(Macro10DiagramScreen));
                         }
-                        RegionManager.RequestNavigate(PrismRegions.MainRegion.ToString(), new Uri(string.Format("{0}Screen", value.Name), UriKind.Relative));
+                        RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri(string.Format("{0}Screen", value.Name), UriKind.Relative));
                     }
                     _navigating = _lastNavigatingValue;
                 }

@@ -215,19 +215,19 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
             RadDiagramViewModel diagramScreen = ServiceLocator.Current.GetInstance<RadDiagramViewModel>();
             diagramScreen.RestoreGallery();
 
-            if (!RegionManager.Regions.First(r => r.Name == PrismRegions.FaultScreen.ToString()).Views.Contains(ServiceLocator.Current.GetInstance<InformationScreen>()))
+            if (!RegionManager.Regions.First(r => r.Name == PrismRegions.WorkspaceRegion.ToString()).Views.Contains(ServiceLocator.Current.GetInstance<InformationScreen>()))
             {
                 // on clsoed project's all of above region are blank, must register view instance to screen.
-                RegionManager.RegisterViewWithRegion(PrismRegions.NavigationPane.ToString(), typeof(NavigationPane));
-                RegionManager.RegisterViewWithRegion(PrismRegions.RibbonTab.ToString(), typeof(RibbonTab));
-                RegionManager.RegisterViewWithRegion(PrismRegions.StatusBar.ToString(), typeof(StatusBar));
-                RegionManager.RegisterViewWithRegion(PrismRegions.FaultScreen.ToString(), typeof(InformationScreen));
+                RegionManager.RegisterViewWithRegion(PrismRegions.NavigationRegion.ToString(), typeof(NavigationPane));
+                RegionManager.RegisterViewWithRegion(PrismRegions.RibbonRegion.ToString(), typeof(RibbonTab));
+                RegionManager.RegisterViewWithRegion(PrismRegions.StatusRegion.ToString(), typeof(StatusBar));
+                RegionManager.RegisterViewWithRegion(PrismRegions.WorkspaceRegion.ToString(), typeof(InformationScreen));
             }
 
             // this is only to refresh the screen.
-            RegionManager.RequestNavigate(PrismRegions.NavigationPane.ToString(), new Uri("NavigationPane", UriKind.Relative));
-            RegionManager.RequestNavigate(PrismRegions.StatusBar.ToString(), new Uri("StatusBar", UriKind.Relative));
-            RegionManager.RequestNavigate(PrismRegions.FaultScreen.ToString(), new Uri(string.Format("{0}Screen", ServiceLocator.Current.GetInstance<InformationScreen>().Name), UriKind.Relative));
+            RegionManager.RequestNavigate(PrismRegions.NavigationRegion.ToString(), new Uri("NavigationPane", UriKind.Relative));
+            RegionManager.RequestNavigate(PrismRegions.StatusRegion.ToString(), new Uri("StatusBar", UriKind.Relative));
+            RegionManager.RequestNavigate(PrismRegions.WorkspaceRegion.ToString(), new Uri(string.Format("{0}Screen", ServiceLocator.Current.GetInstance<InformationScreen>().Name), UriKind.Relative));
 
             RibbonTab R = ServiceLocator.Current.GetInstance<RibbonTab>();
 

@@ -27,6 +27,7 @@ using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 using Microsoft.Practices.ServiceLocation;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
+using Telerik.Windows.Controls.Diagrams.Extensions;
 using Telerik.Windows.Diagrams.Core;
 using MessageBox = System.Windows.MessageBox;
 using SaveFileDialog = System.Windows.Forms.SaveFileDialog;

@@ -7,7 +7,6 @@ using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Diagrams.Core;
 
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Input;
 using Telerik.Windows.Controls.GridView;
 
 using AlmeTro.Modules.Ecdr0506a.Enums;

@@ -3,6 +3,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Windows.Input;
     using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
     using AlmeTro.Modules.Ecdr0506a.Enums;
 

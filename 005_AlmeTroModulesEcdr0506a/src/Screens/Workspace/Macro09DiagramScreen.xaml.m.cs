@@ -26,7 +26,6 @@ using Microsoft.Practices.ServiceLocation;
 using Telerik.Windows.Diagrams.Core;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions;
-using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.Controls;
    
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
@@ -620,7 +619,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     e.Handled = true;
                 }
             }
-            else if (e.ManipulationStatus == ManipulationStatus.Attached || e.ManipulationStatus == ManipulationStatus.Detached)
+            else if (e.ManipulationStatus == ManipulationStatus.Detaching || e.ManipulationStatus == ManipulationStatus.Moved)
             {
                 // Moving or detaching an existing connection end is always cancelled, so wiring
                 // changes only through a fresh attach.
@@ -882,12 +881,12 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                         // Rounds to the nearest grid line. For example, with SnapX 40 and X 117:
                         // 117 / 40 + 0.5 = 3.425, truncated to 3, which gives 120. Because the int
                         // cast truncates toward zero, negative positions round toward zero.
-                        int temp = (int)(((pasteTarget as BlockShape) as RadDiagramItem).X / xSnap + 0.5);
+                        int temp = (int)((pasteTarget as BlockShape).X / xSnap + 0.5);
                         temp *= xSnap;
-                        ((pasteTarget as BlockShape) as RadDiagramItem).X = (double)temp;
-                        temp = (int)(((pasteTarget as BlockShape) as RadDiagramItem).Y / ySnap + 0.5);
+                        (pasteTarget as BlockShape).X = (double)temp;
+                        temp = (int)((pasteTarget as BlockShape).Y / ySnap + 0.5);
                         temp *= ySnap;
-                        ((pasteTarget as BlockShape) as RadDiagramItem).Y = (double)temp;
+                        (pasteTarget as BlockShape).Y = (double)temp;
 
                         //Hack for now to ensure bigger blocks land on top of smaller blocks
                         if ((pasteTarget as BlockShape).BlockName == "Comment ")

@@ -485,7 +485,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             bool multipleSets = false;
             // Only a completed manipulation with both a source connector and a target connector is
             // examined. Every other outcome is marked handled, which refuses the link.
-            if ((e.ManipulationStatus == ManipulationStatus.Completed) &&
+            if ((e.ManipulationStatus == ManipulationStatus.Attaching) &&
                 (null != e.Connection.SourceConnectorResult) &&
                 (null != e.Connector))
             {
@@ -591,8 +591,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                 }
 
             }
-            else if ((e.ManipulationStatus == ManipulationStatus.Cancelled) ||
-                      (e.ManipulationStatus == ManipulationStatus.Failed))
+            else if ((e.ManipulationStatus == ManipulationStatus.Detaching) ||
+                      (e.ManipulationStatus == ManipulationStatus.Moved))
             {
                 e.Handled = true;
             }
@@ -642,7 +642,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             // BlockInSelSPN[block] + parameter * BlockNumParams[block]. For
                             // example, base 100, 4 params and parameter 2 give SPN 108, whose
                             // stored value is the next select upstream.
-                            destinationSPN = (SPN)(ViewModel.ToolboxGallery.BlockInSelSPN[block] + parameter * ViewModel.ToolboxGallery.BlockNumParams[block]);
+                            destinationSPN = (SPN)((uint)ViewModel.ToolboxGallery.BlockInSelSPN[block] + parameter * ViewModel.ToolboxGallery.BlockNumParams[block]);
                             destinationBS = (InputBlockSelect)(int)ViewModel.GetValueFromSPN(destinationSPN);
 
                             block = ((int)destinationBS >> 8) & 0xff;
@@ -668,7 +668,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                 if (!isLoop && numberConnectors > 2)
                 {
                     // search the inputs of a block to see if we loop to the specified spn
-                    destinationSPN = (SPN)(ViewModel.ToolboxGallery.BlockInSelSPN[block] + parameter * ViewModel.ToolboxGallery.BlockNumParams[block]);
+                    destinationSPN = (SPN)((uint)ViewModel.ToolboxGallery.BlockInSelSPN[block] + parameter * ViewModel.ToolboxGallery.BlockNumParams[block]);
                     // Starts from the block and parameter where the walk stopped, or the
                     // originals. Each input SPN from the block's base upward is compared with spn,
                     // and if it differs, its stored select is checked recursively. The search

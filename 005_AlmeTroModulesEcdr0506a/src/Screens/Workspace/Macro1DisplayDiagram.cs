@@ -6,7 +6,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using Telerik.Windows.Diagrams.Core;
 using Telerik.Windows.DragDrop;
-using Telerik.Windows.Shapes;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

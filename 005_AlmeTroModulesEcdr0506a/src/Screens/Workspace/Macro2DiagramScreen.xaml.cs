@@ -28,8 +28,6 @@ using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using Telerik.Windows.Diagrams.Core;
 using Telerik.Windows.DragDrop;
-using Telerik.Windows.Core;
-using Telerik.Windows.Controls.ProgressBar;
 using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
@@ -564,8 +562,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                 }
 
             }
-            else if ((e.ManipulationStatus == ManipulationStatus.Attached ||
-                     e.ManipulationStatus == ManipulationStatus.Detached))
+            else if ((e.ManipulationStatus == ManipulationStatus.Detaching ||
+                     e.ManipulationStatus == ManipulationStatus.Moved))
             {
                 e.Handled = true;
             }

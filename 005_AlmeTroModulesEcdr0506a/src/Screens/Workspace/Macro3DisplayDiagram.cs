@@ -117,7 +117,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     {
                         if (!(obj is MacroConnShape))
                         {
-                            foreach (IConnection item in shape.GetConnectionsForShape(this).ToList())
+                            foreach (IConnection item in this.GetConnectionsForShape(shape).ToList())
                             {
                                 if (item.SourceConnectorPosition != "")
                                 {
@@ -165,7 +165,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     IShape shape = this.ContainerGenerator.ContainerFromItem(obj2) as IShape;
                     if (shape != null)
                     {
-                        foreach (IConnection connection in shape.GetConnectionsForShape(this).ToList())
+                        foreach (IConnection connection in this.GetConnectionsForShape(shape).ToList())
                         {
                             if (connection.SourceConnectorPosition != "")
                             {
@@ -235,7 +235,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             IObservableGraphSource observableGraphSource = (base.GraphSource as IObservableGraphSource);
             if (observableGraphSource != null)
             {
-                foreach (IConnection current in shape.GetConnectionsForShape(this))
+                foreach (IConnection current in this.GetConnectionsForShape(shape))
                 {
                     compositeCommand.AddCommand(this.CreateRemoveConnectionCommand(current, observableGraphSource));
                     compositeCommand.AddCommand(this.CreateRemoveShapeCommand(current.Target, observableGraphSource));

@@ -17,6 +17,7 @@ using System.ComponentModel.Composition;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Diagrams.Core;
 using Telerik.Windows.Controls.Diagrams;
+using Telerik.Windows.Controls.Diagrams.Extensions;
 using System.Linq;
 using System.Windows.Input;
 using System.Xml.XPath;
@@ -111,7 +112,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
         }
         private void Diagram_Print(Object sender, ExecutedRoutedEventArgs e)
         {
-            diagram.Print(new Telerik.Windows.Controls.Diagrams.RadDiagramPrintSettings("", new Thickness(30), ((double)(300))));
+            diagram.Print(new RadDiagramPrintSettings("", new Thickness(30), ((double)(300))));
             return;
         }
 
@@ -126,11 +127,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             {
                 if (item is BlockShape)
                 {
-                    (item as RadDiagramItem).IsSelected = (item as ISelectableDiagramItem).AllowCopy;
+                    (item as RadDiagramItem).IsSelected = (item as RadDiagramItem).AllowCopy;
                 }
                 if (item is MacroConnShape)
                 {
-                    (item as RadDiagramItem).IsSelected = (item as ISelectableDiagramItem).AllowCopy;
+                    (item as RadDiagramItem).IsSelected = (item as RadDiagramItem).AllowCopy;
                 }
             }
             // With nothing left selected, the clipboard is cleared rather than left holding
@@ -379,7 +380,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                 List<string> xList = new List<string>();
                 // Captured first, because the map at the end pairs each of these names by position
                 // with the connector's name after the steps below.
-                xList.AddRange(e.Shape.Connectors.Select(c => ((IDiagramItem)c).Name));
+                xList.AddRange(e.Shape.Connectors.Select(c => c.Name));
                 // first, get the original ID information
                 // de-serialize the internal components. note that these MUST match the serialize function calls!!
                 var xType = ((BlockShape)e.Shape).InBlockSelect_SPN.GetType();
@@ -526,7 +527,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     e.Handled = true;
                 }
             }
-            else if (e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Attached || e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Detached)
+            else if (e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Detaching || e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Moved)
             {
                 // Attached, Detached and every remaining status are handled without further
                 // checks.

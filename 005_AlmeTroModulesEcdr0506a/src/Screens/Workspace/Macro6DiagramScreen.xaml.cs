@@ -404,7 +404,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace {
                 } else {
                     e.Handled = true;
                 }
-            } else if (e.ManipulationStatus == ManipulationStatus.Attached || e.ManipulationStatus == ManipulationStatus.Detached) {
+            } else if (e.ManipulationStatus == ManipulationStatus.Detaching || e.ManipulationStatus == ManipulationStatus.Moved) {
                 e.Handled = true;
             } else {
                 e.Handled = true;
@@ -432,7 +432,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace {
                         // The input select SPN is the type's base SPN plus index times parameters
                         // per block. For example, a base of 500, an index of 2 and 4 parameters
                         // give SPN 508.
-                        checkSpn = (SPN)(ViewModel.ToolboxGallery.BlockInSelSPN[checkType] + (checkIndex * ViewModel.ToolboxGallery.BlockNumParams[checkType]));
+                        checkSpn = (SPN)((uint)ViewModel.ToolboxGallery.BlockInSelSPN[checkType] + (checkIndex * ViewModel.ToolboxGallery.BlockNumParams[checkType]));
                         selectCheck = (InputBlockSelect)ViewModel.GetValueFromSPN(checkSpn);
                         checkType = ((ushort)selectCheck >> 8) & 0xff;
                         checkIndex = (ushort)selectCheck & 0xff;
@@ -450,7 +450,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace {
                 // A block with more than two connectors has moreSel - 1 inputs at consecutive SPNs
                 // from its base. Each one is compared with spn and then followed recursively.
                 if (!isLoop && (moreSel > 2)) {
-                    checkSpn = (SPN)(ViewModel.ToolboxGallery.BlockInSelSPN[checkType] + (checkIndex * ViewModel.ToolboxGallery.BlockNumParams[checkType]));
+                    checkSpn = (SPN)((uint)ViewModel.ToolboxGallery.BlockInSelSPN[checkType] + (checkIndex * ViewModel.ToolboxGallery.BlockNumParams[checkType]));
                     for (uint i = 0; ((i < moreSel - 1) && !isLoop) ; ++i) {
                         selectCheck = (InputBlockSelect)ViewModel.GetValueFromSPN((SPN)((uint)checkSpn + i));
                         isLoop = (((uint)checkSpn + i) == (uint)spn);

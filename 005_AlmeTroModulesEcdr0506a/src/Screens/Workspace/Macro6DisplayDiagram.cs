@@ -11,7 +11,6 @@ using System.Linq.Expressions;
 using Microsoft.Practices.ServiceLocation;
 using Microsoft.Practices.Prism.Regions;
 using AlmeTro.Modules.Ecdr0506a.Enums;
-using Telerik.Windows.Diagrams.Core.Utilities;
 using Telerik.Windows;
 using Telerik.Windows.DragDrop;
 

@@ -417,7 +417,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
         {
             bool flag = false;
 
-            if ((e.ManipulationStatus == ManipulationStatus.Completed) && (e.Connection.SourceConnectorResult != null) && (e.Connector != null) )
+            if ((e.ManipulationStatus == ManipulationStatus.Attaching) && (e.Connection.SourceConnectorResult != null) && (e.Connector != null) )
             {
                 if (e.Connection.ManipulationPoints.Count == 2)
                 {
@@ -507,7 +507,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             }
             else
             {
-                if (e.ManipulationStatus == ManipulationStatus.Canceled || e.ManipulationStatus == ManipulationStatus.Failed)
+                if (e.ManipulationStatus == ManipulationStatus.Detaching || e.ManipulationStatus == ManipulationStatus.Moved)
                 {
                     e.Handled = true;  // To prevent e.Handled = false (connection left in affirmation panel) when manipulation failed, canceled
                 }

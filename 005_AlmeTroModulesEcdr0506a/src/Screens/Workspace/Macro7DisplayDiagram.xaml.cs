@@ -12,7 +12,6 @@ using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using Telerik.Windows.Diagrams.Core;
 using Telerik.Windows.DragDrop;
-using Telerik.Windows.DragDrop.Behaviors;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 

@@ -519,8 +519,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     e.Handled = true;
                 }
             }
-            else if ((e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Attached) ||
-                     (e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Detached))
+            else if ((e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Detaching) ||
+                     (e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Moved))
             {
                 // Attached, Detached and every other status are handled too.
                 e.Handled = true;
@@ -562,7 +562,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                         // the next block. The walk stops at a zero or unused selection, at a
                         // LoopbackBlock1, at the target SPN itself, or at a block without exactly
                         // two connectors.
-                        blockInSelSPN = (SPN)(ViewModel.ToolboxGallery.BlockInSelSPN[blockSelBlockID] + ((int)blockSelNumParams * ViewModel.ToolboxGallery.BlockNumParams[blockSelBlockID]));
+                        blockInSelSPN = (SPN)((uint)ViewModel.ToolboxGallery.BlockInSelSPN[blockSelBlockID] + ((int)blockSelNumParams * ViewModel.ToolboxGallery.BlockNumParams[blockSelBlockID]));
                         blockSelect = (InputBlockSelect)ViewModel.GetValueFromSPN(blockInSelSPN);
                         blockSelBlockID = (int)((ushort)blockSelect >> 8) & 0xff;
                         blockSelNumParams = (int)blockSelect & 0xff;
@@ -587,7 +587,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     // input-select SPNs are consecutive from the base. Each is compared with spn,
                     // then its own selection is searched recursively, stopping at the first hit.
                     // With base 110 and 3 connectors, SPNs 110 and 111 are checked.
-                    blockInSelSPN = (SPN)(ViewModel.ToolboxGallery.BlockInSelSPN[blockSelBlockID] + ((int)blockSelNumParams * ViewModel.ToolboxGallery.BlockNumParams[blockSelBlockID]));
+                    blockInSelSPN = (SPN)((uint)ViewModel.ToolboxGallery.BlockInSelSPN[blockSelBlockID] + ((int)blockSelNumParams * ViewModel.ToolboxGallery.BlockNumParams[blockSelBlockID]));
 
                     for (uint k = 0; (k < (blockConnections - 1)) && (returnVal == false); k++)
                     {

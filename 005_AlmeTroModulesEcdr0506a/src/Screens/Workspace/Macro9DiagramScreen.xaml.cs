@@ -25,6 +25,7 @@ using System.Xml.Serialization;
 using System.Xml;
 using System.Windows.Input.StylusPlugIns;
 using Telerik.Windows.Controls.Diagrams;
+using Telerik.Windows.Controls.Diagrams.Extensions;
 using System.IO;
 using System.Windows.Threading;
 using System.Xml.Linq;
@@ -111,7 +112,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
         {
             // Prints the whole diagram with an empty document name and a 30-unit margin on every
             // side.
-            diagram.Print(new Telerik.Windows.Controls.Diagrams.RadDiagramPrintSettings("", new Thickness(30), 300));
+            diagram.Print(new RadDiagramPrintSettings("", new Thickness(30), 300));
         }
 
         private void Diagram_Copy(object sender, ExecutedRoutedEventArgs e)
@@ -471,7 +472,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                 }
 
             }
-            else if (e.ManipulationStatus == ManipulationStatus.Attached || e.ManipulationStatus == ManipulationStatus.Detached)
+            else if (e.ManipulationStatus == ManipulationStatus.Detaching || e.ManipulationStatus == ManipulationStatus.Moved)
             {
                 // Attached and Detached are also marked handled, so only the Attaching path above
                 // can add a link to the view model.

@@ -533,8 +533,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     e.Handled = true;
                 }
             }
-            else if ((e.ManipulationStatus == ManipulationStatus.Attached) ||
-                (e.ManipulationStatus == ManipulationStatus.Detached))
+            else if ((e.ManipulationStatus == ManipulationStatus.Detaching) ||
+                (e.ManipulationStatus == ManipulationStatus.Moved))
             {
                 // All other statuses, Attached and Detached included, are handled, so the only
                 // link accepted is the one selectInput has already recorded.

@@ -14,7 +14,6 @@ using Telerik.Windows.Diagrams.Core;
 using System.Windows.Input;
 
 using System.Windows;
-using Telerik.Windows.Diagrams.Core.Extensions;
 using System.Collections.ObjectModel;
 
 namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace

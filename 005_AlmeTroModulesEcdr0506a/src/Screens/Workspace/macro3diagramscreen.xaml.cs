@@ -518,7 +518,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 					e.Handled = true;
 				}
 			}
-			else if (ManipStatus == ManipulationStatus.Attached || ManipStatus == ManipulationStatus.Detached)
+			else if (ManipStatus == ManipulationStatus.Detaching || ManipStatus == ManipulationStatus.Moved)
 			{
 				e.Handled = true;
 			}

@@ -1,6 +1,7 @@
 using AlmeTro.Infrastructure;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.GridView;
 using Microsoft.Win32;
 using System;
 using System.IO.Ports;
