@@ -1,0 +1,12 @@
+// Stands in for the Blend interactivity library's Behavior<T>: a behavior for elements of type T.
+namespace System.Windows.Interactivity
+{
+    public abstract class Behavior<T> : Behavior
+        where T : DependencyObject
+    {
+        protected new T AssociatedObject
+        {
+            get { return (T)base.AssociatedObject; }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+// Stands in for Telerik UI for WPF's LocalizationManager: the texts its controls show, which an application can override.
+namespace Telerik.Windows.Controls
+{
+    public class LocalizationManager
+    {
+        public static LocalizationManager Manager { get; set; } = new LocalizationManager();
+
+        public static string GetString(string key)
+        {
+            return Manager.GetStringOverride(key);
+        }
+
+        public virtual string GetStringOverride(string key)
+        {
+            return null;
+        }
+    }
+}
