@@ -30,7 +30,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Firmware
                             month = ((rxData[1] & 0x01) << 3) | ((rxData[0] >> 5) & 0x07);
                             day = (rxData[0] & 0x1F);
 
-                            year = (year <= yr) ? year + century : (year + century) - 1;
+                            year = (year <= yr) ? year + century : (year + century) - 100;
 
                             DateTime val = new DateTime(year, month, day);
                             date = val.ToString("MMM. dd, yyyy");

@@ -218,14 +218,14 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                 if (lock_param.Spn == (uint)SPN.SecurityKey) lock_val = (ushort)lock_param.DefaultValue;
                 lock_param = null;
             }
-            ProjectData.CreateNewProject();
-            lock_param = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.SecurityKey);
-            if (lock_param != null)
-            {
-                if (lock_param.Spn != (uint)SPN.SecurityKey) lock_param = null;
-            }
             if (DeviceInfo.LogOnFirmwareCheck(false, ref device) && ModuleCommunication.IsConnected())
             {
+                ProjectData.CreateNewProject();
+                lock_param = ProjectData.Control.FirstOrDefault(p => p.Spn == (uint)SPN.SecurityKey);
+                if (lock_param != null)
+                {
+                    if (lock_param.Spn != (uint)SPN.SecurityKey) lock_param = null;
+                }
                 Thread thread_popup = new Thread(new ThreadStart(ReadpopupStart));
                 thread_popup.SetApartmentState(ApartmentState.STA);
                 thread_popup.IsBackground = true;
@@ -241,7 +241,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                         int lengthRead = ModuleCommunication.J1939ProprietaryRead(parm.Spn, ref rxMsgData, 200, 2);
                         if (lengthRead > 0)
                         {
-                            if (parm.Spn >= (uint)SPN.J1939Address || lock_param.DefaultValue == (decimal)65535)
+                            if (parm.Spn >= (uint)SPN.J1939Address || lock_param?.DefaultValue == (decimal)65535)
                                 parm.DefaultValue = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
                             else if (lock_param != null)
                             {
@@ -274,7 +274,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                             if (lengthRead > 0)
                             {
                                 decimal readVal = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
-                                if (lock_param.DefaultValue == (decimal)65535)
+                                if (lock_param?.DefaultValue == (decimal)65535)
                                 {
                                     if ((readVal > parm.HighLimit) || (readVal < parm.LowLimit))
                                     {
@@ -324,7 +324,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
                                 int lengthRead = ModuleCommunication.J1939ProprietaryRead(parm.Spn, ref rxMsgData, 200, 2);
                                 if (lengthRead > 0)
                                 {
-                                    if (lock_param.DefaultValue == (decimal)65535) parm.DefaultValue = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
+                                    if (lock_param?.DefaultValue == (decimal)65535) parm.DefaultValue = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, rxMsgData);
                                     else if (lock_param != null)
                                     {
                                         if ((ushort)lock_val == lock_param.DefaultValue)

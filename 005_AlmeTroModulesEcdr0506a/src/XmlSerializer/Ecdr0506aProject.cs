@@ -2346,7 +2346,7 @@ namespace AlmeTro.Modules.Ecdr0506a.XmlSerializer
 
                 Security = project.Security;     
                 
-                if (Security.Count() > 0)
+                if (!string.IsNullOrEmpty(Security))
                 {
                     bool user = true;
                     while (user)
@@ -2379,7 +2379,7 @@ namespace AlmeTro.Modules.Ecdr0506a.XmlSerializer
 
                 if (this.General.Info.ModuleType == "ECDR-0506A")
                     this.General.Info.ModuleType = "ECDR-0506A-001";
-                var valXMLMon = project.Monitor; 
+                var valXMLMon = project.Monitor ?? new Parm[0]; 
                 
                 foreach (var item in valXMLMon)
                 {
@@ -2394,7 +2394,7 @@ namespace AlmeTro.Modules.Ecdr0506a.XmlSerializer
                         }
                     }
                 }
-                var valXMLCnt = project.Control; 
+                var valXMLCnt = project.Control ?? new Parm[0]; 
                 
                 foreach (var item in valXMLCnt)
                 {

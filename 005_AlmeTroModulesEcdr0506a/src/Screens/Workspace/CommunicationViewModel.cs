@@ -286,11 +286,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             var info = e.UserState as CommunicationEcdrSearchProgressInfo;
             if (info != null)
             {
-                SearchResultsProgressText = string.Format(Ecdr0506aText.CommScreen_SearchProgress_0_1, info.CurrentAddress, info.TotalAddresses);
                 if (info.FoundEcdr)
                 {
                     SearchResults.Add(info);
                 }
+                SearchResultsProgressText = string.Format(Ecdr0506aText.CommScreen_SearchProgress_0_1, SearchResults.Count, e.ProgressPercentage);
             }
         }
 
@@ -393,7 +393,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                         }
                     }
                 }
-                _EcdrSearchWorker.ReportProgress((100 * current) / 240, info);
+                _EcdrSearchWorker.ReportProgress((100 * current) / 247, info);
             }
             Log.Trace("Search process completed or stopped.");
         }

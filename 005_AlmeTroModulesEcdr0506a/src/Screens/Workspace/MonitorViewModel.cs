@@ -789,15 +789,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                         }
                         else
                         {
-                            try
-                            {
-                                throw new CanCommunicationFaultException();
-                            }
-                            catch
-                            { }
-                            
                             LoggedOff(this, null);
-                            DeviceInfo.LogOff();
+                            throw new CanCommunicationFaultException();
                         }
                     }
                     Thread.Sleep(1);

@@ -225,11 +225,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                 num = pt.BlockID & 0xff;
                 if ((num % 12) < 6)
                 {
-                    pt.DefaultValue = "In " + (num % 12);
+                    pt.DefaultValue = "In " + (num % 12 + 1);
                 }
                 else
                 {
-                    pt.DefaultValue = "Out " + (num % 6);
+                    pt.DefaultValue = "Out " + (num % 6 + 1);
                 }
             }
 

@@ -74,9 +74,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             else
             if ((sel == InputBlockSelect.MonitorBlock1))
             {
-                // Monitor entries are matched by Index idx + 1; FirstOrDefault takes the first
-                // entry in the whole list with that Index.
-                ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.FirstOrDefault(p => (p.Index == (idx + 1))));
+                // Monitor entries are matched by Spn, from the 520337 base AddMonitorBlock writes.
+                ServiceToolData.Monitor.Remove(ServiceToolData.Monitor.FirstOrDefault(p => (p.Spn == (520337 + idx))));
             }
         }
 
