@@ -1,7 +1,13 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using AlmeTro.Infrastructure.Enums;
 using AlmeTro.Infrastructure.Utilities;
+using AlmeTro.Modules.Ecdr0506a.Device;
 using AlmeTro.Modules.Ecdr0506a.Enums;
+using AlmeTro.Modules.Ecdr0506a.Firmware;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 using Xunit;
@@ -12,9 +18,12 @@ namespace AlmeTro.Tests
     /// The Ecdr0506a module's logic. RadDiagramViewModel (Visibility fields, Telerik shapes) and the
     /// block galleries (WPF shapes built in their constructors) cannot load under Mono, so the
     /// free-block table they hand on to is driven with the gallery's instance limits, and
-    /// selectInput, the memory figures and the galleries are left to the WPF build.
+    /// selectInput, the memory figures and the galleries are left to the WPF build. The ribbon's
+    /// read/write/verify, the bus search and the project file's save/open (password prompt, diagram
+    /// redraw) show dialogs or hold Visibility fields: the device identity, the firmware download and
+    /// the settings rules beneath them are driven here, with the Kvaser stand-in playing the unit.
     /// </summary>
-    public class Ecdr0506aTests
+    public class Ecdr0506aTests : CanTestBase
     {
         // CustomGalleryCollection.MaxBlocks: instances per block type (high byte of a block ID).
         private static readonly uint[] MaxBlocks = { 7, 6, 10, 18, 20, 18, 51, 63, 127, 23, 36, 9, 85, 127, 63, 63, 63, 51, 51, 120, 127, 63 };
@@ -82,6 +91,124 @@ namespace AlmeTro.Tests
             Assert.Equal("Voltage above normal, or shorted to high source", rows[0].FmiDescription);
             Assert.Equal("No Faults", faults.DecodeDtcs(new byte[14], 14).Single().SpnDescription);
             Assert.Equal("Communication Fault", faults.DecodeDtcs(dm1, -1).Single().SpnDescription);
+        }
+
+        [Fact]
+        public void LogOnReadsTheUnitIdentityAndRefusesOtherFirmware()
+        {
+            var project = new Ecdr0506aProject();
+            project.CreateNewProject();
+            var device = new Ecdr0506aDeviceInfo(project, Can);
+            uint firmware = 4100132;
+            var words = new Dictionary<int, byte[]>
+            {
+                [0x7EFB8] = new byte[] { 0x15, 0xCD }, [0x7EFB9] = new byte[] { 0x5B, 0x07 },   // 123456789
+                [0x7F013] = new byte[] { 5 | 3 << 5, 99 << 1 },                                 // 5 March, year 99
+            };
+            Device = (id, d) =>
+            {
+                int sa = Can.J1939Address;
+                if (id == (0x18EA00F9 | sa << 8) && d[0] == 0xDA)
+                    Reply(0x18FEDA00 | sa, BitConverter.GetBytes(firmware).Concat(Encoding.ASCII.GetBytes("A01\0")).ToArray());
+                else if (id == (0x18EA00F9 | sa << 8) && d[1] == 0xFF)
+                    Reply(0x18FF0000 | sa, BitConverter.GetBytes(4100131u).Concat(Encoding.ASCII.GetBytes("B02\0")).ToArray());
+                else if (id == (0x18EF00F9 | sa << 8) && words.TryGetValue(d[1] | d[2] << 8 | d[3] << 16, out byte[] w))
+                    Reply(0x18EFF900 | sa, 0x03, d[1], d[2], d[3], w[0], w[1], 0, 0);
+            };
+            string status = "";
+
+            Assert.True(device.LogOnFirmwareCheck(true, ref status));
+            Assert.True(device.Online);
+            Assert.Equal("4100132A01", device.FirmwareVersion);
+            Assert.Equal("4100131B02", device.BootloaderVersion);
+            Assert.Equal("123456789", device.ProductionID);
+            Assert.EndsWith("1999", device.ActiveDate);
+
+            device.LogOff();
+            firmware = 4100133;     // a second unit, opened with the project's address 128
+            var other = new Ecdr0506aDeviceInfo(project, Can);
+            Assert.False(other.LogOnFirmwareCheck(true, ref status));
+            Assert.Equal("Firmware does not match.  ", status);
+            Assert.False(other.Online);
+        }
+
+        private static string HexRecord(int type, int address, params byte[] data)
+        {
+            var bytes = new List<byte> { (byte)data.Length, (byte)(address >> 8), (byte)address, (byte)type };
+            bytes.AddRange(data);
+            bytes.Add((byte)-bytes.Sum(b => b));
+            return ":" + string.Concat(bytes.Select(b => b.ToString("X2"))) + "\r\n";
+        }
+
+        [Fact]
+        public void FirmwareDownloadSendsTheBlockAtItsAddressThenChecksumAndReset()
+        {
+            byte[] image = Enumerable.Range(0, 32).Select(i => (byte)i).ToArray();
+            string file = Path.Combine(Path.GetTempPath(), "ecdr0506a.hex");
+            File.WriteAllText(file, HexRecord(4, 0, 0x00, 0x01) + HexRecord(0, 0x0000, image.Take(16).ToArray())
+                + HexRecord(0, 0x0010, image.Skip(16).ToArray()) + HexRecord(1, 0));
+            int sa = Can.J1939Address;
+            var commands = new List<byte[]>();
+            var received = new List<byte>();
+            Device = (id, d) =>
+            {
+                if (id == (0x18D900F9 | sa << 8))
+                {
+                    commands.Add(d);
+                    if (d[1] == 0x08) Reply(0x18EEFF00 | sa, 1, 2, 3, 4, 5, 6, 7, 8);   // reset: address claim
+                    else Reply(0x18D8F900 | sa, 0, 0, 0, 0, 0, 0, 0xFF, 0xFF);
+                }
+                else if (id == (0x18EC00F9 | sa << 8) && d[0] == 0x10)
+                    Reply(0x18ECF900 | sa, 0x11, d[3], 1, 0xFF, 0xFF, d[5], d[6], d[7]);
+                else if (id == (0x18EB00F9 | sa << 8))
+                {
+                    received.AddRange(d.Skip(1));
+                    if (d[0] == 5)
+                    {
+                        Reply(0x18ECF900 | sa, 0x13, 32, 0, 5, 0xFF, 0x00, 0xD7, 0x00);
+                        Reply(0x18D8F900 | sa, 0, 0, 0, 0, 0, 0, 0xFF, 0xFF);
+                    }
+                }
+            };
+            var firmware = new FirmwareData(Can);
+
+            Assert.True(firmware.ReadFromFile(file));
+            Assert.Equal(FirmwareResult.OK, firmware.PrepareDownload());
+            Assert.Equal(FirmwareResult.OK, firmware.DoDownloadStep(out int percent));
+            Assert.Equal(100, percent);
+            Assert.Equal(FirmwareResult.OK, firmware.FinishDownload());
+
+            Assert.Equal(new byte[] { 0x1D, 0x1D, 0x85, 0x0E, 0x08 }, commands.Select(c => c[1]));
+            Assert.Equal(new byte[] { 0x00, 0x00, 0x01, 0x00 }, commands[2].Skip(2).Take(4));    // block at 0x00010000
+            Assert.Equal(image, received.Take(32));
+            Assert.Equal((byte)-image.Sum(b => b), commands[3][2]);
+        }
+
+        [Fact]
+        public void SettingsKeepTheirLimitsAndThePasswordGivesItsChecksum()
+        {
+            var project = new Ecdr0506aProject();
+            project.CreateNewProject();
+            var j1939 = new J1939SettingsViewModel { ProjectData = project };
+            var info = new InformationViewModel { ProjectData = project };
+            Func<SPN, decimal> parm = spn => project.Control.First(p => p.Spn == (uint)spn).DefaultValue;
+
+            j1939.BaudRate = 500;
+            Assert.Equal(2, parm(SPN.BaudRate));
+            j1939.BaudRate = 250;
+            Assert.Equal(3, parm(SPN.BaudRate));
+            Assert.Throws<ArgumentException>(() => j1939.J1939Address = 248);
+            Assert.Equal(128, j1939.J1939Address);
+
+            Assert.Equal("None", info.SecurityKey);
+            info.SecurityKey = "ABC";                       // words 0x4241 + 0x43, complemented
+            Assert.Equal(0xBD7B, parm(SPN.SecurityKey));
+            Assert.Equal("ABC", project.Security);
+            info.SecurityKey = "******";                    // the masked text keeps the key
+            Assert.Equal(0xBD7B, parm(SPN.SecurityKey));
+            info.SecurityKey = "none";
+            Assert.Equal(0xFFFF, parm(SPN.SecurityKey));
+            Assert.Equal("", project.Security);
         }
     }
 }
