@@ -1,5 +1,6 @@
 // Stands in for Telerik UI for WPF's DiagramExtensions: Print hands the diagram to WPF's print dialog.
 using System.Windows.Controls;
+using Telerik.Windows.Controls.Diagrams;
 
 namespace Telerik.Windows.Controls.Diagrams.Extensions
 {

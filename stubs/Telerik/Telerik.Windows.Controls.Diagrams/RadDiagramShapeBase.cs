@@ -41,6 +41,12 @@ namespace Telerik.Windows.Controls
             return new Point(this.X + (connector.Offset.X * this.Extent.Width), this.Y + (connector.Offset.Y * this.Extent.Height));
         }
 
+        protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
+        {
+            base.OnRenderSizeChanged(sizeInfo);
+            this.Diagram?.InvalidateConnections();
+        }
+
         protected override void OnRender(System.Windows.Media.DrawingContext drawingContext)
         {
             if (this.IsSelected)

@@ -5,11 +5,6 @@ namespace Telerik.Windows.Controls
     {
         public static LocalizationManager Manager { get; set; } = new LocalizationManager();
 
-        public static string GetString(string key)
-        {
-            return Manager.GetStringOverride(key);
-        }
-
         public virtual string GetStringOverride(string key)
         {
             return null;

@@ -3,8 +3,5 @@ namespace Telerik.Windows.Diagrams.Core
 {
     public interface ILink
     {
-        object Source { get; set; }
-
-        object Target { get; set; }
     }
 }

@@ -12,7 +12,6 @@ namespace Telerik.Windows.Diagrams.Core
 
         public UndoableDelegateCommand(string name, Action<object> execute, Action<object> undo, Predicate<object> canExecute = null)
         {
-            this.Name = name;
             this.execute = execute;
             this.undo = undo;
             this.canExecute = canExecute;
@@ -23,8 +22,6 @@ namespace Telerik.Windows.Diagrams.Core
             add { }
             remove { }
         }
-
-        public string Name { get; }
 
         public bool CanExecute(object parameter)
         {
