@@ -224,7 +224,7 @@ namespace Telerik.Windows.Controls
 
         protected virtual void OnDeleteCommandExecutedOverride(object sender, ExecutedRoutedEventArgs e)
         {
-            var selected = this.SelectedItems.ToList();
+            var selected = this.SelectedItems.OfType<RadDiagramItem>().Where(i => i.AllowDelete).ToList();
             var links = selected.OfType<IShape>().SelectMany(this.GetConnectionsForShape);
             foreach (var item in links.Cast<object>().Concat(selected).Distinct().ToList())
             {
@@ -275,12 +275,15 @@ namespace Telerik.Windows.Controls
                 }
 
                 shape.IsSelected = true;
-                this.dragShape = shape;
-                this.dragOffset = point - shape.Position;
                 if (e.ClickCount == 2)
                 {
-                    this.ActivateAdditionalContent(shape);
+                    e.Handled = true;
+                    this.Dispatcher.BeginInvoke(new Action(() => this.ActivateAdditionalContent(shape)));
+                    return;
                 }
+
+                this.dragShape = shape;
+                this.dragOffset = point - shape.Position;
             }
             else if (this.dragConnector == null)
             {
