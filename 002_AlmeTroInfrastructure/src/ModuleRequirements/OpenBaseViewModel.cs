@@ -18,7 +18,7 @@ namespace AlmeTro.Infrastructure.ModuleRequirements
     /// </summary>
     public abstract class OpenBaseViewModel : NotifyPropertyChanged, IOpenViewModel
     {
-        private bool IsModuleOpened = false;
+        protected bool IsModuleOpened = false;
         private IRegionManager _RegionManager;
 
         public event EventHandler ProjectOpened;
@@ -87,6 +87,9 @@ namespace AlmeTro.Infrastructure.ModuleRequirements
             if (configFilePath is string && !string.IsNullOrEmpty(configFilePath as string))
             {
                 LoadConfigFile(configFilePath as string);
+                // A module that could not open the file (its password prompt cancelled) opens none.
+                if (!IsModuleOpened)
+                    return;
 
                 if (!navReg.Views.Contains(GetNavigationPaneInstance()))
                 {

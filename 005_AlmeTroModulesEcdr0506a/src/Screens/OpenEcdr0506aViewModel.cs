@@ -169,6 +169,13 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
 
             //Load Project
             ProjectData.DeserializeFromFile(configFilePath);
+            if (ProjectData.ProjectFile != configFilePath)
+            {
+                CloseModule();
+                IsModuleOpened = false;
+                newWindowThread.Abort();
+                return;
+            }
 
             //Refresh Service Tool Device Info
             ServiceToolData.Description.Info = ProjectData.Description.Info;
