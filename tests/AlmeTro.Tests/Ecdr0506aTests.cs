@@ -8,6 +8,7 @@ using AlmeTro.Infrastructure.Utilities;
 using AlmeTro.Modules.Ecdr0506a.Device;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.Firmware;
+using AlmeTro.Modules.Ecdr0506a.Screens;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 using Xunit;
@@ -66,11 +67,15 @@ namespace AlmeTro.Tests
         }
 
         [Fact]
-        public void NewProjectParametersTravelAsSixteenBitWords()
+        public void NewProjectHasItsDefaultsAndItsParametersTravelAsSixteenBitWords()
         {
             var project = new Ecdr0506aProject();
             project.CreateNewProject();
 
+            Assert.Equal("ECDR-0506A-001", project.General.Info.ModuleType);
+            Assert.Equal(128, project.J1939Data.J1939Info.SA);
+            Assert.Equal(0xFFFF, project.Control.First(p => p.Spn == (uint)SPN.SecurityKey).DefaultValue);   // no lock
+            Assert.Equal(26, project.Monitor.Length);
             Assert.All(project.Control.Concat(project.Monitor), p => Assert.Equal(DataTypes.UInt16, p.DataType));
             Assert.Equal(new byte[] { 0x34, 0x12 }, DataConverter.ConvertToNetworkData((DataType)DataTypes.UInt16, 0x1234).Take(2));
             Assert.Equal("Scale Block 2 Input Select", ((SPN)3015).ToDescriptionString());
@@ -209,6 +214,29 @@ namespace AlmeTro.Tests
             info.SecurityKey = "none";
             Assert.Equal(0xFFFF, parm(SPN.SecurityKey));
             Assert.Equal("", project.Security);
+        }
+
+        [Fact]
+        public void StatusBarShowsTheActiveFaultAndHandsTheMessageToTheFaultScreen()
+        {
+            var project = new Ecdr0506aProject();
+            project.CreateNewProject();
+            var device = new Ecdr0506aDeviceInfo(project, Can);
+            var bar = new StatusBarViewModel(null, device) { ModuleCommunication = Can, ActiveFaultsView = new ActiveFaultsViewModel() };
+            string status = "";
+
+            Assert.True(device.LogOnMonitor(true, ref status));
+            Reply(0x18FECA00 | Can.J1939Address, 0x04, 0xFF, 0x08, 0xF0, 0xE3, 0x02, 0xFF, 0xFF);   // SPN 520200, FMI 3
+            for (DateTime end = DateTime.Now.AddSeconds(5); string.IsNullOrEmpty(bar.FaultDescription) && DateTime.Now < end; )
+                System.Threading.Thread.Sleep(10);
+
+            Assert.True(bar.FaultInfo.Fault);
+            Assert.Equal(520200, bar.FaultInfo.spn);
+            Assert.EndsWith("'Voltage above normal, or shorted to high source'", bar.FaultDescription);
+            bar.ActiveFaultsView.RefreshActiveFaults();
+            Assert.Equal(520200u, bar.ActiveFaultsView.ActiveFaults.Single().SPN);
+            device.LogOff();
+            Assert.Equal("", bar.FaultDescription);
         }
     }
 }
