@@ -238,5 +238,27 @@ namespace AlmeTro.Tests
             device.LogOff();
             Assert.Equal("", bar.FaultDescription);
         }
+
+        [Fact]
+        public void FaultHistoryRequestsDm2AndClearSendsDm3()
+        {
+            var history = new FaultHistoryViewModel { ModuleCommunication = Can, ActiveFaultsView = new ActiveFaultsViewModel() };
+            int sa = Can.J1939Address;
+            Device = (id, d) =>
+            {
+                if (id == (0x18EA00F9 | sa << 8) && d[0] == 0xCB && d[1] == 0xFE)
+                    Reply(0x18FECB00 | sa, 0x00, 0xFF, 0x64, 0x00, 0x01, 0x03, 0xFF, 0xFF);   // SPN 100, FMI 1, 3 times
+            };
+
+            history.ReadFaultHistory();
+            var row = history.FaultHistory.Single();
+            Assert.Equal(100u, row.SPN);
+            Assert.Equal(1, row.FMI);
+            Assert.Equal(3, row.Occ);
+
+            history.ClearFaultHistoryCommand.Execute(null);
+            Assert.Equal(new byte[] { 0xCC, 0xFE, 0x00 }, Sent.Last().Data.Take(3));
+            Assert.Empty(history.FaultHistory);
+        }
     }
 }
