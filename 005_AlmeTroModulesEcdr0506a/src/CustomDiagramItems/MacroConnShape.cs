@@ -7,7 +7,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Telerik.Windows.Controls.Primitives;
 
 namespace AlmeTro.Modules.Ecdr0506a.CustomDiagramItems
 {
@@ -254,7 +253,7 @@ namespace AlmeTro.Modules.Ecdr0506a.CustomDiagramItems
             BorderBrush = System.Windows.Media.Brushes.Transparent;
             Background = System.Windows.Media.Brushes.Transparent;
             Padding = th1;
-            InBlockSelect_SPN = SPN.Unknown;
+            InBlockSelect_SPN = SPN.None;
 
             Connectors.Clear();
             _CustomText = "";

@@ -7,12 +7,9 @@ using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Diagrams.Core;
 
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Input;
 using Telerik.Windows.Controls.GridView;
 
 using AlmeTro.Modules.Ecdr0506a.Enums;
-using AlmeTro.Modules.Ecdr0506a.Dll;
-using AlmeTro.Modules.Ecdr0506a.Config;
 
 namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
 {

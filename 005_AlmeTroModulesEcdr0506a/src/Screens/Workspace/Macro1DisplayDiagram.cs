@@ -1,4 +1,3 @@
-using AlmeTro.Infrastructure.Interfaces;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using Microsoft.Practices.ServiceLocation;
@@ -7,7 +6,6 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using Telerik.Windows.Diagrams.Core;
 using Telerik.Windows.DragDrop;
-using Telerik.Windows.Shapes;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

@@ -23,8 +23,6 @@ using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using Telerik.Windows.Diagrams.Core;
 using Microsoft.Practices.ServiceLocation;
-using AlmeTro.Infrastructure.Screens.Messaging;
-using AlmeTro.Modules.Ecdr0506a.Screens.Messaging;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using System.Windows.Input;
@@ -535,8 +533,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     e.Handled = true;
                 }
             }
-            else if ((e.ManipulationStatus == ManipulationStatus.Attached) ||
-                (e.ManipulationStatus == ManipulationStatus.Detached))
+            else if ((e.ManipulationStatus == ManipulationStatus.Detaching) ||
+                (e.ManipulationStatus == ManipulationStatus.Moved))
             {
                 // All other statuses, Attached and Detached included, are handled, so the only
                 // link accepted is the one selectInput has already recorded.

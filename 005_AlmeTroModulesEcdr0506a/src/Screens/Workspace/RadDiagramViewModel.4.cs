@@ -4,16 +4,9 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using System.Xml.Serialization;
 using System.Windows.Controls.Primitives;
-using Microsoft.Practices.Prism.Logging;
 using NLog;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
 using AlmeTro.Infrastructure;
-using AlmeTro.Infrastructure.Interfaces;
-using AlmeTro.Infrastructure.Services.Dialogs.Input;
-using AlmeTro.Infrastructure.Services.Dialogs.Save;
-using AlmeTro.Infrastructure.Services.Dialogs.Open;
-using AlmeTro.Infrastructure.Services.Dialogs.Print;
-using AlmeTro.Infrastructure.Services.Dialogs.DmeModuleLicensingMessageBox;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Diagrams.Core;
@@ -232,11 +225,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                 num = pt.BlockID & 0xff;
                 if ((num % 12) < 6)
                 {
-                    pt.DefaultValue = "In " + (num % 12);
+                    pt.DefaultValue = "In " + (num % 12 + 1);
                 }
                 else
                 {
-                    pt.DefaultValue = "Out " + (num % 6);
+                    pt.DefaultValue = "Out " + (num % 6 + 1);
                 }
             }
 

@@ -1,8 +1,7 @@
 using AlmeTro.Infrastructure;
-using AlmeTro.Modules.Ecdr0506a.Xml;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
-using Microsoft.Practices.Prism.Commands;
 using Telerik.Windows.Controls;
+using Telerik.Windows.Controls.GridView;
 using Microsoft.Win32;
 using System;
 using System.IO.Ports;
