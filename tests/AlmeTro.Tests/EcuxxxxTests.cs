@@ -97,6 +97,7 @@ namespace AlmeTro.Tests
             Assert.Equal("ECU-xxxx", opened.General.Info.ModuleType);
             Assert.Equal("Pump controller", opened.Description.Info);
             Assert.Equal("1234", opened.Security.Single().Password);
+            Assert.Equal(("service", "520192"), (opened.Security_OC.Single().User, opened.ProprietaryFaults_OC.Single().Spn));
             Assert.Equal("Pump overheated", opened.ProprietaryFaults.Single().Description);
             Assert.Equal(250, opened.CANOpenData[0].Baud);
             Assert.Equal(0x22, opened.J1939Data.J1939Info.SA);

@@ -403,6 +403,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens
                     };
 
                     _HeartbeatCheck.DoWork += new DoWorkEventHandler(HeartbeatWork);
+                    _HeartbeatCheck.ProgressChanged += HeartbeatLost;
                 }
                 _HeartbeatCheck.RunWorkerAsync();
             }
@@ -438,8 +439,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens
                 if (result < 0)
                 {
                     StopHeartbeatCheck();
-                    DeviceInfo.LogOff();
-                    MessageBox.Show(" CAN Communication Fault.", "", MessageBoxButton.OK, MessageBoxImage.Error);
+                    worker.ReportProgress(0);
                 }
 
                 if (worker.CancellationPending)
@@ -448,6 +448,13 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens
                     break;
                 }
             }
+        }
+
+        // Reported from the heartbeat worker; runs on the thread that started it, where the screens' lists may be changed.
+        private void HeartbeatLost(object sender, ProgressChangedEventArgs e)
+        {
+            DeviceInfo.LogOff();
+            MessageBox.Show(" CAN Communication Fault.", "", MessageBoxButton.OK, MessageBoxImage.Error);
         }
         #endregion
 

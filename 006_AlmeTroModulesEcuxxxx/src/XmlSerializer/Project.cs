@@ -214,6 +214,8 @@ namespace AlmeTro.Modules.Ecuxxxx.XmlSerializer
                 this.CANOpenData = project.CANOpenData;
                 this.J1939Data = project.J1939Data;
                 this.ProprietaryFaults = project.ProprietaryFaults;
+                this.ProprietaryFaults_OC = new ObservableCollection<ProprietaryFault>(this.ProprietaryFaults ?? new ProprietaryFault[0]);
+                this.Security_OC = new ObservableCollection<Entry>(this.Security ?? new Entry[0]);
             }
 
             this.ProjectFile = fileLocation;
@@ -458,10 +460,8 @@ namespace AlmeTro.Modules.Ecuxxxx.XmlSerializer
                         var serializer = new XmlSerializer(typeof(Project), new XmlRootAttribute("Impulse"));
                         var project = serializer.Deserialize(reader) as Project;
 
-                        this.Security = project.Security;
-
                         //Transfer project from deserialized object to current object
-                        if (this.Security.Count() > 0)
+                        if (project.Security.Count() > 0)
                         {
                             var subFlag = true;
                             while (subFlag)
@@ -477,7 +477,7 @@ namespace AlmeTro.Modules.Ecuxxxx.XmlSerializer
 
                                     if (credential.AnswerEntered)
                                     {
-                                        foreach (var entry in this.Security)
+                                        foreach (var entry in project.Security)
                                         {
                                             if (entry.User == credential.Answer.User && entry.Password == credential.Answer.Password)
                                             {
@@ -490,6 +490,7 @@ namespace AlmeTro.Modules.Ecuxxxx.XmlSerializer
                             }
                         }
 
+                        this.Security = project.Security;
                         this.Version = project.Version;
                         this.Description = project.Description;
                         this.General = project.General;

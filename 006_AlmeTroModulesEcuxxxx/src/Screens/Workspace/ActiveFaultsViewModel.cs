@@ -28,6 +28,8 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
         private bool _ActiveFaultsScreenIsVisible;
         private ObservableCollection<ActiveFaultsInfo> _ActiveFaults;
         private BackgroundWorker _ActiveFaultsListenerWorker;
+        // The fault list is bound to the screen, so the listener changes it on the thread that made this view model.
+        private readonly SynchronizationContext _UiContext = SynchronizationContext.Current ?? new SynchronizationContext();
 
         #region properties
         #region communication
@@ -165,7 +167,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                     break;
                 }
 
-                DM1_Load();
+                _UiContext.Send(o => DM1_Load(), null);
 
 
                 if (worker.CancellationPending)

@@ -247,12 +247,10 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                     
                     result = 1;
                     State = 0;
-                    FaultHistory = DM2_Data;
+                    FaultHistory = new ObservableCollection<FaultHistoryInfo>(DM2_Data);
                 break;
                 case 4:
-                    if (FaultHistory != null)
-                        FaultHistory.Clear();
-                    FaultHistory.Add(new FaultHistoryInfo { SPN = 0, SpnDescription = "Communication Fault", FMI = 0, FmiDescription = "", Occ = 0 });
+                    FaultHistory = new ObservableCollection<FaultHistoryInfo> { new FaultHistoryInfo { SPN = 0, SpnDescription = "Communication Fault", FMI = 0, FmiDescription = "", Occ = 0 } };
                     result = -2;
                 break;
                 default:
