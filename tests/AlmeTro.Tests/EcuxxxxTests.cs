@@ -159,6 +159,23 @@ namespace AlmeTro.Tests
         }
 
         [Fact]
+        public void ChartSampleReadsValuesBitsAndEmptySlotsAndFailsOnAMissingObject()
+        {
+            // The monitor's chart worker reads its four chosen parameters this way each tick; a failed
+            // read makes it log off. Slot 0 of its choice list is the empty "-------" entry.
+            var od = ServeObjects();
+            od[(0x2000, 2)] = BitConverter.GetBytes((short)-1234);
+            od[(0x2000, 3)] = new byte[] { 0x08 };
+            Parm speed = new Parm { Index = "2000", SubIndex = "2", DataType = 3, BitMonitor = "false" }, key = new Parm { Index = "2000", SubIndex = "3", DataType = 5, BitMonitor = "true", BitIndex = 3 },
+                 seat = new Parm { Index = "2000", SubIndex = "3", DataType = 5, BitMonitor = "true", BitIndex = 0 }, none = new Parm { Name = "-------", Hidden = "True" };
+            decimal d1 = 0, d2 = 0, d3 = 0, d4 = 9;
+
+            Assert.True(OnlineData.Read(speed, ref d1, Can) > 0 && OnlineData.Read(key, ref d2, Can) > 0 && OnlineData.Read(seat, ref d3, Can) > 0 && OnlineData.Read(none, ref d4, Can) > 0);
+            Assert.Equal((-1234m, 1m, 0m, 0m), (d1, d2, d3, d4));
+            Assert.True(OnlineData.Read(new Parm { Index = "2000", SubIndex = "9", DataType = 3, BitMonitor = "false" }, ref d1, Can) <= 0);
+        }
+
+        [Fact]
         public void StoringParametersWritesSaveToTheDevice()
         {
             var od = ServeObjects();
