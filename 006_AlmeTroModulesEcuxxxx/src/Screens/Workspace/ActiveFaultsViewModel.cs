@@ -180,11 +180,11 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
             }
 
             StopActiveFaultsListener();
-            if (ActiveFaults != null)
+            _UiContext.Send(o => { if (ActiveFaults != null)
             {
                 ActiveFaults.Clear();
                 ActiveFaults = null;
-            }
+            } }, null);
         }
 
 
