@@ -14,6 +14,9 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
         public CommentSettingsBlock()
         {
             InitializeComponent();
+
+            // The pane opens for one item at a time: show the item now selected in the diagram.
+            Loaded += (s, e) => GetBindingExpression(DataContextProperty)?.UpdateTarget();
         }
     }
 }

@@ -61,7 +61,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                             }
                             break;
                         case DM.DigitalInputType.PwmInput:
-                            InCf.DefaultValue = PullUp__Checked ? 10 : 9;
+                            InCf.DefaultValue = PullUp__Checked ? 9 : 10;
                             if (CalMin != null)
                             {
                                 CalMin.LowLimit = 0;
@@ -76,7 +76,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                             }
                             break;
                         case DM.DigitalInputType.FrequencyInput:
-                            InCf.DefaultValue = PullUp__Checked ? 12 : 11;
+                            InCf.DefaultValue = PullUp__Checked ? 11 : 12;
                             if (CalMin != null)
                             {
                                 CalMin.LowLimit = 0;

@@ -212,7 +212,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 double res = 0;
                 Parm p = null;
-                p = GetAndMonitorParameter((SPN)(520317 + _ele), "Proportional");
+                if (_ele < 4)
+                    p = GetAndMonitorParameter((SPN)(520317 + _ele), "Proportional");
                 if (p != null)
                 {
                     if (p.DefaultValue > 10000) p.DefaultValue = 0;
@@ -223,7 +224,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             set
             {
                 Parm p = null;
-                p = GetAndMonitorParameter((SPN)(520317 + _ele), "Proportional");
+                if (_ele < 4)
+                    p = GetAndMonitorParameter((SPN)(520317 + _ele), "Proportional");
                 if (p != null)
                 {
                     CheckLimits((decimal)value, 0, 1);
@@ -237,7 +239,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             {
                 double res = 0;
                 Parm p = null;
-                p = GetAndMonitorParameter((SPN)(520321 + _ele),  "Integral");
+                if (_ele < 4)
+                    p = GetAndMonitorParameter((SPN)(520321 + _ele), "Integral");
                 if (p != null)
                 {
                     if (p.DefaultValue > 10000) p.DefaultValue = 0;
@@ -248,7 +251,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             set
             {
                 Parm p = null;
-                p = GetAndMonitorParameter((SPN)(520321 + _ele), "Integral");
+                if (_ele < 4)
+                    p = GetAndMonitorParameter((SPN)(520321 + _ele), "Integral");
                 if (p != null)
                 {
                     CheckLimits((decimal)value, 0, 1);
