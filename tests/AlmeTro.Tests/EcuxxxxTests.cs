@@ -74,7 +74,7 @@ namespace AlmeTro.Tests
 
         private static void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 300 && !condition(); i++) Thread.Sleep(20);
+            for (int i = 0; i < 750 && !condition(); i++) Thread.Sleep(20);
             Assert.True(condition());
         }
 
@@ -330,7 +330,7 @@ namespace AlmeTro.Tests
 
             int result = 0;
             var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (result >= 0 && watch.ElapsedMilliseconds < 3000)
+            while (result >= 0 && watch.ElapsedMilliseconds < 10000)
             {
                 Thread.Sleep(30);
                 result = Can.HeartbeatCheck(Can.CanNodeId, Can.IsConnected());

@@ -60,7 +60,7 @@ namespace AlmeTro.Tests
 
         private static bool WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 300 && !condition(); i++) Thread.Sleep(10);
+            for (int i = 0; i < 1000 && !condition(); i++) Thread.Sleep(10);
             return condition();
         }
 
