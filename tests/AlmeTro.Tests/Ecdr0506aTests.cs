@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Serialization;
 using AlmeTro.Infrastructure.Enums;
 using AlmeTro.Infrastructure.Utilities;
 using AlmeTro.Modules.Ecdr0506a.Device;
@@ -20,9 +21,10 @@ namespace AlmeTro.Tests
     /// block galleries (WPF shapes built in their constructors) cannot load under Mono, so the
     /// free-block table they hand on to is driven with the gallery's instance limits, and
     /// selectInput, the memory figures and the galleries are left to the WPF build. The ribbon's
-    /// read/write/verify, the bus search and the project file's save/open (password prompt, diagram
-    /// redraw) show dialogs or hold Visibility fields: the device identity, the firmware download and
-    /// the settings rules beneath them are driven here, with the Kvaser stand-in playing the unit.
+    /// read/write/verify and the bus search show dialogs and hold Visibility fields, and saving pulls the
+    /// diagram's texts from RadDiagramViewModel: the device identity, the firmware download, opening a
+    /// file written as SerializeToFile writes it (the password prompt is a WPF window) and the settings
+    /// rules beneath them are driven here, with the Kvaser stand-in playing the unit.
     /// </summary>
     public class Ecdr0506aTests : CanTestBase
     {
@@ -96,6 +98,46 @@ namespace AlmeTro.Tests
             Assert.Equal("Voltage above normal, or shorted to high source", rows[0].FmiDescription);
             Assert.Equal("No Faults", faults.DecodeDtcs(new byte[14], 14).Single().SpnDescription);
             Assert.Equal("Communication Fault", faults.DecodeDtcs(dm1, -1).Single().SpnDescription);
+        }
+
+        private static void WriteProjectFile(Ecdr0506aProject project, string file)
+        {
+            // As SerializeToFile writes it, after it has pulled the service-tool lists and the diagram's texts.
+            using (var writer = new StreamWriter(Ecdr0506aProject.GetEncryptorStream(file)))
+                new XmlSerializer(typeof(Ecdr0506aProject), new XmlRootAttribute("Impulse")).Serialize(writer, project);
+        }
+
+        [Fact]
+        public void SavedProjectOpensWithItsValuesAndAnOlderFileOpensAsTheCurrentType()
+        {
+            var saved = new Ecdr0506aProject();
+            saved.CreateNewProject();
+            saved.Control.First(p => p.Spn == (uint)SPN.CanOpenNodeID).DefaultValue = 9;
+            saved.Monitor.First().DefaultValue = 7;
+            saved.ProprietaryFaults = new[] { new ProprietaryFault { Code = 520300, Description = "Pump" } };
+            string file = Path.Combine(Path.GetTempPath(), "ecdr0506a.icf");
+            WriteProjectFile(saved, file);
+
+            var opened = new Ecdr0506aProject();
+            opened.DeserializeFromFile(file);
+            Assert.Equal(file, opened.ProjectFile);
+            Assert.False(opened.ProjectChanged);
+            Assert.Equal(9, opened.Control.First(p => p.Spn == (uint)SPN.CanOpenNodeID).DefaultValue);
+            Assert.Equal(7, opened.Monitor.First().DefaultValue);
+            Assert.Equal("Pump", opened.ProprietaryFaults_OC.Single().Description);
+            opened.Control.First(p => p.Spn == (uint)SPN.CanOpenNodeID).DefaultValue = 10;
+            Assert.True(opened.ProjectChanged);
+
+            // An older file: the earlier type name, no Security and no Monitor section.
+            saved.General.Info.ModuleType = "ECDR-0506A";
+            saved.Security = null;
+            saved.Monitor = null;
+            WriteProjectFile(saved, file);
+            opened.DeserializeFromFile(file);
+            Assert.Equal("ECDR-0506A-001", opened.General.Info.ModuleType);
+            Assert.Equal(9, opened.Control.First(p => p.Spn == (uint)SPN.CanOpenNodeID).DefaultValue);
+            Assert.Equal(26, opened.Monitor.Length);
+            Assert.False(opened.ProjectChanged);
         }
 
         [Fact]

@@ -2326,6 +2326,7 @@ namespace AlmeTro.Modules.Ecdr0506a.XmlSerializer
             ProprietaryFaults_OC = new ObservableCollection<ProprietaryFault>(ProprietaryFaults);
 
             AddChangeListeners();
+            ProjectChanged = false;
             
             ProjectRefresh();
             Log.Trace("New project created");
@@ -2346,30 +2347,8 @@ namespace AlmeTro.Modules.Ecdr0506a.XmlSerializer
 
                 Security = project.Security;     
                 
-                if (!string.IsNullOrEmpty(Security))
-                {
-                    bool user = true;
-                    while (user)
-                    {
-                        SecurityPopup SP = new SecurityPopup();
-                        if (SP.ShowDialog() == true)
-                        {
-                            if (SP.CancelRequest)
-                            {
-                                MessageBox.Show("File not opened", String.Empty, MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                                return;
-                            }
-                            else if (SP.AnswerEntered)
-                            {
-                                if (Security == SP.Answer)
-                                {
-                                    user = false;
-                                    break;
-                                }
-                            }
-                        }
-                    }
-                }
+                if (!string.IsNullOrEmpty(Security) && !PasswordEntered())
+                    return;
                 
                 this.Version = project.Version;
                 this.Description = project.Description;
@@ -2463,6 +2442,33 @@ namespace AlmeTro.Modules.Ecdr0506a.XmlSerializer
             Log.Trace("Project {0} successfully deserialized from {1}", General.Info.ProjectName, ProjectFile);
         }
 
+        // The prompt loops until the project's password is entered; false when the user cancels.
+        private bool PasswordEntered()
+        {
+            bool user = true;
+            while (user)
+            {
+                SecurityPopup SP = new SecurityPopup();
+                if (SP.ShowDialog() == true)
+                {
+                    if (SP.CancelRequest)
+                    {
+                        MessageBox.Show("File not opened", String.Empty, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        return false;
+                    }
+                    else if (SP.AnswerEntered)
+                    {
+                        if (Security == SP.Answer)
+                        {
+                            user = false;
+                            break;
+                        }
+                    }
+                }
+            }
+            return true;
+        }
+
         public override void SerializeToFile(string fileLocation)
         {
             // Serialize the project to file location
@@ -2487,6 +2493,7 @@ namespace AlmeTro.Modules.Ecdr0506a.XmlSerializer
                 serializer.Serialize(writer, this);
             }
 
+            ProjectChanged = false;
             Log.Trace("Project successfully saved to file");
         }
 
