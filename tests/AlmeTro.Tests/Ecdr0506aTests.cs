@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -12,6 +14,8 @@ using AlmeTro.Modules.Ecdr0506a.Firmware;
 using AlmeTro.Modules.Ecdr0506a.Screens;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
+using Microsoft.Practices.Prism.MefExtensions;
+using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
 namespace AlmeTro.Tests
@@ -138,6 +142,58 @@ namespace AlmeTro.Tests
             Assert.Equal(9, opened.Control.First(p => p.Spn == (uint)SPN.CanOpenNodeID).DefaultValue);
             Assert.Equal(26, opened.Monitor.Length);
             Assert.False(opened.ProjectChanged);
+        }
+
+        [Fact]
+        public void ProprietaryFaultEditsReachTheSavedList()
+        {
+            var project = new Ecdr0506aProject();
+            project.CreateNewProject();
+            var faults = new ProprietaryFaultsViewModel { ProjectData = project };
+
+            faults.AddFault();
+            faults.AddFault();
+            project.ProprietaryFaults_OC[0].Code = 520300;      // the grid edits the rows in place
+            faults.DeleteFault(project.ProprietaryFaults_OC[1]);
+
+            Assert.Equal(520300u, project.ProprietaryFaults.Single().Code);
+            Assert.True(project.ProjectChanged);
+        }
+
+        [Fact]
+        public void ServiceToolListsKeepTheirOrderAndTheExportedFileCarriesThem()
+        {
+            var project = new Ecdr0506aProject();
+            project.CreateNewProject();
+            project.Control.First(p => p.Spn == 19007).DefaultValue = 42;     // retain block 4's value
+            var tool = new Ecdr0506aServiceTool();
+            tool.CreateNewServiceTool();
+            var lists = new ServiceToolViewModel { ProjectData = project, ServiceToolData = tool };
+
+            lists.AddSTBlock((uint)InputBlockSelect.MonitorBlock1 | 2, "Level");
+            lists.AddSTBlock((uint)InputBlockSelect.OutputBlock1 | 1, "Valve");
+            lists.AddSTBlock((uint)InputBlockSelect.InputBlock1, "Lever");
+            lists.AddSTBlock((uint)InputBlockSelect.MonitorBlock1, "Speed");
+            lists.AddSTBlock((uint)InputBlockSelect.RetainBlock1 | 3, "Hours");
+            Assert.Equal(new uint[] { 520326, 520333, 520337, 520339 }, tool.Monitor.Select(b => b.Spn));
+            Assert.Equal(42, tool.Retain.Single(b => b.Spn == 520362).DefaultValue);
+
+            lists.RemoveSTBlock((uint)InputBlockSelect.MonitorBlock1);       // Monitor 1, not Input 1
+            Assert.Equal(new uint[] { 520326, 520333, 520339 }, tool.Monitor.Select(b => b.Spn));
+
+            var container = new CompositionContainer();
+            container.ComposeExportedValue(project);
+            ServiceLocator.SetLocatorProvider(() => new MefServiceLocatorAdapter(container));
+            string file = Path.Combine(Path.GetTempPath(), "ecdr0506a-st.icf");
+            tool.SerializeToFile(file);
+            using (var reader = new StreamReader(Ecdr0506aServiceTool.GetDecryptorStream(file)))
+            {
+                var exported = (Ecdr0506aServiceTool)new XmlSerializer(typeof(Ecdr0506aServiceTool), new XmlRootAttribute("Impulse")).Deserialize(reader);
+                Assert.Equal("ECDR-0506A-ST", exported.General.Info.ModuleType);
+                Assert.Equal(new[] { "Lever", "Valve", "Level" }, exported.Monitor.Select(b => b.Comment));
+                Assert.Equal("Hours", exported.Retain.Single().Comment);
+                Assert.Equal(128, exported.J1939Data.J1939Info.SA);
+            }
         }
 
         [Fact]
