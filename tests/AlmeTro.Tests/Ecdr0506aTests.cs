@@ -85,6 +85,10 @@ namespace AlmeTro.Tests
             Assert.All(project.Control.Concat(project.Monitor), p => Assert.Equal(DataTypes.UInt16, p.DataType));
             Assert.Equal(new byte[] { 0x34, 0x12 }, DataConverter.ConvertToNetworkData((DataType)DataTypes.UInt16, 0x1234).Take(2));
             Assert.Equal("Scale Block 2 Input Select", ((SPN)3015).ToDescriptionString());
+
+            project.General = null;             // as closing the project leaves it
+            project.CreateNewProject();
+            Assert.False(project.ProjectChanged);
         }
 
         [Fact]
