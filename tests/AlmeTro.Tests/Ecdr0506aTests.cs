@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Serialization;
 using AlmeTro.Infrastructure.Enums;
 using AlmeTro.Infrastructure.Utilities;
 using AlmeTro.Modules.Ecdr0506a.Device;
@@ -11,6 +14,8 @@ using AlmeTro.Modules.Ecdr0506a.Firmware;
 using AlmeTro.Modules.Ecdr0506a.Screens;
 using AlmeTro.Modules.Ecdr0506a.Screens.Workspace;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
+using Microsoft.Practices.Prism.MefExtensions;
+using Microsoft.Practices.ServiceLocation;
 using Xunit;
 
 namespace AlmeTro.Tests
@@ -20,9 +25,10 @@ namespace AlmeTro.Tests
     /// block galleries (WPF shapes built in their constructors) cannot load under Mono, so the
     /// free-block table they hand on to is driven with the gallery's instance limits, and
     /// selectInput, the memory figures and the galleries are left to the WPF build. The ribbon's
-    /// read/write/verify, the bus search and the project file's save/open (password prompt, diagram
-    /// redraw) show dialogs or hold Visibility fields: the device identity, the firmware download and
-    /// the settings rules beneath them are driven here, with the Kvaser stand-in playing the unit.
+    /// read/write/verify and the bus search show dialogs and hold Visibility fields, and saving pulls the
+    /// diagram's texts from RadDiagramViewModel: the device identity, the firmware download, opening a
+    /// file written as SerializeToFile writes it (the password prompt is a WPF window) and the settings
+    /// rules beneath them are driven here, with the Kvaser stand-in playing the unit.
     /// </summary>
     public class Ecdr0506aTests : CanTestBase
     {
@@ -79,6 +85,10 @@ namespace AlmeTro.Tests
             Assert.All(project.Control.Concat(project.Monitor), p => Assert.Equal(DataTypes.UInt16, p.DataType));
             Assert.Equal(new byte[] { 0x34, 0x12 }, DataConverter.ConvertToNetworkData((DataType)DataTypes.UInt16, 0x1234).Take(2));
             Assert.Equal("Scale Block 2 Input Select", ((SPN)3015).ToDescriptionString());
+
+            project.General = null;             // as closing the project leaves it
+            project.CreateNewProject();
+            Assert.False(project.ProjectChanged);
         }
 
         [Fact]
@@ -96,6 +106,98 @@ namespace AlmeTro.Tests
             Assert.Equal("Voltage above normal, or shorted to high source", rows[0].FmiDescription);
             Assert.Equal("No Faults", faults.DecodeDtcs(new byte[14], 14).Single().SpnDescription);
             Assert.Equal("Communication Fault", faults.DecodeDtcs(dm1, -1).Single().SpnDescription);
+        }
+
+        private static void WriteProjectFile(Ecdr0506aProject project, string file)
+        {
+            // As SerializeToFile writes it, after it has pulled the service-tool lists and the diagram's texts.
+            using (var writer = new StreamWriter(Ecdr0506aProject.GetEncryptorStream(file)))
+                new XmlSerializer(typeof(Ecdr0506aProject), new XmlRootAttribute("Impulse")).Serialize(writer, project);
+        }
+
+        [Fact]
+        public void SavedProjectOpensWithItsValuesAndAnOlderFileOpensAsTheCurrentType()
+        {
+            var saved = new Ecdr0506aProject();
+            saved.CreateNewProject();
+            saved.Control.First(p => p.Spn == (uint)SPN.CanOpenNodeID).DefaultValue = 9;
+            saved.Monitor.First().DefaultValue = 7;
+            saved.ProprietaryFaults = new[] { new ProprietaryFault { Code = 520300, Description = "Pump" } };
+            string file = Path.Combine(Path.GetTempPath(), "ecdr0506a.icf");
+            WriteProjectFile(saved, file);
+
+            var opened = new Ecdr0506aProject();
+            opened.DeserializeFromFile(file);
+            Assert.Equal(file, opened.ProjectFile);
+            Assert.False(opened.ProjectChanged);
+            Assert.Equal(9, opened.Control.First(p => p.Spn == (uint)SPN.CanOpenNodeID).DefaultValue);
+            Assert.Equal(7, opened.Monitor.First().DefaultValue);
+            Assert.Equal("Pump", opened.ProprietaryFaults_OC.Single().Description);
+            opened.Control.First(p => p.Spn == (uint)SPN.CanOpenNodeID).DefaultValue = 10;
+            Assert.True(opened.ProjectChanged);
+
+            // An older file: the earlier type name, no Security and no Monitor section.
+            saved.General.Info.ModuleType = "ECDR-0506A";
+            saved.Security = null;
+            saved.Monitor = null;
+            WriteProjectFile(saved, file);
+            opened.DeserializeFromFile(file);
+            Assert.Equal("ECDR-0506A-001", opened.General.Info.ModuleType);
+            Assert.Equal(9, opened.Control.First(p => p.Spn == (uint)SPN.CanOpenNodeID).DefaultValue);
+            Assert.Equal(26, opened.Monitor.Length);
+            Assert.False(opened.ProjectChanged);
+        }
+
+        [Fact]
+        public void ProprietaryFaultEditsReachTheSavedList()
+        {
+            var project = new Ecdr0506aProject();
+            project.CreateNewProject();
+            var faults = new ProprietaryFaultsViewModel { ProjectData = project };
+
+            faults.AddFault();
+            faults.AddFault();
+            project.ProprietaryFaults_OC[0].Code = 520300;      // the grid edits the rows in place
+            faults.DeleteFault(project.ProprietaryFaults_OC[1]);
+
+            Assert.Equal(520300u, project.ProprietaryFaults.Single().Code);
+            Assert.True(project.ProjectChanged);
+        }
+
+        [Fact]
+        public void ServiceToolListsKeepTheirOrderAndTheExportedFileCarriesThem()
+        {
+            var project = new Ecdr0506aProject();
+            project.CreateNewProject();
+            project.Control.First(p => p.Spn == 19007).DefaultValue = 42;     // retain block 4's value
+            var tool = new Ecdr0506aServiceTool();
+            tool.CreateNewServiceTool();
+            var lists = new ServiceToolViewModel { ProjectData = project, ServiceToolData = tool };
+
+            lists.AddSTBlock((uint)InputBlockSelect.MonitorBlock1 | 2, "Level");
+            lists.AddSTBlock((uint)InputBlockSelect.OutputBlock1 | 1, "Valve");
+            lists.AddSTBlock((uint)InputBlockSelect.InputBlock1, "Lever");
+            lists.AddSTBlock((uint)InputBlockSelect.MonitorBlock1, "Speed");
+            lists.AddSTBlock((uint)InputBlockSelect.RetainBlock1 | 3, "Hours");
+            Assert.Equal(new uint[] { 520326, 520333, 520337, 520339 }, tool.Monitor.Select(b => b.Spn));
+            Assert.Equal(42, tool.Retain.Single(b => b.Spn == 520362).DefaultValue);
+
+            lists.RemoveSTBlock((uint)InputBlockSelect.MonitorBlock1);       // Monitor 1, not Input 1
+            Assert.Equal(new uint[] { 520326, 520333, 520339 }, tool.Monitor.Select(b => b.Spn));
+
+            var container = new CompositionContainer();
+            container.ComposeExportedValue(project);
+            ServiceLocator.SetLocatorProvider(() => new MefServiceLocatorAdapter(container));
+            string file = Path.Combine(Path.GetTempPath(), "ecdr0506a-st.icf");
+            tool.SerializeToFile(file);
+            using (var reader = new StreamReader(Ecdr0506aServiceTool.GetDecryptorStream(file)))
+            {
+                var exported = (Ecdr0506aServiceTool)new XmlSerializer(typeof(Ecdr0506aServiceTool), new XmlRootAttribute("Impulse")).Deserialize(reader);
+                Assert.Equal("ECDR-0506A-ST", exported.General.Info.ModuleType);
+                Assert.Equal(new[] { "Lever", "Valve", "Level" }, exported.Monitor.Select(b => b.Comment));
+                Assert.Equal("Hours", exported.Retain.Single().Comment);
+                Assert.Equal(128, exported.J1939Data.J1939Info.SA);
+            }
         }
 
         [Fact]
