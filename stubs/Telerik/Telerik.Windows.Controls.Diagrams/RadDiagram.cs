@@ -3,7 +3,7 @@
 // copies, pastes and accepts toolbox drops through SerializationService (raising ShapeSerialized and
 // ShapeDeserialized), and lets the user select and move shapes, draw a link by dragging from one connector to
 // another (ConnectionManipulationCompleted, Handled refuses the link), delete the selection, open a shape's
-// additional content (double click) and zoom with the wheel (PreviewZoom, Handled cancels). No routing.
+// additional content (double click; it shares the diagram's DataContext) and zoom with the wheel (PreviewZoom, Handled cancels). No routing.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -52,6 +52,7 @@ namespace Telerik.Windows.Controls
             this.ClipToBounds = true;
             this.AllowDrop = true;
             this.Focusable = true;
+            this.AddLogicalChild(this.additionalContentPopup);
         }
 
         public event EventHandler<DiagramItemsChangedEventArgs> ItemsChanged;

@@ -472,7 +472,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     // Claims the first free block of this type for this macro and configures the
                     // shape from it. This can change the shape's ID and connector names compared
                     // with the serialized source.
-                    ViewModel.ConfigureNewBlockShape(myFreeBlock, (e.Shape as BlockShape), (Decimal)M_ID);
+                    if (!ViewModel.NoFreeBlock(myFreeBlock, (BlockShape)e.Shape, diagram))
+                        ViewModel.ConfigureNewBlockShape(myFreeBlock, (e.Shape as BlockShape), (Decimal)M_ID);
                }
                else
                {

@@ -444,7 +444,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     int i = ViewModel.FindFreeBlock((e.Shape as BlockShape).BlockID);
                     // Blocks outside the stored group claim the next free block of their kind
                     // through FindFreeBlock and are configured from it.
-                    ViewModel.ConfigureNewBlockShape(i, (BlockShape)e.Shape, 1);
+                    if (!ViewModel.NoFreeBlock(i, (BlockShape)e.Shape, diagram))
+                        ViewModel.ConfigureNewBlockShape(i, (BlockShape)e.Shape, 1);
                 }
                 else
                 {

@@ -420,7 +420,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     // so their pasted settings come from Copy_Block_Settings rather than from the
                     // XML.
                     var block = ViewModel.FindFreeBlock((e.Shape as AlmeTro.Modules.Ecdr0506a.CustomDiagramItems.BlockShape).BlockID);
-                    ViewModel.ConfigureNewBlockShape(block, e.Shape as BlockShape, 2m);
+                    if (!ViewModel.NoFreeBlock(block, (BlockShape)e.Shape, diagram))
+                        ViewModel.ConfigureNewBlockShape(block, e.Shape as BlockShape, 2m);
                 }
                 else
                 {

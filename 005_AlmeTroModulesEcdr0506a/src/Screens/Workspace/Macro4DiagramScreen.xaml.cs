@@ -399,7 +399,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                // Other block types get a fresh free instance of the same type and are set up by
                // ConfigureNewBlockShape. The saved ID is used only for its type.
                var blockid = ViewModel.FindFreeBlock((e.Shape as BlockShape).BlockID);
-               ViewModel.ConfigureNewBlockShape(blockid, (BlockShape)e.Shape, 4);
+               if (!ViewModel.NoFreeBlock(blockid, (BlockShape)e.Shape, diagram))
+                   ViewModel.ConfigureNewBlockShape(blockid, (BlockShape)e.Shape, 4);
             }
             //Program, Data, Algorithm
             else

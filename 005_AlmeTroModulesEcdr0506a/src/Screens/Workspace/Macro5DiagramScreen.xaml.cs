@@ -400,7 +400,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     // These types carry no extra keys, so the block is configured anew in whatever
                     // slot FindFreeBlock returns for its ID.
                     int index = ViewModel.FindFreeBlock(((BlockShape)e.Shape).BlockID);
-                    ViewModel.ConfigureNewBlockShape(index, (BlockShape)e.Shape, 5);
+                    if (!ViewModel.NoFreeBlock(index, (BlockShape)e.Shape, diagram))
+                        ViewModel.ConfigureNewBlockShape(index, (BlockShape)e.Shape, 5);
                 }
                 else
                 {

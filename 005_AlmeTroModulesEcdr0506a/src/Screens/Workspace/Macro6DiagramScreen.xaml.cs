@@ -322,7 +322,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace {
                     // which can rename their connectors. Those types serialize no MyType, MyText
                     // or InputSPN, so nothing of them is read back.
                     var freeBlock = ViewModel.FindFreeBlock((e.Shape as BlockShape).BlockID);
-                    ViewModel.ConfigureNewBlockShape(freeBlock, e.Shape as BlockShape, new decimal(M_ID));
+                    if (!ViewModel.NoFreeBlock(freeBlock, (BlockShape)e.Shape, diagram))
+                        ViewModel.ConfigureNewBlockShape(freeBlock, e.Shape as BlockShape, new decimal(M_ID));
                 } else {
                     (e.Shape as BlockShape).TypeKey = e.SerializationInfo["MyType"].ToString();
                     (e.Shape as BlockShape).CustomText = e.SerializationInfo["MyText"].ToString();

@@ -384,7 +384,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     // whatever free slot the view model returns, so a pasted block never reuses
                     // the source block's slot.
                     int block = ViewModel.FindFreeBlock((e.Shape as BlockShape).BlockID);
-                    ViewModel.ConfigureNewBlockShape(block, e.Shape as BlockShape, Macro7DiagramScreen.M_ID);
+                    if (!ViewModel.NoFreeBlock(block, (BlockShape)e.Shape, diagram))
+                        ViewModel.ConfigureNewBlockShape(block, e.Shape as BlockShape, Macro7DiagramScreen.M_ID);
                 }
                 else
                 {

@@ -388,7 +388,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     // For a pasted shape this runs inside diagram.Paste, after the first phase of
                     // Diagram_Paste has passed every assignment to SetFreeBlock.
                     var freeBlock = ViewModel.FindFreeBlock((e.Shape as BlockShape).BlockID);
-                    ViewModel.ConfigureNewBlockShape(freeBlock, (BlockShape)e.Shape, M_ID);
+                    if (!ViewModel.NoFreeBlock(freeBlock, (BlockShape)e.Shape, diagram))
+                        ViewModel.ConfigureNewBlockShape(freeBlock, (BlockShape)e.Shape, M_ID);
                 }
                 else
                 {

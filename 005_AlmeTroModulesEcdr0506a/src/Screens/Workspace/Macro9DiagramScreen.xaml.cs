@@ -349,7 +349,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     // Every other type claims a fresh free block of the saved ID's type and is set
                     // up by ConfigureNewBlockShape. The stored ID's low byte is not reused.
                     int freeBlock = ViewModel.FindFreeBlock((e.Shape as BlockShape).BlockID);
-                    ViewModel.ConfigureNewBlockShape(freeBlock, (BlockShape)e.Shape, M_ID);
+                    if (!ViewModel.NoFreeBlock(freeBlock, (BlockShape)e.Shape, diagram))
+                        ViewModel.ConfigureNewBlockShape(freeBlock, (BlockShape)e.Shape, M_ID);
                 }
                 else
                 {

@@ -401,7 +401,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     // The block is configured on the free instance FindFreeBlock returns for this
                     // id, with 0 as the last argument.
                     int freeblock = ViewModel.FindFreeBlock((e.Shape as BlockShape).BlockID);
-                    ViewModel.ConfigureNewBlockShape(freeblock, (BlockShape)e.Shape, 0);
+                    if (!ViewModel.NoFreeBlock(freeblock, (BlockShape)e.Shape, diagram))
+                        ViewModel.ConfigureNewBlockShape(freeblock, (BlockShape)e.Shape, 0);
                 }
                 else
                 {

@@ -10,6 +10,7 @@ using System.Windows.Media;
 using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.XmlSerializer;
+using Telerik.Windows.Controls;
 
 namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 {
@@ -98,6 +99,21 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
         /// Reserves the lowest free instance of the block's type and returns its index, or -1.
         /// </summary>
         public int FindFreeBlock(ushort blockID) => _blockTable.FindFreeBlock(blockID);
+
+        /// <summary>
+        /// A shape dropped or pasted while no block of its kind is free (FindFreeBlock gave -1) is
+        /// taken off the diagram again, under the comment id that is never handed back.
+        /// </summary>
+        public bool NoFreeBlock(int index, BlockShape shape, RadDiagram diagram)
+        {
+            if (index != -1)
+                return false;
+            MessageBox.Show(" Not enough " + ToolboxGallery.BlockNames[shape.BlockID >> 8] + " blocks free.", "", MessageBoxButton.OK, MessageBoxImage.Hand);
+            shape.BlockID = 0xFF00;
+            shape.TypeKey = "";
+            diagram.Dispatcher.BeginInvoke(new System.Action(() => diagram.Items.Remove(shape)));
+            return true;
+        }
 
         /// <summary>
         /// The number of instances of the type the device must hold: the highest used one plus one.

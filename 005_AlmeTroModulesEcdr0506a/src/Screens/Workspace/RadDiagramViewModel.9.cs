@@ -164,7 +164,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             {
                 uint block_type = (CT.BlockID >> 8) & 0xFF;
                 uint block_id = CT.BlockID & 0xFF;
-                num = (block_id == 19) ? 0 : GetMacroID((InputBlockSelect)CT.BlockID);
+                num = (block_type == 19) ? 0 : GetMacroID((InputBlockSelect)CT.BlockID);
                 X[num] = (num == 0) ? 20 : 160;
                 MacroShape = null;
                 Y[num] = YMax[num];

@@ -414,7 +414,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 					// blocks.
 					int index = ViewModel.FindFreeBlock((e.Shape as BlockShape).BlockID);
 
-					ViewModel.ConfigureNewBlockShape(index, (BlockShape)e.Shape, M_ID);
+					if (!ViewModel.NoFreeBlock(index, (BlockShape)e.Shape, diagram))
+					    ViewModel.ConfigureNewBlockShape(index, (BlockShape)e.Shape, M_ID);
 				}
 				//If We Are Pasting Then Load The Clipboard Connections Dictionary
 				if (ViewModel.Pasting)
