@@ -804,13 +804,13 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
             //Create project file
             ProjectMacro = new Ecdr0506aMacro();
             ProjectMacro.CreateNewMacro();
-            //Add Macro header
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + ((CurrentMacroIndex - 1) * 12)));
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 1 + ((CurrentMacroIndex - 1) * 12)));
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 2 + ((CurrentMacroIndex - 1) * 12)));
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 3 + ((CurrentMacroIndex - 1) * 12)));
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 4 + ((CurrentMacroIndex - 1) * 12)));
-            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 5 + ((CurrentMacroIndex - 1) * 12)));
+            //Add Macro header: what feeds the macro's six outputs, read back into the outputs on import
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 6 + ((CurrentMacroIndex - 1) * 12)));
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 6 + 1 + ((CurrentMacroIndex - 1) * 12)));
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 6 + 2 + ((CurrentMacroIndex - 1) * 12)));
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 6 + 3 + ((CurrentMacroIndex - 1) * 12)));
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 6 + 4 + ((CurrentMacroIndex - 1) * 12)));
+            ProjectMacro.Control.Add(ProjectData.Control.FirstOrDefault(p => p.Spn == (ushort)SPN.ConnectorBlock1Input1Select + 6 + 5 + ((CurrentMacroIndex - 1) * 12)));
 
             //Add all macro shapes/connectors
             switch (CurrentMacroIndex)
@@ -963,7 +963,9 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
             for (int i = 0; i < numberOfParams; i++)
             {
                 Parm blockSetting = ProjectData.Control.FirstOrDefault(p => p.Spn == spn);
-                ProjectMacro.Control.Add(blockSetting);
+                // A copy: the macro-relative link below must not change the project's own value.
+                ProjectMacro.Control.Add(new Parm { Spn = blockSetting.Spn, Name = blockSetting.Name, DataType = blockSetting.DataType,
+                    LowLimit = blockSetting.LowLimit, HighLimit = blockSetting.HighLimit, DefaultValue = blockSetting.DefaultValue });
                 if ((((int)blockSetting.DefaultValue) & 0xFF00) == 0x1300)
                 {
                     var value = ProjectMacro.Control.Last();
