@@ -27,10 +27,6 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             int k = 0; //Current value in sequence;
             int freeBlock = 0;
             List<KeyValuePair<uint, int>> ValueChangeGuide = new List<KeyValuePair<uint, int>>();
-            // The exported macro's own In/Out terminals come with their texts, but they are no
-            // blocks with parameters: the target macro has its own terminals.
-            foreach (CusTxt terminal in CustomText.Where(c => (c.BlockID & 0xFF00) == 0x1300).ToList())
-                CustomText.Remove(terminal);
             ValueChangeGuide.Add(new KeyValuePair<uint, int>(4864, (4864 + (MacroID - 1) * 12)));
             ValueChangeGuide.Add(new KeyValuePair<uint, int>(4865, (4864 + (MacroID - 1) * 12 + 1)));
             ValueChangeGuide.Add(new KeyValuePair<uint, int>(4866, (4864 + (MacroID - 1) * 12 + 2)));
