@@ -1,8 +1,9 @@
 // Stands in for Telerik UI for WPF's RadDiagram: a plain WPF ItemsControl whose items (shapes and connections)
 // sit on a canvas at their Position. It keeps its shapes and connections, raises ItemsChanged as they change,
-// copies, pastes and accepts toolbox drops through SerializationService (raising ShapeSerialized and
+// copies (items whose AllowCopy is set), pastes and accepts toolbox drops through SerializationService (raising ShapeSerialized and
 // ShapeDeserialized), and lets the user select and move shapes, draw a link by dragging from one connector to
-// another (ConnectionManipulationCompleted, Handled refuses the link), delete the selection, open a shape's
+// another (ConnectionManipulationCompleted, Handled refuses the link; a click in a text box inside a shape goes to
+// the text box), delete the selection, open a shape's
 // additional content (double click; it shares the diagram's DataContext) and zoom with the wheel (PreviewZoom, Handled cancels). No routing.
 using System;
 using System.Collections.Generic;
@@ -165,7 +166,7 @@ namespace Telerik.Windows.Controls
 
         public void Copy()
         {
-            var selected = this.SelectedItems.OfType<IShape>().ToList();
+            var selected = this.SelectedItems.OfType<IShape>().Where(s => ((RadDiagramItem)s).AllowCopy).ToList();
             var links = this.Connections.Where(c => selected.Contains(c.Source) && selected.Contains(c.Target));
             var info = SerializationService.Default.SerializeItems(selected.Concat<IDiagramItem>(links), (item, itemInfo) =>
             {
@@ -276,6 +277,14 @@ namespace Telerik.Windows.Controls
                 }
 
                 shape.IsSelected = true;
+                for (var d = e.OriginalSource as DependencyObject; d is Visual && d != shape; d = VisualTreeHelper.GetParent(d))
+                {
+                    if (d is TextBoxBase)
+                    {
+                        return; // a text box inside the shape (a comment's text) takes the click
+                    }
+                }
+
                 if (e.ClickCount == 2)
                 {
                     e.Handled = true;

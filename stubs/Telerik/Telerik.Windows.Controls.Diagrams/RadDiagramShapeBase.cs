@@ -1,4 +1,4 @@
-// Stands in for Telerik UI for WPF's RadDiagramShapeBase: a shape with its named connectors.
+// Stands in for Telerik UI for WPF's RadDiagramShapeBase: a shape with its named connectors, each shown as a dot.
 using System.Collections.Specialized;
 using System.Globalization;
 using System.Linq;
@@ -49,6 +49,11 @@ namespace Telerik.Windows.Controls
 
         protected override void OnRender(System.Windows.Media.DrawingContext drawingContext)
         {
+            foreach (var connector in this.Connectors)
+            {
+                drawingContext.DrawEllipse(System.Windows.Media.Brushes.Gray, null, (Point)(this.ConnectorPoint(connector) - this.Position), 3, 3);
+            }
+
             if (this.IsSelected)
             {
                 drawingContext.DrawRectangle(null, new System.Windows.Media.Pen(System.Windows.Media.Brushes.Blue, 1), new Rect(this.RenderSize));
