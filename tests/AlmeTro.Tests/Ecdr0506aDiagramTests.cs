@@ -45,6 +45,43 @@ namespace AlmeTro.Tests
         }
 
         [Fact]
+        public void BlockTextsPinNamesAndCommentsComeBackWithTheProject()
+        {
+            // As SaveCustomText_and_Position leaves them in the project before it is written.
+            var saved = new Ecdr0506aProject();
+            saved.CreateNewProject();
+            var text = saved.CustomTxt.First(t => t.BlockID == 0x0302);
+            text.DefaultValue = "Pressure";
+            text.X = 160;
+            text.Y = 40;
+            saved.MacroPinTxt.First(p => p.BlockID == 0x1300 + 12 + 6).DefaultValue = "Valve";
+            saved.CommentBoxes.Add(new CommentBox { DefaultValue = "Note", X = 20, Y = 30, Width = 120, Height = 64, Color = "Yellow", MacroID = 2 });
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".icf");
+            try
+            {
+                Ecdr0506aTests.WriteProjectFile(saved, file);
+                var opened = new Ecdr0506aProject();
+                opened.DeserializeFromFile(file);
+                text = opened.CustomTxt.First(t => t.BlockID == 0x0302);
+                Assert.Equal(new object[] { "Pressure", 160m, 40m }, new object[] { text.DefaultValue, text.X, text.Y });
+                Assert.Equal("Valve", opened.MacroPinTxt.First(p => p.BlockID == 0x1300 + 12 + 6).DefaultValue);
+                Assert.Equal("In 1", opened.MacroPinTxt.First(p => p.BlockID == 0x1300 + 12).DefaultValue);
+                var comment = opened.CommentBoxes.Single();
+                Assert.Equal(new object[] { "Note", 20.0, 30.0, 120.0, "Yellow", 2L }, new object[] { comment.DefaultValue, comment.X, comment.Y, comment.Width, comment.Color, comment.MacroID });
+
+                // Without comments the list comes back empty, as loadCommentBoxes walks it.
+                saved.CommentBoxes.Clear();
+                Ecdr0506aTests.WriteProjectFile(saved, file);
+                opened.DeserializeFromFile(file);
+                Assert.Empty(opened.CommentBoxes);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void ImportRemapsTheLinkParametersAndNoSetting()
         {
             // Input selects hold a source block ID, which the import moves to the blocks it claims;

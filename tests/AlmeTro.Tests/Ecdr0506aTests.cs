@@ -108,7 +108,7 @@ namespace AlmeTro.Tests
             Assert.Equal("Communication Fault", faults.DecodeDtcs(dm1, -1).Single().SpnDescription);
         }
 
-        private static void WriteProjectFile(Ecdr0506aProject project, string file)
+        internal static void WriteProjectFile(Ecdr0506aProject project, string file)
         {
             // As SerializeToFile writes it, after it has pulled the service-tool lists and the diagram's texts.
             using (var writer = new StreamWriter(Ecdr0506aProject.GetEncryptorStream(file)))

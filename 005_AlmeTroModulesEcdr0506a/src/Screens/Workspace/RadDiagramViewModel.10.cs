@@ -96,9 +96,15 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
         public void SetFreeBlock(ushort blockID) => _blockTable.SetFreeBlock(blockID);
 
         /// <summary>
-        /// Reserves the lowest free instance of the block's type and returns its index, or -1.
+        /// Reserves the lowest free instance of the block's type and returns its index, or -1. A macro
+        /// (12 connector ids each, which the loader marks as it draws their links) is free while its
+        /// block is on no diagram.
         /// </summary>
-        public int FindFreeBlock(ushort blockID) => _blockTable.FindFreeBlock(blockID);
+        public int FindFreeBlock(ushort blockID) => (blockID & 0xFF00) == (int)InputBlockSelect.ConnectorBlock1
+            ? Enumerable.Range(0, Macros).Where(m => !IsShapeInDiagram((ushort)(blockID & 0xFF00 | m))).DefaultIfEmpty(-1).First()
+            : _blockTable.FindFreeBlock(blockID);
+
+        private int Macros => (int)ToolboxGallery.MaxBlocks[(int)InputBlockSelect.ConnectorBlock1 >> 8] / 12;
 
         /// <summary>
         /// A shape dropped or pasted while no block of its kind is free (FindFreeBlock gave -1) is
@@ -116,9 +122,12 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
         }
 
         /// <summary>
-        /// The number of instances of the type the device must hold: the highest used one plus one.
+        /// The number of instances of the type the device must hold: the highest used one plus one; for
+        /// macros, the connector parameters up to the last one of the highest macro on the diagram.
         /// </summary>
-        public int GetBlockCount(ushort typeBase) => _blockTable.GetBlockCount(typeBase);
+        public int GetBlockCount(ushort typeBase) => (typeBase & 0xFF00) == (int)InputBlockSelect.ConnectorBlock1
+            ? 12 * Enumerable.Range(1, Macros).Where(m => IsShapeInDiagram((ushort)(typeBase & 0xFF00 | m - 1))).DefaultIfEmpty(0).Max()
+            : _blockTable.GetBlockCount(typeBase);
 
         /// <summary>
         /// Memory cost of one instance of each block type: its number of parameters.
