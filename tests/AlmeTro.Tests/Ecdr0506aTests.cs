@@ -48,6 +48,8 @@ namespace AlmeTro.Tests
             Assert.Equal(1, table.FindFreeBlock(0x0905));
             table.SetFreeBlock(0x0902);
             Assert.Equal(2, table.GetBlockCount(0x0900));
+            table.SetFreeBlock(0xFF00);     // a comment box, as a macro's import clears it with the blocks
+            Assert.False(table.IsBlockFree(0x0900));
 
             // A used instance beyond the 32 bits of the first word: the Ramp type has 51.
             table.SetUsedBlock(0x0632);

@@ -957,6 +957,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
         }
         private void AddBlock(BlockShape block)
         {
+            if (block.BlockID == 0xFF00)
+                return;     // a comment box: no parameters, and the macro file carries no comments
             //Add Block Settings
             int numberOfParams = (int)DiagramContent.ToolboxGallery.BlockNumParams[(block.BlockID >> 8) & 0xFF];
             int spn = blockSPN[(block.BlockID >> 8) & 0xFF] + (numberOfParams * (block.BlockID & 0xFF));

@@ -20,7 +20,14 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 
         public void SetUsedBlock(ushort blockID) => Bits[blockID >> 8, (blockID & 0xFF) >> 5] |= 1u << (blockID & 31);
 
-        public void SetFreeBlock(ushort blockID) => Bits[blockID >> 8, (blockID & 0xFF) >> 5] &= ~(1u << (blockID & 31));
+        /// <summary>
+        /// A comment box (0xFF00) holds no block: freeing it, as a macro's import does for every shape it clears, frees nothing.
+        /// </summary>
+        public void SetFreeBlock(ushort blockID)
+        {
+            if (blockID >> 8 < _maxBlocks.Length)
+                Bits[blockID >> 8, (blockID & 0xFF) >> 5] &= ~(1u << (blockID & 31));
+        }
 
         public int FindFreeBlock(ushort blockID)
         {
