@@ -57,6 +57,9 @@ namespace AlmeTro.Tests
             project.Transmit[3].SwitchNumber = 2;
             project.TransmitMessage.Period = 500;
             project.SerializeToFile(file);
+            // Saved: the next Save writes the same file, and closing asks nothing.
+            Assert.Equal(file, project.ProjectFile);
+            Assert.False(project.ProjectChanged);
 
             var opened = new MITEZAProject();
             opened.DeserializeFromFile(file);

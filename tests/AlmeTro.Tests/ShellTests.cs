@@ -75,6 +75,25 @@ namespace AlmeTro.Tests
         }
 
         [Fact]
+        public void NewProjectOfAnotherModuleClosesTheOpenOneFirstAndCancelKeepsIt()
+        {
+            var fileManager = Compose(typeof(Evdr), typeof(Ecdr));
+            fileManager.Initialize();
+            var news = fileManager.HardwareTypes.SelectMany(h => h.Modules).Select(m => m.NewCommand).ToList();
+            news[0].Execute(null);
+            var evdr = (FakeModule)fileManager.OpenViewModel;
+
+            evdr.Closes = false; // Cancel at "Save changes?"
+            news[1].Execute(null);
+            Assert.Same(evdr, fileManager.OpenViewModel);
+
+            evdr.Closes = true;
+            news[1].Execute(null);
+            Assert.IsType<Ecdr>(fileManager.OpenViewModel);
+            Assert.Equal(2, evdr.CloseRequests);
+        }
+
+        [Fact]
         public void ExitAsksTheModuleOfTheOpenProjectToClose()
         {
             var fileManager = Compose(typeof(Evdr), typeof(Ecdr), typeof(EvdrProject));

@@ -101,6 +101,8 @@ namespace AlmeTro.MainShell.FileManager
             foreach (var vm in OpenModuleViewModels)
             {
                 vm.Value.ProjectOpened += new EventHandler(Value_ProjectOpened);
+                // The open project (of this or another module) closes, asking to save, before a new one opens.
+                var newCommand = new RelayCommand(o => { if (CloseOpenProject()) vm.Value.OpenModuleCommand.Execute(o); });
 
                 bool found = false;
                 foreach (HardwareType h in hardwareTypes)
@@ -108,7 +110,7 @@ namespace AlmeTro.MainShell.FileManager
                     if (h.Name == vm.Metadata.HfHardwareType)  // <=== uses metadata identifiers
                     {
                         found = true;
-                        h.Modules.Add(new ModuleType{ Name = vm.Metadata.HfModuleName, NewCommand = vm.Value.OpenModuleCommand});
+                        h.Modules.Add(new ModuleType{ Name = vm.Metadata.HfModuleName, NewCommand = newCommand});
                     }
                 }
 
@@ -118,7 +120,7 @@ namespace AlmeTro.MainShell.FileManager
                         Name = vm.Metadata.HfHardwareType, 
                         Modules = new ObservableCollection<ModuleType>() 
                     };
-                    h.Modules.Add(new ModuleType { Name = vm.Metadata.HfModuleName, NewCommand = vm.Value.OpenModuleCommand });
+                    h.Modules.Add(new ModuleType { Name = vm.Metadata.HfModuleName, NewCommand = newCommand });
                     hardwareTypes.Add(h);
                 }
             }
@@ -217,6 +219,8 @@ namespace AlmeTro.MainShell.FileManager
             {
                 if (vm.Metadata.HfModuleName.Equals(icfType, StringComparison.CurrentCultureIgnoreCase))
                 {
+                    if (!CloseOpenProject())
+                        return;
                     vm.Value.OpenModuleCommand.Execute(fileName);
                     if (OpenViewModel != null)
                     {
@@ -232,6 +236,8 @@ namespace AlmeTro.MainShell.FileManager
                         (icfType.Equals("ECU-0809", StringComparison.CurrentCultureIgnoreCase))))
                 {
                     // checks for the exact type instead of version types //
+                    if (!CloseOpenProject())
+                        return;
                     vm.Value.OpenModuleCommand.Execute(fileName);
                     if (OpenViewModel != null)
                     {
@@ -296,6 +302,12 @@ namespace AlmeTro.MainShell.FileManager
                 if (OpenViewModel.TryCloseModule())
                     OpenViewModel = null;
             }
+        }
+
+        private bool CloseOpenProject()
+        {
+            CloseProject();
+            return OpenViewModel == null;
         }
 
         private void SaveProject()

@@ -347,6 +347,8 @@ namespace AlmeTro.Modules.MITEZA.XmlSerializer
                     ser.Serialize(writer, this);
                 }
             }
+            ProjectFile = fileLocation;
+            ProjectChanged = false;
             Log.Trace("Project successfully saved to file");
         }
         #endregion
