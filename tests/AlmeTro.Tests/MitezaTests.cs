@@ -60,6 +60,8 @@ namespace AlmeTro.Tests
             // Saved: the next Save writes the same file, and closing asks nothing.
             Assert.Equal(file, project.ProjectFile);
             Assert.False(project.ProjectChanged);
+            project.ReceiveMessage.Mask = 0x1FFFFF00;
+            Assert.True(project.ProjectChanged);
 
             var opened = new MITEZAProject();
             opened.DeserializeFromFile(file);
@@ -70,7 +72,7 @@ namespace AlmeTro.Tests
             Assert.Equal(500u, opened.TransmitMessage.Period);
             Assert.Equal(file, opened.ProjectFile);
             Assert.False(opened.ProjectChanged);
-            opened.Receive[10].Invert = true;
+            opened.Buttons.Number = 7;
             Assert.True(opened.ProjectChanged);
         }
 

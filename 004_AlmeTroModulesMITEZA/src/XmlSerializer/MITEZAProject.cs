@@ -370,6 +370,10 @@ namespace AlmeTro.Modules.MITEZA.XmlSerializer
             if (Receive != null)
                 foreach (Parm receiveParm in Receive)
                     receiveParm.PropertyChanged += OnProjectPropertyChanged;
+            // Panel size, both messages and the custom LED colours are edited on their own objects.
+            foreach (INotifyPropertyChanged part in new INotifyPropertyChanged[] { Buttons, TransmitMessage, ReceiveMessage }.Concat(CustomLED ?? new LEDPalette[0]))
+                if (part != null)
+                    part.PropertyChanged += OnProjectPropertyChanged;
         }
 
         private void OnProjectPropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
