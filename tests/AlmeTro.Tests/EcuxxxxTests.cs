@@ -90,6 +90,7 @@ namespace AlmeTro.Tests
 
             Assert.Equal(new[] { "520192" }, project.ProprietaryFaults_OC.Select(f => f.Spn));
             Assert.Equal("service", project.Security_OC.Single().User);
+            Assert.Equal((file, false), (project.ProjectFile, project.ProjectChanged));
 
             var opened = new Project();
             opened.DeserializeFromFile(file);

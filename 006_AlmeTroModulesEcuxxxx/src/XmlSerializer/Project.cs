@@ -540,6 +540,8 @@ namespace AlmeTro.Modules.Ecuxxxx.XmlSerializer
                 element => element.Include == "True"));
             this.ProprietaryFaults_OC = new ObservableCollection<ProprietaryFault>(this.ProprietaryFaults ?? new ProprietaryFault[0]);
             this.Security_OC = new ObservableCollection<Entry>(this.Security ?? new Entry[0]);
+            this.ProjectFile = fileLocation;
+            this.ProjectChanged = false;
         }
 
         public void ProjectRefresh()
