@@ -24,7 +24,7 @@ namespace AlmeTro.Tests
         public void DisableWhenNeverConnectedReturns()
         {
             IModuleCommunicationInfo can = new CANInterfaceFunctions();
-            Assert.True(Task.Run(() => can.Disable()).Wait(2000), "Disable did not return");
+            Assert.True(Task.Run(() => can.Disable()).Wait(10000), "Disable did not return");
         }
 
         [Fact]

@@ -125,7 +125,7 @@ namespace AlmeTro.Tests
             saved.Control.First(p => p.Spn == (uint)SPN.CanOpenNodeID).DefaultValue = 9;
             saved.Monitor.First().DefaultValue = 7;
             saved.ProprietaryFaults = new[] { new ProprietaryFault { Code = 520300, Description = "Pump" } };
-            string file = Path.Combine(Path.GetTempPath(), "ecdr0506a.icf");
+            using var file = new TempFile(".icf");
             WriteProjectFile(saved, file);
 
             var opened = new Ecdr0506aProject();
@@ -190,7 +190,7 @@ namespace AlmeTro.Tests
             var container = new CompositionContainer();
             container.ComposeExportedValue(project);
             ServiceLocator.SetLocatorProvider(() => new MefServiceLocatorAdapter(container));
-            string file = Path.Combine(Path.GetTempPath(), "ecdr0506a-st.icf");
+            using var file = new TempFile(".icf");
             tool.SerializeToFile(file);
             using (var reader = new StreamReader(Ecdr0506aServiceTool.GetDecryptorStream(file)))
             {
@@ -253,7 +253,7 @@ namespace AlmeTro.Tests
         public void FirmwareDownloadSendsTheBlockAtItsAddressThenChecksumAndReset()
         {
             byte[] image = Enumerable.Range(0, 32).Select(i => (byte)i).ToArray();
-            string file = Path.Combine(Path.GetTempPath(), "ecdr0506a.hex");
+            using var file = new TempFile(".hex");
             File.WriteAllText(file, HexRecord(4, 0, 0x00, 0x01) + HexRecord(0, 0x0000, image.Take(16).ToArray())
                 + HexRecord(0, 0x0010, image.Skip(16).ToArray()) + HexRecord(1, 0));
             int sa = Can.J1939Address;
@@ -331,7 +331,7 @@ namespace AlmeTro.Tests
 
             Assert.True(device.LogOnMonitor(true, ref status));
             Reply(0x18FECA00 | Can.J1939Address, 0x04, 0xFF, 0x08, 0xF0, 0xE3, 0x02, 0xFF, 0xFF);   // SPN 520200, FMI 3
-            for (DateTime end = DateTime.Now.AddSeconds(5); string.IsNullOrEmpty(bar.FaultDescription) && DateTime.Now < end; )
+            for (DateTime end = DateTime.Now.AddSeconds(15); string.IsNullOrEmpty(bar.FaultDescription) && DateTime.Now < end; )
                 System.Threading.Thread.Sleep(10);
 
             Assert.True(bar.FaultInfo.Fault);

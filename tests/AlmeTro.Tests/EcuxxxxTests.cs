@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using AlmeTro.Modules.Ecuxxxx.Device;
@@ -81,7 +83,7 @@ namespace AlmeTro.Tests
         [Fact]
         public void ProjectSurvivesSaveAndOpenWithItsListsAndFlags()
         {
-            string file = Path.Combine(Path.GetTempPath(), "ecuxxxx.icf");
+            using var file = new TempFile(".icf");
             project.Description.Info = "Pump controller";
             project.Security = new[] { new Entry { User = "service", Password = "1234", Level = "C" } };
             project.Control = new[] { new Parm { Index = "2000", SubIndex = "1", Include = "True", Name = "Speed limit", Hidden = "false", BusId = "0" },
@@ -110,7 +112,7 @@ namespace AlmeTro.Tests
         [Fact]
         public void ModFileFillsBusesAndControlAndMonitorParameters()
         {
-            string file = Path.Combine(Path.GetTempPath(), "ecuxxxx.mod");
+            using var file = new TempFile(".mod");
             File.WriteAllText(file,
                 "<Module><general moduleType=\"2023\"><projectName>Lift</projectName></general>" +
                 "<CANopen id=\"0\" longMessage=\"true\" shortMessage=\"false\" CANopenActive=\"true\" heartbeat=\"100\" nodeId=\"5\" baudRate=\"250\" nodeIdFromFlash=\"false\" />" +
@@ -255,7 +257,7 @@ namespace AlmeTro.Tests
 
             device.LogOff();
             Assert.Equal(string.Empty, status.FaultDescription);
-            Thread.Sleep(200);
+            WaitFor(() => active.ActiveFaults == null);                // the listener has ended
         }
 
         [Fact]
@@ -273,7 +275,7 @@ namespace AlmeTro.Tests
 
             Assert.Equal((520192u, "Pump overheated", (byte)5, "Current below normal or open circuit", (byte)2),
                          (fault.SPN, fault.SpnDescription, fault.FMI, fault.FmiDescription, fault.Occ));
-            Thread.Sleep(200);
+            WaitFor(() => active.ActiveFaults == null);                // the listener has ended
         }
 
         [Fact]
@@ -320,24 +322,23 @@ namespace AlmeTro.Tests
         [Fact]
         public void LostHeartbeatIsReportedForTheLogOff()
         {
-            // The ribbon's heartbeat worker logs off when HeartbeatCheck turns negative.
+            // The ribbon's own heartbeat worker loop runs here; its report handler logs off and then
+            // shows a MessageBox, so the worker reports to the log-off alone.
             var device = new EcuxxxxDeviceInfo(project, Can);
             int loggedOff = 0;
             device.LoggedOff += (s, e) => loggedOff++;
             string message = "";
             Assert.True(device.LogOnMonitor(true, ref message));
             Reply(0x700 + Node, 0x05);
+            var ribbon = new RibbonTabViewModel { ModuleCommunication = Can };
+            var worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+            typeof(RibbonTabViewModel).GetField("_HeartbeatCheck", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ribbon, worker);
+            worker.DoWork += (DoWorkEventHandler)Delegate.CreateDelegate(typeof(DoWorkEventHandler), ribbon, "HeartbeatWork");
+            worker.ProgressChanged += (s, e) => device.LogOff();
 
-            int result = 0;
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (result >= 0 && watch.ElapsedMilliseconds < 10000)
-            {
-                Thread.Sleep(30);
-                result = Can.HeartbeatCheck(Can.CanNodeId, Can.IsConnected());
-            }
-            Assert.True(result < 0);
+            worker.RunWorkerAsync();
+            WaitFor(() => loggedOff > 0 && !worker.IsBusy);
 
-            device.LogOff();
             Assert.Equal(1, loggedOff);
             Assert.True(device.Offline && !Can.IsConnected());
         }

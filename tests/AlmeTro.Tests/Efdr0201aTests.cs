@@ -64,7 +64,7 @@ namespace AlmeTro.Tests
         [Fact]
         public void EditedProjectSurvivesSaveAndOpenAndTracksLaterChanges()
         {
-            string file = Path.Combine(Path.GetTempPath(), "efdr0201a.icf");
+            using var file = new TempFile(".icf");
             var project = NewProject();
             var output = new OutputSettingsViewModel { ProjectData = project };
             output.AOutputRampUp = 50;

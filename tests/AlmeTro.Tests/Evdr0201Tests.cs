@@ -67,7 +67,7 @@ namespace AlmeTro.Tests
         [Fact]
         public void NewProjectHoldsEveryModuleParameterAndSurvivesSaveAndOpen()
         {
-            string file = Path.Combine(Path.GetTempPath(), "evdr0201.icf");
+            using var file = new TempFile(".icf");
             var project = NewProject();
             Assert.False(project.ProjectChanged);
             foreach (SPN spn in Enum.GetValues(typeof(SPN)))
@@ -219,7 +219,7 @@ namespace AlmeTro.Tests
         public void FirmwareFromAnSRecordFileIsDownloadedInOneBlock()
         {
             byte[] image = Enumerable.Range(1, 48).Select(i => (byte)i).ToArray();
-            string file = Path.Combine(Path.GetTempPath(), "evdr0201.hex");
+            using var file = new TempFile(".hex");
             File.WriteAllText(file, SRecord(0, 0, 0x48, 0x44, 0x52) + SRecord(1, 0x1000, image.Take(16).ToArray())
                 + SRecord(1, 0x1010, image.Skip(16).Take(16).ToArray()) + SRecord(1, 0x1020, image.Skip(32).ToArray()) + SRecord(9, 0));
             var block = new List<byte>();

@@ -82,20 +82,13 @@ namespace AlmeTro.Tests
 
         private Parm Control(SPN spn) => _Project.Control.Single(p => p.Spn == (uint)spn);
 
-        private string TempFile(string name, string content = null)
-        {
-            string file = Path.Combine(Path.GetTempPath(), name);
-            if (content != null) File.WriteAllText(file, content);
-            return file;
-        }
-
         [Fact]
         public void ProjectSurvivesSaveAsThenSaveAndTracksChanges()
         {
             // The Open view model derives from a base whose members return WPF types (RibbonTab), so it
             // cannot load under Mono; its save as (name and ProjectFile from the path) then save
             // (to ProjectFile) are done here on the project it holds.
-            string file = TempFile("evdr0201a.icf");
+            using var file = new TempFile(".icf");
             Control(SPN.AOutputRampUp).DefaultValue = 150;
             _Project.General.Info.ProjectName = Path.GetFileNameWithoutExtension(file);
             _Project.ProjectFile = file;
@@ -108,7 +101,7 @@ namespace AlmeTro.Tests
             opened.DeserializeFromFile(file);
 
             Assert.Equal("EVDR-0201A", opened.General.Info.ModuleType);
-            Assert.Equal("evdr0201a", opened.General.Info.ProjectName);
+            Assert.Equal(Path.GetFileNameWithoutExtension(file), opened.General.Info.ProjectName);
             Assert.Equal(61, opened.Control.Length);
             Assert.Equal(3, opened.Monitor.Length);
             Assert.Equal(150, opened.Control.Single(p => p.Spn == (uint)SPN.AOutputRampUp).DefaultValue);
@@ -221,7 +214,8 @@ namespace AlmeTro.Tests
         {
             Assert.True(Can.Enable());
             var firmware = new FirmwareData(Can);
-            Assert.True(firmware.ReadFromFile(TempFile("evdr0201a.hex", hex)));
+            using var file = new TempFile(".hex", hex);
+            Assert.True(firmware.ReadFromFile(file));
             Assert.Equal(FirmwareResult.OK, firmware.PrepareDownload());
             FirmwareResult result;
             int percent;

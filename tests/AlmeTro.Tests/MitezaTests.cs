@@ -49,7 +49,7 @@ namespace AlmeTro.Tests
         [Fact]
         public void EditedProjectSurvivesSaveAndOpenAndTracksLaterChanges()
         {
-            string file = Path.Combine(Path.GetTempPath(), "miteza.icf");
+            using var file = new TempFile(".icf");
             var project = new MITEZAProject();
             project.CreateNewProject();
             project.Buttons.Number = 6;

@@ -89,10 +89,8 @@ namespace AlmeTro.Tests
         [Fact]
         public void RecentFilesAreKeptAndMissingOnesDroppedOnLoad()
         {
-            string kept = Path.Combine(Path.GetTempPath(), "kept.icf");
-            string gone = Path.Combine(Path.GetTempPath(), "gone.icf");
-            File.WriteAllText(kept, "");
-            File.WriteAllText(gone, "");
+            using var kept = new TempFile(".icf", "");
+            using var gone = new TempFile(".icf", "");
             var fileManager = new ShellFileManager();
             fileManager.RecentFiles = new ObservableCollection<RecentFile> { new RecentFile(gone), new RecentFile(kept) };
             fileManager.SaveRecentFiles(null);
@@ -101,7 +99,7 @@ namespace AlmeTro.Tests
             var nextStart = new ShellFileManager();
             nextStart.LoadRecentFiles(null);
 
-            Assert.Equal(new[] { kept }, nextStart.RecentFiles.Select(f => f.FileName));
+            Assert.Equal(new[] { kept.Name }, nextStart.RecentFiles.Select(f => f.FileName));
 
             // Opening or saving puts a file first (its callers show dialogs, so the list update is driven directly).
             MethodInfo add = typeof(ShellFileManager).GetMethod("AddToRecentFilesList", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -111,7 +109,7 @@ namespace AlmeTro.Tests
 
             Assert.Equal(10, nextStart.RecentFiles.Count);
             Assert.Equal(new[] { "/p/5.icf", "/p/10.icf", "/p/9.icf" }, nextStart.RecentFiles.Take(3).Select(f => f.FileName));
-            Assert.DoesNotContain(nextStart.RecentFiles, f => f.FileName == kept);
+            Assert.DoesNotContain(nextStart.RecentFiles, f => f.FileName == kept.Name);
         }
 
         [Fact]
