@@ -191,7 +191,8 @@ namespace AlmeTro.Tests
             container.ComposeExportedValue(project);
             ServiceLocator.SetLocatorProvider(() => new MefServiceLocatorAdapter(container));
             using var file = new TempFile(".icf");
-            tool.SerializeToFile(file);
+            try { tool.SerializeToFile(file); }
+            finally { ServiceLocator.SetLocatorProvider(null); }      // no later test finds this project
             using (var reader = new StreamReader(Ecdr0506aServiceTool.GetDecryptorStream(file)))
             {
                 var exported = (Ecdr0506aServiceTool)new XmlSerializer(typeof(Ecdr0506aServiceTool), new XmlRootAttribute("Impulse")).Deserialize(reader);

@@ -17,11 +17,11 @@ using Xunit;
 namespace AlmeTro.Tests
 {
     /// <summary>
-    /// The ECU-xxxx module's jobs, with the responder playing a CANopen/J1939 ECU. Its ribbon,
-    /// navigation, parameters, monitor and communication view models hold WPF types (Visibility,
-    /// UserControl, the parameters screen) and the ribbon import shows the password window, so they
-    /// cannot load under Mono; the project, the device connection, the parameter exchange, the
-    /// information read, the fault decoders and the settings beneath them are driven here.
+    /// The ECU-xxxx module's jobs, with the responder playing a CANopen/J1939 ECU. Its navigation,
+    /// parameters, monitor and communication view models hold WPF types (Visibility, UserControl, the
+    /// parameters screen), so they cannot load under Mono, and the ribbon's import shows the password
+    /// window; the project, the device connection, the parameter exchange, the information read, the
+    /// fault decoders, the ribbon's heartbeat watch and the settings beneath them are driven here.
     /// </summary>
     public class EcuxxxxTests : CanTestBase
     {
