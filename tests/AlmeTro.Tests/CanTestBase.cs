@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using AlmeTro.CanCommunication;
 using AlmeTro.Infrastructure;
 using canlibCLSNET;
@@ -42,6 +43,21 @@ namespace AlmeTro.Tests
         protected static void Reply(int id, params byte[] data)
         {
             Canlib.Receive(id, data, data.Length, id > 0x7FF ? 4 : 2);
+        }
+
+        /// <summary>Polls until the condition holds, for at most 15 s (a loaded machine runs the workers late).</summary>
+        protected static bool WaitFor(Func<bool> condition)
+        {
+            for (var end = DateTime.UtcNow.AddSeconds(15); !condition() && DateTime.UtcNow < end; )
+                System.Threading.Thread.Sleep(10);
+            return condition();
+        }
+
+        /// <summary>One line of an Intel-HEX firmware file.</summary>
+        protected static string HexRecord(int type, int address, params byte[] data)
+        {
+            var bytes = new[] { (byte)data.Length, (byte)(address >> 8), (byte)address, (byte)type }.Concat(data).ToArray();
+            return ":" + BitConverter.ToString(bytes).Replace("-", "") + ((-bytes.Sum(b => b)) & 0xFF).ToString("X2") + "\r\n";
         }
 
         public void Dispose()

@@ -242,14 +242,6 @@ namespace AlmeTro.Tests
             Assert.False(other.Online);
         }
 
-        private static string HexRecord(int type, int address, params byte[] data)
-        {
-            var bytes = new List<byte> { (byte)data.Length, (byte)(address >> 8), (byte)address, (byte)type };
-            bytes.AddRange(data);
-            bytes.Add((byte)-bytes.Sum(b => b));
-            return ":" + string.Concat(bytes.Select(b => b.ToString("X2"))) + "\r\n";
-        }
-
         [Fact]
         public void FirmwareDownloadSendsTheBlockAtItsAddressThenChecksumAndReset()
         {
@@ -332,8 +324,7 @@ namespace AlmeTro.Tests
 
             Assert.True(device.LogOnMonitor(true, ref status));
             Reply(0x18FECA00 | Can.J1939Address, 0x04, 0xFF, 0x08, 0xF0, 0xE3, 0x02, 0xFF, 0xFF);   // SPN 520200, FMI 3
-            for (DateTime end = DateTime.Now.AddSeconds(15); string.IsNullOrEmpty(bar.FaultDescription) && DateTime.Now < end; )
-                System.Threading.Thread.Sleep(10);
+            WaitFor(() => !string.IsNullOrEmpty(bar.FaultDescription));
 
             Assert.True(bar.FaultInfo.Fault);
             Assert.Equal(520200, bar.FaultInfo.spn);

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using AlmeTro.Modules.Ecuxxxx.Device;
 using AlmeTro.Modules.Ecuxxxx.Screens;
 using AlmeTro.Modules.Ecuxxxx.Screens.Configuration;
@@ -72,12 +71,6 @@ namespace AlmeTro.Tests
                 Reply(0x580 + Node, r);
             };
             return od;
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 750 && !condition(); i++) Thread.Sleep(20);
-            Assert.True(condition());
         }
 
         [Fact]
@@ -248,7 +241,7 @@ namespace AlmeTro.Tests
 
             Reply(0x18FECA00 | Ecu, 0x04, 0xFF, 158, 0, 3, 1, 0xFF, 0xFF);    // SPN 158, FMI 3, once
 
-            WaitFor(() => active.ActiveFaults?.FirstOrDefault()?.SPN == 158 && status.FaultDescription != null);
+            Assert.True(WaitFor(() => active.ActiveFaults?.FirstOrDefault()?.SPN == 158 && status.FaultDescription != null));
             var fault = active.ActiveFaults[0];
             Assert.Equal((158u, "Keyswitch battery potential", (byte)3, "Voltage above normal, or shorted to high source", (byte)1),
                          (fault.SPN, fault.SpnDescription, fault.FMI, fault.FmiDescription, fault.Occ));
@@ -257,7 +250,7 @@ namespace AlmeTro.Tests
 
             device.LogOff();
             Assert.Equal(string.Empty, status.FaultDescription);
-            WaitFor(() => active.ActiveFaults == null);                // the listener has ended
+            Assert.True(WaitFor(() => active.ActiveFaults == null));    // the listener has ended
         }
 
         [Fact]
@@ -269,13 +262,13 @@ namespace AlmeTro.Tests
             active.DM1_Response = 1;
 
             active.ActiveFaultsScreenHandler(true);
-            WaitFor(() => active.ActiveFaults != null && active.ActiveFaults.Count >= 445);
+            Assert.True(WaitFor(() => active.ActiveFaults != null && active.ActiveFaults.Count >= 445));
             var fault = active.ActiveFaults[444];
             active.ActiveFaultsScreenIsVisible = false;
 
             Assert.Equal((520192u, "Pump overheated", (byte)5, "Current below normal or open circuit", (byte)2),
                          (fault.SPN, fault.SpnDescription, fault.FMI, fault.FmiDescription, fault.Occ));
-            WaitFor(() => active.ActiveFaults == null);                // the listener has ended
+            Assert.True(WaitFor(() => active.ActiveFaults == null));    // the listener has ended
         }
 
         [Fact]
@@ -303,7 +296,7 @@ namespace AlmeTro.Tests
             string message = "";
             Assert.True(device.LogOnMonitor(true, ref message));
 
-            WaitFor(() => history.FaultHistory.Count == 2);
+            Assert.True(WaitFor(() => history.FaultHistory.Count == 2));
             Assert.Equal(new[] { "Keyswitch battery potential", "Pump overheated" }, history.FaultHistory.Select(f => f.SpnDescription));
             Assert.Equal(new[] { "Voltage below normal, or shorted to low source", "Current below normal or open circuit" }, history.FaultHistory.Select(f => f.FmiDescription));
             Assert.Equal(new byte[] { 2, 7 }, history.FaultHistory.Select(f => f.Occ));
@@ -314,7 +307,7 @@ namespace AlmeTro.Tests
             Assert.Empty(history.FaultHistory);
 
             history.RefreshFaultHistoryCommand.Execute(null);
-            WaitFor(() => history.FaultHistory.Count == 1);
+            Assert.True(WaitFor(() => history.FaultHistory.Count == 1));
             Assert.Equal("No Faults", history.FaultHistory[0].SpnDescription);
             device.LogOff();
         }
@@ -337,7 +330,7 @@ namespace AlmeTro.Tests
             worker.ProgressChanged += (s, e) => device.LogOff();
 
             worker.RunWorkerAsync();
-            WaitFor(() => loggedOff > 0 && !worker.IsBusy);
+            Assert.True(WaitFor(() => loggedOff > 0 && !worker.IsBusy));
 
             Assert.Equal(1, loggedOff);
             Assert.True(device.Offline && !Can.IsConnected());

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using AlmeTro.Infrastructure.Enums;
 using AlmeTro.Infrastructure.Utilities;
 using AlmeTro.Modules.Evdr0201;
@@ -57,12 +56,6 @@ namespace AlmeTro.Tests
         }
 
         private static Parm Get(Evdr0201Project project, SPN spn) => project.Control.Single(p => p.Spn == (uint)spn);
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 1000 && !condition(); i++) Thread.Sleep(10);
-            return condition();
-        }
 
         [Fact]
         public void NewProjectHoldsEveryModuleParameterAndSurvivesSaveAndOpen()

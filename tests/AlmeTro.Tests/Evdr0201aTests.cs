@@ -202,12 +202,6 @@ namespace AlmeTro.Tests
             Assert.Equal(1u, FirmwareVersion.GetPartNumber(Can, Evdr + 1));
         }
 
-        private static string Record(int type, int address, params byte[] data)
-        {
-            var bytes = new[] { (byte)data.Length, (byte)(address >> 8), (byte)address, (byte)type }.Concat(data).ToArray();
-            return ":" + BitConverter.ToString(bytes).Replace("-", "") + ((-bytes.Sum(b => b)) & 0xFF).ToString("X2") + "\r\n";
-        }
-
         private static byte[] Bytes(int from, int count) => Enumerable.Range(from, count).Select(i => (byte)i).ToArray();
 
         private FirmwareResult Download(string hex)
@@ -228,7 +222,7 @@ namespace AlmeTro.Tests
         [Fact]
         public void FirmwareDownloadSendsTheImageChecksumAndRestart()
         {
-            string hex = Record(0, 0x0100, Bytes(1, 16)) + Record(0, 0x0110, Bytes(17, 16)) + Record(1, 0);
+            string hex = HexRecord(0, 0x0100, Bytes(1, 16)) + HexRecord(0, 0x0110, Bytes(17, 16)) + HexRecord(1, 0);
 
             Assert.Equal(FirmwareResult.OK, Download(hex));
 
@@ -242,8 +236,8 @@ namespace AlmeTro.Tests
         [Fact]
         public void FirmwareAbove64KiBGoesToTheExtendedAddresses()
         {
-            string hex = Record(4, 0, 0x00, 0x00) + Record(0, 0xFF00, Bytes(1, 16)) + Record(0, 0xFF10, Bytes(17, 16))
-                + Record(4, 0, 0x00, 0x01) + Record(0, 0x0000, Bytes(33, 16)) + Record(1, 0);
+            string hex = HexRecord(4, 0, 0x00, 0x00) + HexRecord(0, 0xFF00, Bytes(1, 16)) + HexRecord(0, 0xFF10, Bytes(17, 16))
+                + HexRecord(4, 0, 0x00, 0x01) + HexRecord(0, 0x0000, Bytes(33, 16)) + HexRecord(1, 0);
 
             Assert.Equal(FirmwareResult.OK, Download(hex));
 
