@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
-using System.Threading;
 using AlmeTro.Modules.Ecuxxxx.Device;
 using AlmeTro.Modules.Ecuxxxx.Screens;
 using AlmeTro.Modules.Ecuxxxx.Screens.Configuration;
@@ -15,11 +16,11 @@ using Xunit;
 namespace AlmeTro.Tests
 {
     /// <summary>
-    /// The ECU-xxxx module's jobs, with the responder playing a CANopen/J1939 ECU. Its ribbon,
-    /// navigation, parameters, monitor and communication view models hold WPF types (Visibility,
-    /// UserControl, the parameters screen) and the ribbon import shows the password window, so they
-    /// cannot load under Mono; the project, the device connection, the parameter exchange, the
-    /// information read, the fault decoders and the settings beneath them are driven here.
+    /// The ECU-xxxx module's jobs, with the responder playing a CANopen/J1939 ECU. Its navigation,
+    /// parameters, monitor and communication view models hold WPF types (Visibility, UserControl, the
+    /// parameters screen), so they cannot load under Mono, and the ribbon's import shows the password
+    /// window; the project, the device connection, the parameter exchange, the information read, the
+    /// fault decoders, the ribbon's heartbeat watch and the settings beneath them are driven here.
     /// </summary>
     public class EcuxxxxTests : CanTestBase
     {
@@ -72,16 +73,10 @@ namespace AlmeTro.Tests
             return od;
         }
 
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 750 && !condition(); i++) Thread.Sleep(20);
-            Assert.True(condition());
-        }
-
         [Fact]
         public void ProjectSurvivesSaveAndOpenWithItsListsAndFlags()
         {
-            string file = Path.Combine(Path.GetTempPath(), "ecuxxxx.icf");
+            using var file = new TempFile(".icf");
             project.Description.Info = "Pump controller";
             project.Security = new[] { new Entry { User = "service", Password = "1234", Level = "C" } };
             project.Control = new[] { new Parm { Index = "2000", SubIndex = "1", Include = "True", Name = "Speed limit", Hidden = "false", BusId = "0" },
@@ -111,7 +106,7 @@ namespace AlmeTro.Tests
         [Fact]
         public void ModFileFillsBusesAndControlAndMonitorParameters()
         {
-            string file = Path.Combine(Path.GetTempPath(), "ecuxxxx.mod");
+            using var file = new TempFile(".mod");
             File.WriteAllText(file,
                 "<Module><general moduleType=\"2023\"><projectName>Lift</projectName></general>" +
                 "<CANopen id=\"0\" longMessage=\"true\" shortMessage=\"false\" CANopenActive=\"true\" heartbeat=\"100\" nodeId=\"5\" baudRate=\"250\" nodeIdFromFlash=\"false\" />" +
@@ -247,7 +242,7 @@ namespace AlmeTro.Tests
 
             Reply(0x18FECA00 | Ecu, 0x04, 0xFF, 158, 0, 3, 1, 0xFF, 0xFF);    // SPN 158, FMI 3, once
 
-            WaitFor(() => active.ActiveFaults?.FirstOrDefault()?.SPN == 158 && status.FaultDescription != null);
+            Assert.True(WaitFor(() => active.ActiveFaults?.FirstOrDefault()?.SPN == 158 && status.FaultDescription != null));
             var fault = active.ActiveFaults[0];
             Assert.Equal((158u, "Keyswitch battery potential", (byte)3, "Voltage above normal, or shorted to high source", (byte)1),
                          (fault.SPN, fault.SpnDescription, fault.FMI, fault.FmiDescription, fault.Occ));
@@ -256,7 +251,7 @@ namespace AlmeTro.Tests
 
             device.LogOff();
             Assert.Equal(string.Empty, status.FaultDescription);
-            Thread.Sleep(200);
+            Assert.True(WaitFor(() => active.ActiveFaults == null));    // the listener has ended
         }
 
         [Fact]
@@ -268,13 +263,13 @@ namespace AlmeTro.Tests
             active.DM1_Response = 1;
 
             active.ActiveFaultsScreenHandler(true);
-            WaitFor(() => active.ActiveFaults != null && active.ActiveFaults.Count >= 445);
+            Assert.True(WaitFor(() => active.ActiveFaults != null && active.ActiveFaults.Count >= 445));
             var fault = active.ActiveFaults[444];
             active.ActiveFaultsScreenIsVisible = false;
 
             Assert.Equal((520192u, "Pump overheated", (byte)5, "Current below normal or open circuit", (byte)2),
                          (fault.SPN, fault.SpnDescription, fault.FMI, fault.FmiDescription, fault.Occ));
-            Thread.Sleep(200);
+            Assert.True(WaitFor(() => active.ActiveFaults == null));    // the listener has ended
         }
 
         [Fact]
@@ -302,7 +297,7 @@ namespace AlmeTro.Tests
             string message = "";
             Assert.True(device.LogOnMonitor(true, ref message));
 
-            WaitFor(() => history.FaultHistory.Count == 2);
+            Assert.True(WaitFor(() => history.FaultHistory.Count == 2));
             Assert.Equal(new[] { "Keyswitch battery potential", "Pump overheated" }, history.FaultHistory.Select(f => f.SpnDescription));
             Assert.Equal(new[] { "Voltage below normal, or shorted to low source", "Current below normal or open circuit" }, history.FaultHistory.Select(f => f.FmiDescription));
             Assert.Equal(new byte[] { 2, 7 }, history.FaultHistory.Select(f => f.Occ));
@@ -313,7 +308,7 @@ namespace AlmeTro.Tests
             Assert.Empty(history.FaultHistory);
 
             history.RefreshFaultHistoryCommand.Execute(null);
-            WaitFor(() => history.FaultHistory.Count == 1);
+            Assert.True(WaitFor(() => history.FaultHistory.Count == 1));
             Assert.Equal("No Faults", history.FaultHistory[0].SpnDescription);
             device.LogOff();
         }
@@ -321,24 +316,23 @@ namespace AlmeTro.Tests
         [Fact]
         public void LostHeartbeatIsReportedForTheLogOff()
         {
-            // The ribbon's heartbeat worker logs off when HeartbeatCheck turns negative.
+            // The ribbon's own heartbeat worker loop runs here; its report handler logs off and then
+            // shows a MessageBox, so the worker reports to the log-off alone.
             var device = new EcuxxxxDeviceInfo(project, Can);
             int loggedOff = 0;
             device.LoggedOff += (s, e) => loggedOff++;
             string message = "";
             Assert.True(device.LogOnMonitor(true, ref message));
             Reply(0x700 + Node, 0x05);
+            var ribbon = new RibbonTabViewModel { ModuleCommunication = Can };
+            var worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+            typeof(RibbonTabViewModel).GetField("_HeartbeatCheck", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ribbon, worker);
+            worker.DoWork += (DoWorkEventHandler)Delegate.CreateDelegate(typeof(DoWorkEventHandler), ribbon, "HeartbeatWork");
+            worker.ProgressChanged += (s, e) => device.LogOff();
 
-            int result = 0;
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (result >= 0 && watch.ElapsedMilliseconds < 10000)
-            {
-                Thread.Sleep(30);
-                result = Can.HeartbeatCheck(Can.CanNodeId, Can.IsConnected());
-            }
-            Assert.True(result < 0);
+            worker.RunWorkerAsync();
+            Assert.True(WaitFor(() => loggedOff > 0 && !worker.IsBusy));
 
-            device.LogOff();
             Assert.Equal(1, loggedOff);
             Assert.True(device.Offline && !Can.IsConnected());
         }

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using AlmeTro.Infrastructure.Enums;
 using AlmeTro.Infrastructure.Utilities;
 using AlmeTro.Modules.Evdr0201;
@@ -58,16 +57,10 @@ namespace AlmeTro.Tests
 
         private static Parm Get(Evdr0201Project project, SPN spn) => project.Control.Single(p => p.Spn == (uint)spn);
 
-        private static bool WaitFor(Func<bool> condition)
-        {
-            for (int i = 0; i < 1000 && !condition(); i++) Thread.Sleep(10);
-            return condition();
-        }
-
         [Fact]
         public void NewProjectHoldsEveryModuleParameterAndSurvivesSaveAndOpen()
         {
-            string file = Path.Combine(Path.GetTempPath(), "evdr0201.icf");
+            using var file = new TempFile(".icf");
             var project = NewProject();
             Assert.False(project.ProjectChanged);
             foreach (SPN spn in Enum.GetValues(typeof(SPN)))
@@ -219,7 +212,7 @@ namespace AlmeTro.Tests
         public void FirmwareFromAnSRecordFileIsDownloadedInOneBlock()
         {
             byte[] image = Enumerable.Range(1, 48).Select(i => (byte)i).ToArray();
-            string file = Path.Combine(Path.GetTempPath(), "evdr0201.hex");
+            using var file = new TempFile(".hex");
             File.WriteAllText(file, SRecord(0, 0, 0x48, 0x44, 0x52) + SRecord(1, 0x1000, image.Take(16).ToArray())
                 + SRecord(1, 0x1010, image.Skip(16).Take(16).ToArray()) + SRecord(1, 0x1020, image.Skip(32).ToArray()) + SRecord(9, 0));
             var block = new List<byte>();

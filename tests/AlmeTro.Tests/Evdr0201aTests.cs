@@ -82,20 +82,13 @@ namespace AlmeTro.Tests
 
         private Parm Control(SPN spn) => _Project.Control.Single(p => p.Spn == (uint)spn);
 
-        private string TempFile(string name, string content = null)
-        {
-            string file = Path.Combine(Path.GetTempPath(), name);
-            if (content != null) File.WriteAllText(file, content);
-            return file;
-        }
-
         [Fact]
         public void ProjectSurvivesSaveAsThenSaveAndTracksChanges()
         {
             // The Open view model derives from a base whose members return WPF types (RibbonTab), so it
             // cannot load under Mono; its save as (name and ProjectFile from the path) then save
             // (to ProjectFile) are done here on the project it holds.
-            string file = TempFile("evdr0201a.icf");
+            using var file = new TempFile(".icf");
             Control(SPN.AOutputRampUp).DefaultValue = 150;
             _Project.General.Info.ProjectName = Path.GetFileNameWithoutExtension(file);
             _Project.ProjectFile = file;
@@ -108,7 +101,7 @@ namespace AlmeTro.Tests
             opened.DeserializeFromFile(file);
 
             Assert.Equal("EVDR-0201A", opened.General.Info.ModuleType);
-            Assert.Equal("evdr0201a", opened.General.Info.ProjectName);
+            Assert.Equal(Path.GetFileNameWithoutExtension(file), opened.General.Info.ProjectName);
             Assert.Equal(61, opened.Control.Length);
             Assert.Equal(3, opened.Monitor.Length);
             Assert.Equal(150, opened.Control.Single(p => p.Spn == (uint)SPN.AOutputRampUp).DefaultValue);
@@ -209,19 +202,14 @@ namespace AlmeTro.Tests
             Assert.Equal(1u, FirmwareVersion.GetPartNumber(Can, Evdr + 1));
         }
 
-        private static string Record(int type, int address, params byte[] data)
-        {
-            var bytes = new[] { (byte)data.Length, (byte)(address >> 8), (byte)address, (byte)type }.Concat(data).ToArray();
-            return ":" + BitConverter.ToString(bytes).Replace("-", "") + ((-bytes.Sum(b => b)) & 0xFF).ToString("X2") + "\r\n";
-        }
-
         private static byte[] Bytes(int from, int count) => Enumerable.Range(from, count).Select(i => (byte)i).ToArray();
 
         private FirmwareResult Download(string hex)
         {
             Assert.True(Can.Enable());
             var firmware = new FirmwareData(Can);
-            Assert.True(firmware.ReadFromFile(TempFile("evdr0201a.hex", hex)));
+            using var file = new TempFile(".hex", hex);
+            Assert.True(firmware.ReadFromFile(file));
             Assert.Equal(FirmwareResult.OK, firmware.PrepareDownload());
             FirmwareResult result;
             int percent;
@@ -234,7 +222,7 @@ namespace AlmeTro.Tests
         [Fact]
         public void FirmwareDownloadSendsTheImageChecksumAndRestart()
         {
-            string hex = Record(0, 0x0100, Bytes(1, 16)) + Record(0, 0x0110, Bytes(17, 16)) + Record(1, 0);
+            string hex = HexRecord(0, 0x0100, Bytes(1, 16)) + HexRecord(0, 0x0110, Bytes(17, 16)) + HexRecord(1, 0);
 
             Assert.Equal(FirmwareResult.OK, Download(hex));
 
@@ -248,8 +236,8 @@ namespace AlmeTro.Tests
         [Fact]
         public void FirmwareAbove64KiBGoesToTheExtendedAddresses()
         {
-            string hex = Record(4, 0, 0x00, 0x00) + Record(0, 0xFF00, Bytes(1, 16)) + Record(0, 0xFF10, Bytes(17, 16))
-                + Record(4, 0, 0x00, 0x01) + Record(0, 0x0000, Bytes(33, 16)) + Record(1, 0);
+            string hex = HexRecord(4, 0, 0x00, 0x00) + HexRecord(0, 0xFF00, Bytes(1, 16)) + HexRecord(0, 0xFF10, Bytes(17, 16))
+                + HexRecord(4, 0, 0x00, 0x01) + HexRecord(0, 0x0000, Bytes(33, 16)) + HexRecord(1, 0);
 
             Assert.Equal(FirmwareResult.OK, Download(hex));
 
