@@ -484,7 +484,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             // centers will not allow this link since that just returns the center of the shape
             // 1 B1 select 255 ---> A9 B2 select 1
             bool multipleSets = false;
-            // Only a completed manipulation with both a source connector and a target connector is
+            // Only an attaching manipulation with both a source connector and a target connector is
             // examined. Every other outcome is marked handled, which refuses the link.
             if ((e.ManipulationStatus == ManipulationStatus.Attaching) &&
                 (null != e.Connection.SourceConnectorResult) &&

@@ -861,8 +861,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             }
             else //must be Reset (which we don't use)
             {
-                // Any other action zeroes MemoryUsage, which the MemoryBar progress bar is bound
-                // to.
+                // Any other action zeroes MemoryUsage, behind the MemUsage percentage the MemoryBar
+                // shows.
                 ViewModel.MemoryUsage = 0;
                 ViewModel.MemoryBarUpdate(0);    // just clears all the boxes
             }

@@ -510,7 +510,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             {
                 if (e.ManipulationStatus == ManipulationStatus.Detaching || e.ManipulationStatus == ManipulationStatus.Moved)
                 {
-                    e.Handled = true;  // To prevent e.Handled = false (connection left in affirmation panel) when manipulation failed, canceled
+                    e.Handled = true;  // To prevent e.Handled = false (connection left in affirmation panel) when a link is detached or moved
                 }
                 else
                 {
