@@ -93,25 +93,16 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 
         public void SetUsedBlock(ushort blockID) => _blockTable.SetUsedBlock(blockID);
 
-        public void SetFreeBlock(ushort blockID)
-        {
-            _blockTable.SetFreeBlock(blockID);
-            if ((blockID & 0xFF00) == (int)InputBlockSelect.ConnectorBlock1 && (blockID & 0xFF) < Macros)
-                _blockTable.SetFreeBlock((ushort)(blockID | MacroMark));
-        }
+        public void SetFreeBlock(ushort blockID) => _blockTable.SetFreeBlock(blockID);
 
         /// <summary>
         /// Reserves the lowest free instance of the block's type and returns its index, or -1. A macro
         /// (12 connector ids each, which the loader marks as it draws their links) is free while its
-        /// block is on no diagram and no paste or drop has taken it; that reservation is kept in the
-        /// connector type's bits from MacroMark up, which no connector id reaches.
+        /// block is on no diagram.
         /// </summary>
         public int FindFreeBlock(ushort blockID) => (blockID & 0xFF00) == (int)InputBlockSelect.ConnectorBlock1
-            ? Enumerable.Range(0, Macros).Where(m => !IsShapeInDiagram((ushort)(blockID & 0xFF00 | m)) && IsBlockFree((ushort)(blockID & 0xFF00 | MacroMark | m)))
-                .Select(m => { SetUsedBlock((ushort)(blockID & 0xFF00 | MacroMark | m)); return m; }).DefaultIfEmpty(-1).First()
+            ? Enumerable.Range(0, Macros).Where(m => !IsShapeInDiagram((ushort)(blockID & 0xFF00 | m))).DefaultIfEmpty(-1).First()
             : _blockTable.FindFreeBlock(blockID);
-
-        private const int MacroMark = 0x80;
 
         private int Macros => (int)ToolboxGallery.MaxBlocks[(int)InputBlockSelect.ConnectorBlock1 >> 8] / 12;
 
