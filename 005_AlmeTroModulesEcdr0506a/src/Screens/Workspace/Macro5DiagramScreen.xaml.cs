@@ -530,7 +530,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             }
             else if (e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Detaching || e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Moved)
             {
-                // Attached, Detached and every remaining status are handled without further
+                // Detaching, Moved and every remaining status are handled without further
                 // checks.
                 e.Handled = true;
             }

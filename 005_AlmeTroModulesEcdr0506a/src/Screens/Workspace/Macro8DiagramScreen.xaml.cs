@@ -523,7 +523,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             else if ((e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Detaching) ||
                      (e.ManipulationStatus == Telerik.Windows.Diagrams.Core.ManipulationStatus.Moved))
             {
-                // Attached, Detached and every other status are handled too.
+                // Detaching, Moved and every other status are handled too.
                 e.Handled = true;
             }
             else

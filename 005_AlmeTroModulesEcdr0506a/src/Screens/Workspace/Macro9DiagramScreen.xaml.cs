@@ -475,7 +475,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             }
             else if (e.ManipulationStatus == ManipulationStatus.Detaching || e.ManipulationStatus == ManipulationStatus.Moved)
             {
-                // Attached and Detached are also marked handled, so only the Attaching path above
+                // Detaching and Moved are also marked handled, so only the Attaching path above
                 // can add a link to the view model.
                 e.Handled = true;
             }

@@ -537,7 +537,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             else if ((e.ManipulationStatus == ManipulationStatus.Detaching) ||
                 (e.ManipulationStatus == ManipulationStatus.Moved))
             {
-                // All other statuses, Attached and Detached included, are handled, so the only
+                // All other statuses, Detaching and Moved included, are handled, so the only
                 // link accepted is the one selectInput has already recorded.
                 e.Handled = true;
             }
