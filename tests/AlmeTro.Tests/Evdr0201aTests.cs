@@ -264,11 +264,12 @@ namespace AlmeTro.Tests
         [Fact]
         public void OutputFrequencyIsCheckedInHertz()
         {
+            // The limits (40-400) are in Hz: the device keeps tens of Hz in one byte (default 20 = 200 Hz).
             var output = new OutputSettingsViewModel { ProjectData = _Project };
 
-            output.AOutputFrequency = 1000;
-            Assert.Equal(100, Control(SPN.AOutputFrequency).DefaultValue);
-            Assert.Throws<ArgumentException>(() => output.BOutputFrequency = 200);
+            output.AOutputFrequency = 300;
+            Assert.Equal(30, Control(SPN.AOutputFrequency).DefaultValue);
+            Assert.Throws<ArgumentException>(() => output.BOutputFrequency = 1000);
         }
 
         [Fact]

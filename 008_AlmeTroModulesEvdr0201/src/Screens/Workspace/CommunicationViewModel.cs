@@ -281,9 +281,9 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
             if (e.Cancelled)
                 SearchResultsProgressText = Evdr0201Text.CommScreen_SearchStopped;
             else if (e.Error != null)
-                SearchResultsProgressText = Evdr0201Text.CommScreen_SearchFailed;
+                SearchResultsProgressText = string.Format(Evdr0201Text.CommScreen_SearchFailed, ModuleCommunication.Device);
             else
-                SearchResultsProgressText = Evdr0201Text.CommScreen_SearchComplete;
+                SearchResultsProgressText = string.Format(Evdr0201Text.CommScreen_SearchComplete, SearchResults.Count);
 
             CommandManager.InvalidateRequerySuggested();
             DeviceInfo.LogOff();

@@ -23,7 +23,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
 				Parm af_frequency = GetAndMonitorParameter(SPN.AOutputFrequency, "AOutputFrequency");
 				if (af_frequency != null)
 				{
-					CheckLimits(value, af_frequency.LowLimit * 10, af_frequency.HighLimit * 10);
+					CheckLimits(value, af_frequency.LowLimit, af_frequency.HighLimit);
 					af_frequency.DefaultValue = value / 10;
 				}
 			}
@@ -83,7 +83,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
 				Parm bf_frequency = GetAndMonitorParameter(SPN.BOutputFrequency, "BOutputFrequency");
 				if (bf_frequency != null)
 				{
-					CheckLimits(value, bf_frequency.LowLimit * 10, bf_frequency.HighLimit * 10);
+					CheckLimits(value, bf_frequency.LowLimit, bf_frequency.HighLimit);
 					bf_frequency.DefaultValue = value / 10;
 				}
 			}
