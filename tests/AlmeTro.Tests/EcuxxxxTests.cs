@@ -101,6 +101,8 @@ namespace AlmeTro.Tests
             Assert.False(opened.ProjectChanged);
             opened.Control[1].Include = "True";
             Assert.True(opened.ProjectChanged);
+            opened.CreateNewProject();
+            Assert.False(opened.ProjectChanged);
         }
 
         [Fact]

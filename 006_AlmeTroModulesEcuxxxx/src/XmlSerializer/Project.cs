@@ -185,6 +185,7 @@ namespace AlmeTro.Modules.Ecuxxxx.XmlSerializer
             this.CANOpenData = new[] { new CANopen { Baud = 250, NodeId = 1} };
             this.J1939Data = new J1939Data { J1939Info = new J1939Info { id = 0, SA = 0x22} };
             this.ProprietaryFaults = new ProprietaryFault[0];
+            this.ProjectChanged = false;
             this.AddChangeListeners();
             DmcObject.Log.Trace("New project created");
         }
