@@ -1,5 +1,23 @@
 namespace AlmeTro.Modules.Ecdr0506a.Enums
 {
+#if false // the enum stands in InputConfigurationMode.2.cs with the numbering every caller writes
+    public enum InputConfigurationMode
+    {
+        ZeroToFiveVolts = 0,
+        ZeroToTenVolts = 1,
+        ZeroToTwentyMilliamps = 2,
+        ZeroToSixKOhms = 3,
+        ERT120Input = 4,
+        DigitalInputPullCenter = 5,
+        PwmInputSinking = 6,
+        PwmInputSourcing = 7,
+        FrequencyInputSinking = 8,
+        FrequencyInputSourcing = 9,
+        DigitalInputPullUp = 10,
+        DigitalInputPullDown = 11,
+    }
+#endif
+
     public static class InputTypeExtensions
     {
         public static InputType ToUiType(this InputConfigurationMode value)
