@@ -5,23 +5,13 @@ namespace System.Windows.Interactivity
     {
         protected DependencyObject AssociatedObject { get; private set; }
 
-        public void Attach(DependencyObject dependencyObject)
+        internal void Attach(DependencyObject dependencyObject)
         {
             this.AssociatedObject = dependencyObject;
             this.OnAttached();
         }
 
-        public void Detach()
-        {
-            this.OnDetaching();
-            this.AssociatedObject = null;
-        }
-
         protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
         {
         }
     }

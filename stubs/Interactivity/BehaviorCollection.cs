@@ -17,11 +17,5 @@ namespace System.Windows.Interactivity
             base.InsertItem(index, item);
             item.Attach(this.owner);
         }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Detach();
-            base.RemoveItem(index);
-        }
     }
 }

@@ -20,12 +20,6 @@ namespace AlmeTro.Infrastructure.Behaviors
             DataObject.AddPastingHandler(AssociatedObject, OnPasting);
         }
 
-        protected override void OnDetaching()
-        {
-            AssociatedObject.PreviewTextInput -= OnPreviewTextInput;
-            DataObject.RemovePastingHandler(AssociatedObject, OnPasting);
-        }
-
         private void OnPreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             e.Handled = !IsAllowed(e.Text);

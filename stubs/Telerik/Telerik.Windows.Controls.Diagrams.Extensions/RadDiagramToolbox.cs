@@ -1,5 +1,5 @@
 // Stands in for Telerik UI for WPF's RadDiagramToolbox: a plain WPF items control; dragging one of its entries (whose
-// DataContext is a shape, or has a Shape) onto a RadDiagram drops a copy of that shape (DiagramDropInfo).
+// DataContext has a Shape) onto a RadDiagram drops a copy of that shape (DiagramDropInfo).
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -29,7 +29,7 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions
 
             this.dragStart = null;
             var context = ((e.OriginalSource as FrameworkElement)?.DataContext);
-            var shape = context as IShape ?? context?.GetType().GetProperty("Shape")?.GetValue(context) as IShape;
+            var shape = context?.GetType().GetProperty("Shape")?.GetValue(context) as IShape;
             if (shape != null)
             {
                 var info = SerializationService.Default.SerializeItems(new IDiagramItem[] { shape });

@@ -1,5 +1,5 @@
 // Stands in for Telerik UI for WPF's SettingsPane: the content a diagram opens for one item. Each time the diagram
-// opens it, every editor inside (an element with SettingsPaneView.EditorPropertyName) is shown that property of the
+// opens it, every editor inside (a ContentPresenter with SettingsPaneView.EditorPropertyName) is shown that property of the
 // item and announced to the diagram through SettingsPaneView.RegisterEditorEvent.
 using System.Linq;
 using System.Windows;
@@ -12,12 +12,6 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions
     {
         public static readonly DependencyProperty DiagramProperty = DependencyProperty.Register(
             "Diagram", typeof(RadDiagram), typeof(SettingsPane), new PropertyMetadata(null, OnDiagramChanged));
-
-        public static readonly DependencyProperty SettingsPaneViewWidthProperty = DependencyProperty.Register(
-            "SettingsPaneViewWidth", typeof(double), typeof(SettingsPane), new PropertyMetadata(double.NaN, (d, e) => ((SettingsPane)d).Width = (double)e.NewValue));
-
-        public static readonly DependencyProperty SettingsPaneViewHeightProperty = DependencyProperty.Register(
-            "SettingsPaneViewHeight", typeof(double), typeof(SettingsPane), new PropertyMetadata(double.NaN, (d, e) => ((SettingsPane)d).Height = (double)e.NewValue));
 
         public SettingsPane()
         {
@@ -36,14 +30,14 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions
 
         public double SettingsPaneViewWidth
         {
-            get { return (double)this.GetValue(SettingsPaneViewWidthProperty); }
-            set { this.SetValue(SettingsPaneViewWidthProperty, value); }
+            get { return this.Width; }
+            set { this.Width = value; }
         }
 
         public double SettingsPaneViewHeight
         {
-            get { return (double)this.GetValue(SettingsPaneViewHeightProperty); }
-            set { this.SetValue(SettingsPaneViewHeightProperty, value); }
+            get { return this.Height; }
+            set { this.Height = value; }
         }
 
         private static void OnDiagramChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -75,23 +69,10 @@ namespace Telerik.Windows.Controls.Diagrams.Extensions
                 return;
             }
 
-            foreach (var editor in Editors(this))
+            foreach (var editor in Editors(this).OfType<ContentPresenter>())
             {
-                var value = item.GetType().GetProperty(SettingsPaneView.GetEditorPropertyName(editor))?.GetValue(item);
-                var presenter = editor as ContentPresenter;
-                if (presenter != null)
-                {
-                    presenter.Content = null;
-                    presenter.Content = value;
-                }
-
-                var control = editor as ContentControl;
-                if (control != null)
-                {
-                    control.Content = null;
-                    control.Content = value;
-                }
-
+                editor.Content = null;
+                editor.Content = item.GetType().GetProperty(SettingsPaneView.GetEditorPropertyName(editor))?.GetValue(item);
                 this.Diagram.RaiseEvent(new RadRoutedEventArgs(SettingsPaneView.RegisterEditorEvent, editor));
             }
         }

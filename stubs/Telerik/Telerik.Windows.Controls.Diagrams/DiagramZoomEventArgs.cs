@@ -3,11 +3,5 @@ namespace Telerik.Windows.Controls.Diagrams
 {
     public class DiagramZoomEventArgs : RadRoutedEventArgs
     {
-        public DiagramZoomEventArgs(double targetZoom)
-        {
-            this.TargetZoom = targetZoom;
-        }
-
-        public double TargetZoom { get; }
     }
 }

@@ -39,8 +39,6 @@ namespace Telerik.Windows.Controls
                 DiagramCommands.Delete,
                 (s, e) => ((RadDiagram)s).OnDeleteCommandExecutedOverride(s, e),
                 (s, e) => ((RadDiagram)s).OnCanExecuteDeleteCommandOverride(s, e)));
-            CommandManager.RegisterClassCommandBinding(typeof(RadDiagram), new CommandBinding(DiagramCommands.Copy, (s, e) => ((RadDiagram)s).Copy()));
-            CommandManager.RegisterClassCommandBinding(typeof(RadDiagram), new CommandBinding(DiagramCommands.Paste, (s, e) => ((RadDiagram)s).Paste()));
         }
 
         public RadDiagram()
@@ -95,12 +93,6 @@ namespace Telerik.Windows.Controls
 
         public int SnapY { get; set; } = 20;
 
-        public double Zoom
-        {
-            get { return this.zoom.ScaleX; }
-            set { this.zoom.ScaleX = this.zoom.ScaleY = value; }
-        }
-
         public IUndoRedoService UndoRedoService { get; } = new UndoRedoService();
 
         public IRoutingService RoutingService { get; } = new RoutingService();
@@ -110,7 +102,7 @@ namespace Telerik.Windows.Controls
             get { return this; }
         }
 
-        public IGraphSource GraphSource { get; set; }
+        public IGraphSource GraphSource { get; }
 
         public IShape AddShape(object shape, Point? position = null, bool useUndoRedo = true)
         {
@@ -337,11 +329,11 @@ namespace Telerik.Windows.Controls
         protected override void OnPreviewMouseWheel(MouseWheelEventArgs e)
         {
             base.OnPreviewMouseWheel(e);
-            var args = new DiagramZoomEventArgs(this.Zoom * (e.Delta > 0 ? 1.1 : 1 / 1.1));
+            var args = new DiagramZoomEventArgs();
             this.PreviewZoom?.Invoke(this, args);
             if (!args.Handled)
             {
-                this.Zoom = args.TargetZoom;
+                this.zoom.ScaleX = this.zoom.ScaleY = this.zoom.ScaleX * (e.Delta > 0 ? 1.1 : 1 / 1.1);
                 e.Handled = true;
             }
         }

@@ -22,11 +22,6 @@ namespace Telerik.Windows.Controls
             get { return this.Source?.Connectors[this.SourceConnectorPosition]; }
         }
 
-        public IConnector TargetConnectorResult
-        {
-            get { return this.Target?.Connectors[this.TargetConnectorPosition]; }
-        }
-
         public ObservableCollection<Point> ManipulationPoints { get; } = new ObservableCollection<Point>();
 
         public void Attach(IConnector source = null, IConnector target = null)
@@ -67,12 +62,13 @@ namespace Telerik.Windows.Controls
         {
             var source = this.Source as RadDiagramShapeBase;
             var target = this.Target as RadDiagramShapeBase;
-            if (source != null && target != null && this.SourceConnectorResult != null && this.TargetConnectorResult != null)
+            var targetConnector = target?.Connectors[this.TargetConnectorPosition];
+            if (source != null && this.SourceConnectorResult != null && targetConnector != null)
             {
                 drawingContext.DrawLine(
                     new Pen(this.IsSelected ? Brushes.Blue : this.Stroke, this.StrokeThickness),
                     source.ConnectorPoint(this.SourceConnectorResult),
-                    target.ConnectorPoint(this.TargetConnectorResult));
+                    target.ConnectorPoint(targetConnector));
             }
         }
     }

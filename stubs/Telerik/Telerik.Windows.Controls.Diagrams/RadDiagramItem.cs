@@ -78,25 +78,12 @@ namespace Telerik.Windows.Controls
             var info = new SerializationInfo(this.GetType().Name);
             info["Id"] = this.Id;
             info["Position"] = this.Position.ToString(CultureInfo.InvariantCulture);
-            if (this.Content is string)
-            {
-                info["Content"] = this.Content;
-            }
-
             return info;
         }
 
         public virtual void Deserialize(SerializationInfo info)
         {
-            if (info["Position"] != null)
-            {
-                this.Position = Point.Parse((string)info["Position"]);
-            }
-
-            if (info["Content"] != null)
-            {
-                this.Content = info["Content"];
-            }
+            this.Position = Point.Parse((string)info["Position"]);
         }
 
         private static void OnPositionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

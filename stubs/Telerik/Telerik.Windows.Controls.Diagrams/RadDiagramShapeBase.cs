@@ -73,8 +73,8 @@ namespace Telerik.Windows.Controls
         public override void Deserialize(SerializationInfo info)
         {
             base.Deserialize(info);
-            this.Width = double.Parse((string)info["Width"] ?? "NaN", CultureInfo.InvariantCulture);
-            this.Height = double.Parse((string)info["Height"] ?? "NaN", CultureInfo.InvariantCulture);
+            this.Width = double.Parse((string)info["Width"], CultureInfo.InvariantCulture);
+            this.Height = double.Parse((string)info["Height"], CultureInfo.InvariantCulture);
             this.Connectors.Clear();
             foreach (var element in info.Element.Elements("Connector"))
             {

@@ -6,6 +6,6 @@ namespace Telerik.Windows.Controls
 {
     public class GridViewGroupedEventArgs : EventArgs
     {
-        public GroupingEventAction Action { get; set; }
+        public object Action { get; }
     }
 }

@@ -8,11 +8,7 @@ namespace Telerik.Windows.DragDrop
         public static void AddDropHandler(DependencyObject element, DragEventHandler handler)
         {
             ((UIElement)element).AddHandler(UIElement.DropEvent, new System.Windows.DragEventHandler((s, e) =>
-            {
-                var args = new DragEventArgs(e.RoutedEvent, e.Source, e.Data);
-                handler(s, args);
-                e.Handled |= args.Handled;
-            }), true);
+                handler(s, new DragEventArgs(e.RoutedEvent, e.Source, e.Data))), true);
         }
     }
 }

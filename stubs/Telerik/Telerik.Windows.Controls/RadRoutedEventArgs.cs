@@ -9,11 +9,6 @@ namespace Telerik.Windows
         {
         }
 
-        public RadRoutedEventArgs(RoutedEvent routedEvent)
-            : base(routedEvent)
-        {
-        }
-
         public RadRoutedEventArgs(RoutedEvent routedEvent, object source)
             : base(routedEvent, source)
         {

@@ -1,7 +1,6 @@
-// Stands in for Telerik UI for WPF's CompositeCommand: runs its commands in order, undoes them in reverse.
+// Stands in for Telerik UI for WPF's CompositeCommand: runs its commands in order (the stand-in keeps no undo history).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Input;
 
 namespace Telerik.Windows.Diagrams.Core
@@ -29,12 +28,6 @@ namespace Telerik.Windows.Diagrams.Core
         {
             base.Execute(parameter);
             this.commands.ForEach(c => c.Execute(parameter));
-        }
-
-        public override void Undo(object parameter)
-        {
-            this.commands.OfType<UndoableDelegateCommand>().Reverse().ToList().ForEach(c => c.Undo(parameter));
-            base.Undo(parameter);
         }
     }
 }

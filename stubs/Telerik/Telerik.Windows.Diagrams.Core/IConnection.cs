@@ -16,8 +16,6 @@ namespace Telerik.Windows.Diagrams.Core
 
         IConnector SourceConnectorResult { get; }
 
-        IConnector TargetConnectorResult { get; }
-
         ObservableCollection<Point> ManipulationPoints { get; }
 
         void Attach(IConnector source = null, IConnector target = null);

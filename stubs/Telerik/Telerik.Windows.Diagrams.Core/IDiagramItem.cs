@@ -5,8 +5,6 @@ namespace Telerik.Windows.Diagrams.Core
 {
     public interface IDiagramItem
     {
-        object Content { get; set; }
-
         bool IsSelected { get; set; }
 
         Point Position { get; set; }

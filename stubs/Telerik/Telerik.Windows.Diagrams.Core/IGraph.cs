@@ -1,10 +1,7 @@
-// Stands in for Telerik UI for WPF's IGraph: a diagram's shapes and connections.
+// Stands in for Telerik UI for WPF's IGraph: a diagram, as a router is given it.
 namespace Telerik.Windows.Diagrams.Core
 {
     public interface IGraph
     {
-        ShapeCollection Shapes { get; }
-
-        ConnectionCollection Connections { get; }
     }
 }

@@ -3,10 +3,6 @@ namespace Telerik.Windows.Diagrams.Core
 {
     public interface IShape : IContainerChild
     {
-        double Width { get; set; }
-
-        double Height { get; set; }
-
         ConnectorCollection Connectors { get; }
     }
 }

@@ -14,12 +14,7 @@ namespace Telerik.Windows.Diagrams.Core
 
         public event EventHandler<SerializationEventArgs<IDiagramItem>> ItemSerializing;
 
-        public SerializationInfo SerializeItems(IEnumerable<IDiagramItem> items)
-        {
-            return this.SerializeItems(items, null);
-        }
-
-        internal SerializationInfo SerializeItems(IEnumerable<IDiagramItem> items, Action<IDiagramItem, SerializationInfo> serialized)
+        internal SerializationInfo SerializeItems(IEnumerable<IDiagramItem> items, Action<IDiagramItem, SerializationInfo> serialized = null)
         {
             var shapes = new XElement("Shapes");
             var connections = new XElement("Connections");

@@ -1,4 +1,5 @@
-// Stands in for Telerik UI for WPF's UndoableDelegateCommand: a named command with its undo action.
+// Stands in for Telerik UI for WPF's UndoableDelegateCommand: a named command that runs its action (the stand-in keeps
+// no undo history, so the undo action is never run).
 using System;
 using System.Windows.Input;
 
@@ -7,14 +8,10 @@ namespace Telerik.Windows.Diagrams.Core
     public class UndoableDelegateCommand : ICommand
     {
         private readonly Action<object> execute;
-        private readonly Action<object> undo;
-        private readonly Predicate<object> canExecute;
 
         public UndoableDelegateCommand(string name, Action<object> execute, Action<object> undo, Predicate<object> canExecute = null)
         {
             this.execute = execute;
-            this.undo = undo;
-            this.canExecute = canExecute;
         }
 
         public event EventHandler CanExecuteChanged
@@ -25,7 +22,7 @@ namespace Telerik.Windows.Diagrams.Core
 
         public bool CanExecute(object parameter)
         {
-            return this.canExecute == null || this.canExecute(parameter);
+            return true;
         }
 
         public void Execute()
@@ -33,19 +30,9 @@ namespace Telerik.Windows.Diagrams.Core
             this.Execute(null);
         }
 
-        public void Undo()
-        {
-            this.Undo(null);
-        }
-
         public virtual void Execute(object parameter)
         {
             this.execute?.Invoke(parameter);
-        }
-
-        public virtual void Undo(object parameter)
-        {
-            this.undo?.Invoke(parameter);
         }
     }
 }
