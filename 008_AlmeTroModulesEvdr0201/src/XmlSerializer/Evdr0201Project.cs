@@ -86,100 +86,56 @@ namespace AlmeTro.Modules.Evdr0201.XmlSerializer
                 };
             this.Control = new Parm[]
                 {
-                    new Parm() { DefaultValue = 34, HighLimit = 240, LowLimit = 1, DataType = 5, Spn = (uint)SPN.SA}, //250
-                    new Parm() { DefaultValue = 3, HighLimit = 3, LowLimit = 2, DataType = 5, Spn = (uint)SPN.Amounttofaultsoutput }, //253
+                    new Parm() { DefaultValue = 34, HighLimit = 240, LowLimit = 1, DataType = 5, Spn = (uint)SPN.J1939Address}, //250
+                    new Parm() { DefaultValue = 3, HighLimit = 3, LowLimit = 2, DataType = 5, Spn = (uint)SPN.BaudRate }, //253
 
-                    new Parm() { DefaultValue = 1, HighLimit = 12, LowLimit = 1, DataType = 5, Spn = (uint)SPN.AnaloguechannelA }, //256
-                    new Parm() { DefaultValue = 0, HighLimit = 1, LowLimit = 0, DataType = 5, Spn = (uint)SPN.AChannelUsed }, //257
-                    new Parm() { DefaultValue = 61450, HighLimit = 65535, LowLimit = 61440, DataType = 6, Spn = (uint)SPN.Netinputline }, //258
-                    new Parm() { DefaultValue = 1, HighLimit = 48, LowLimit = 1, DataType = 6, Spn = (uint)SPN.Netinputindex }, //259
-                    new Parm() { DefaultValue = 100, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.AContinuoustimelimit }, //261
+                    new Parm() { DefaultValue = 1, HighLimit = 12, LowLimit = 1, DataType = 5, Spn = (uint)SPN.InputConfigurationMode }, //256
+                    new Parm() { DefaultValue = 0, HighLimit = 1, LowLimit = 0, DataType = 5, Spn = (uint)SPN.TxExternalInputEnable }, //257
+                    new Parm() { DefaultValue = 61450, HighLimit = 65535, LowLimit = 61440, DataType = 6, Spn = (uint)SPN.TxExternalInputPGN }, //258
+                    new Parm() { DefaultValue = 1, HighLimit = 48, LowLimit = 1, DataType = 6, Spn = (uint)SPN.TxExternalInputStartBit }, //259
+                    new Parm() { DefaultValue = 100, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.TxExternalInputTransmissionRate }, //261
 
-                    new Parm() { DefaultValue = 200/10, HighLimit = 4000/10, LowLimit = 400/10, DataType = 5, Spn = (uint)SPN.ASensorpowerfrequency }, //278
-                    new Parm() { DefaultValue = 200/10, HighLimit = 4000/10, LowLimit = 400/10, DataType = 5, Spn = (uint)SPN.BSensorpowerfrequency }, //296
-                    new Parm() { DefaultValue = 100, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AInputlowthreshold }, //277
-                    new Parm() { DefaultValue = 100, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BInputlowthreshold }, //295
+                    new Parm() { DefaultValue = 200/10, HighLimit = 4000/10, LowLimit = 400/10, DataType = 5, Spn = (uint)SPN.AOutputFrequency }, //278
+                    new Parm() { DefaultValue = 200/10, HighLimit = 4000/10, LowLimit = 400/10, DataType = 5, Spn = (uint)SPN.BOutputFrequency }, //296
+                    new Parm() { DefaultValue = 100, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AOutputDither }, //277
+                    new Parm() { DefaultValue = 100, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BOutputDither }, //295
 
-                    new Parm() { DefaultValue = 0, HighLimit = 10000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.TBUPHardwareoutputlimit }, //298
-                    new Parm() { DefaultValue = 10000, HighLimit = 10000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.TBUAHardwareoutputlimit }, //299
+                    new Parm() { DefaultValue = 0, HighLimit = 10000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.InputErrorMin }, //298
+                    new Parm() { DefaultValue = 10000, HighLimit = 10000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.InputErrorMax }, //299
 
-                    new Parm() { DefaultValue = 1, HighLimit = 2, LowLimit = 0, DataType = 5, Spn = (uint)SPN.BChannelUsed }, //262
-                    new Parm() { DefaultValue = 61440, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.Netinputline2 }, //263
-                    new Parm() { DefaultValue = 1, HighLimit = 48, LowLimit = 1, DataType = 5, Spn = (uint)SPN.Netinputindex2 }, //264
-                    new Parm() { DefaultValue = 1000, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.BContinuoustimelimit }, //266
+                    new Parm() { DefaultValue = 1, HighLimit = 2, LowLimit = 0, DataType = 5, Spn = (uint)SPN.AInputMode }, //262
+                    new Parm() { DefaultValue = 61440, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.APGN }, //263
+                    new Parm() { DefaultValue = 1, HighLimit = 48, LowLimit = 1, DataType = 5, Spn = (uint)SPN.AStartBit }, //264
+                    new Parm() { DefaultValue = 1000, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.ATimeout }, //266
                     
-                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AK1resistance }, //267
-                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BK1resistance }, //269
-                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.FreK1resistance }, //270
-                    new Parm() { DefaultValue = 8000, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.RunK1resistance }, //271
-                    new Parm() { DefaultValue = 9500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AltK1resistance }, //268
+                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalMin }, //267
+                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalStart }, //269
+                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalBreakpoint1 }, //270
+                    new Parm() { DefaultValue = 8000, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalEnd }, //271
+                    new Parm() { DefaultValue = 9500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalMax }, //268
                     
-                    new Parm() { DefaultValue = 2000/10, HighLimit = 20000/10, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASamplingPeriod }, //272
-                    new Parm() { DefaultValue = 2000/10, HighLimit = 20000/10, LowLimit = 0, DataType = 6, Spn = (uint)SPN.APeriodBeforePulsingCoils }, //273
-                    new Parm() { DefaultValue = 12000/10, HighLimit = 20000/10, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ATotalCoilPulsingTime }, //274
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AHardOutputLimitUpper }, //275
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AHardOutputLimitLower }, //276
+                    new Parm() { DefaultValue = 2000/10, HighLimit = 20000/10, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ACurrentStart }, //272
+                    new Parm() { DefaultValue = 2000/10, HighLimit = 20000/10, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ACurrentBreakpoint1 }, //273
+                    new Parm() { DefaultValue = 12000/10, HighLimit = 20000/10, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ACurrentEnd }, //274
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AInputRampUp }, //275
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AInputRampDown }, //276
                     
-                    new Parm() { DefaultValue = 0, HighLimit = 2, LowLimit = 0, DataType = 5, Spn = (uint)SPN.AnaloguechannelB }, //280
-                    new Parm() { DefaultValue = 61440, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.Netinputline3 }, //281
-                    new Parm() { DefaultValue = 1, HighLimit = 48, LowLimit = 1, DataType = 5, Spn = (uint)SPN.Netinputindex3 }, //282
-                    new Parm() { DefaultValue = 1000, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.BTimeLimitContinuousMode }, //284
+                    new Parm() { DefaultValue = 0, HighLimit = 2, LowLimit = 0, DataType = 5, Spn = (uint)SPN.BInputMode }, //280
+                    new Parm() { DefaultValue = 61440, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BPGN }, //281
+                    new Parm() { DefaultValue = 1, HighLimit = 48, LowLimit = 1, DataType = 5, Spn = (uint)SPN.BStartBit }, //282
+                    new Parm() { DefaultValue = 1000, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.BTimeout }, //284
                     
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.SourceDestNetLine1 }, //285
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.SourceDestNetLine2 }, //287
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.SourceDestNetLine3 }, //288
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.SourceDestNetLine4 }, //289
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.SourceDestNetLine5 }, //286
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalMin }, //285
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalStart }, //287
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalBreakpoint1 }, //288
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalEnd }, //289
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalMax }, //286
                     
-                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSamplingPeriod }, //290
-                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BPeriodBeforePulsing }, //291
-                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BTotalCoilPulsingTime }, //292
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BHardOutputLimitLower }, //293
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BHardOutputLimitUpper }, //294
-
-                    // The module's own parameters: types, limits and defaults as the sibling EVDR-0201A module gives them
-                    new Parm() { DefaultValue = 34, HighLimit = 240, LowLimit = 1, DataType = 5, Spn = (uint)SPN.J1939Address },
-                    new Parm() { DefaultValue = 3, HighLimit = 3, LowLimit = 2, DataType = 5, Spn = (uint)SPN.BaudRate },
-                    new Parm() { DefaultValue = 1, HighLimit = 12, LowLimit = 1, DataType = 5, Spn = (uint)SPN.InputConfigurationMode },
-                    new Parm() { DefaultValue = 0, HighLimit = 1, LowLimit = 0, DataType = 5, Spn = (uint)SPN.TxExternalInputEnable },
-                    new Parm() { DefaultValue = 61450, HighLimit = 65535, LowLimit = 61440, DataType = 6, Spn = (uint)SPN.TxExternalInputPGN },
-                    new Parm() { DefaultValue = 0, HighLimit = 255, LowLimit = 0, DataType = 5, Spn = (uint)SPN.TxExternalInputStartBit },
-                    new Parm() { DefaultValue = 100, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.TxExternalInputTransmissionRate },
-                    new Parm() { DefaultValue = 1, HighLimit = 2, LowLimit = 1, DataType = 5, Spn = (uint)SPN.AInputMode },
-                    new Parm() { DefaultValue = 61440, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.APGN },
-                    new Parm() { DefaultValue = 1, HighLimit = 48, LowLimit = 1, DataType = 5, Spn = (uint)SPN.AStartBit },
-                    new Parm() { DefaultValue = 1000, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.ATimeout },
-                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalMin },
-                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalStart },
-                    new Parm() { DefaultValue = 5500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalBreakpoint1 },
-                    new Parm() { DefaultValue = 8000, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalEnd },
-                    new Parm() { DefaultValue = 9500, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ASignalMax },
-                    new Parm() { DefaultValue = 200, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ACurrentStart },
-                    new Parm() { DefaultValue = 200, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ACurrentBreakpoint1 },
-                    new Parm() { DefaultValue = 1200, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.ACurrentEnd },
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AInputRampUp },
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AInputRampDown },
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.AOutputDither },
-                    new Parm() { DefaultValue = 20, HighLimit = 400, LowLimit = 40, DataType = 5, Spn = (uint)SPN.AOutputFrequency },
-                    new Parm() { DefaultValue = 0, HighLimit = 2, LowLimit = 0, DataType = 5, Spn = (uint)SPN.BInputMode },
-                    new Parm() { DefaultValue = 61440, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BPGN },
-                    new Parm() { DefaultValue = 1, HighLimit = 48, LowLimit = 1, DataType = 5, Spn = (uint)SPN.BStartBit },
-                    new Parm() { DefaultValue = 1000, HighLimit = 65535, LowLimit = 10, DataType = 6, Spn = (uint)SPN.BTimeout },
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalMin },
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalStart },
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalBreakpoint1 },
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalEnd },
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BSignalMax },
-                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BCurrentStart },
-                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BCurrentBreakpoint1 },
-                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BCurrentEnd },
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BInputRampUp },
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BInputRampDown },
-                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BOutputDither },
-                    new Parm() { DefaultValue = 20, HighLimit = 400, LowLimit = 40, DataType = 5, Spn = (uint)SPN.BOutputFrequency },
-                    new Parm() { DefaultValue = 0, HighLimit = 10000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.InputErrorMin },
-                    new Parm() { DefaultValue = 10000, HighLimit = 10000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.InputErrorMax }
-
+                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BCurrentStart }, //290
+                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BCurrentBreakpoint1 }, //291
+                    new Parm() { DefaultValue = 0, HighLimit = 2000, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BCurrentEnd }, //292
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BInputRampUp }, //293
+                    new Parm() { DefaultValue = 0, HighLimit = 65535, LowLimit = 0, DataType = 6, Spn = (uint)SPN.BInputRampDown } //294
                 };
             this.J1939Data = new J1939Data()
                 {
