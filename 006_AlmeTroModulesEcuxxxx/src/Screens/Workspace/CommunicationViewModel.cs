@@ -890,6 +890,22 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
         {
             _ChangeNodeWorker.CancelAsync();
             DeviceInfo.LogOff();
+            if (e.Error == null && e.Result is ECU_Type)
+            {
+                ECU_Type ecu_type = (ECU_Type)e.Result;
+                if (0 == ChangeIDSelect)
+                { 
+                    NodeIDentry = NewNodeID;
+                    if (ECU_Type._4G_Type == ecu_type)
+                    { 
+                        CoDeSysIDentry = NewNodeID;
+                    }
+                }
+                else
+                {
+                    CoDeSysIDentry = NewNodeID;
+                }
+            }
             System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
         private void ExecuteNodeChange(object sender, DoWorkEventArgs e)
@@ -1164,18 +1180,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                                 {
                                     // locate it successfully
                                     ChangeIDmessage = "Change complete, new node responded";
-                                    if (0 == ChangeIDSelect)
-                                    { 
-                                        NodeIDentry = NewNodeID;
-                                        if (ECU_Type._4G_Type == ecu_type)
-                                        { 
-                                            CoDeSysIDentry = NewNodeID;
-                                        }
-                                    }
-                                    else
-                                    {
-                                        CoDeSysIDentry = NewNodeID;
-                                    }
+                                    e.Result = ecu_type;
                                     _ChangeNodeWorker.ReportProgress(0);
                                 }
                             }
