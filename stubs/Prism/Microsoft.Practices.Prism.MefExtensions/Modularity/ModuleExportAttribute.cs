@@ -7,15 +7,12 @@ using Microsoft.Practices.Prism.Modularity;
 namespace Microsoft.Practices.Prism.MefExtensions.Modularity
 {
     /// <summary>
-    /// Metadata view of a module export. All members are required, so MEF leaves out IModule exports
+    /// Metadata view of a module export. Its member is required, so MEF leaves out IModule exports
     /// that lack this metadata (e.g. parts exported as IModule with other metadata).
     /// </summary>
     public interface IModuleExport
     {
-        string ModuleName { get; }
         Type ModuleType { get; }
-        InitializationMode InitializationMode { get; }
-        string[] DependsOnModuleNames { get; }
     }
 
     /// <summary>Exports a class as a module (contract IModule) with the module's metadata.</summary>
@@ -26,18 +23,9 @@ namespace Microsoft.Practices.Prism.MefExtensions.Modularity
         public ModuleExportAttribute(Type moduleType)
             : base(typeof(IModule))
         {
-            ModuleType = moduleType ?? throw new ArgumentNullException(nameof(moduleType));
-            ModuleName = moduleType.Name;
-            InitializationMode = InitializationMode.WhenAvailable;
-            DependsOnModuleNames = new string[0];
+            ModuleType = moduleType;
         }
 
-        public string ModuleName { get; private set; }
-
         public Type ModuleType { get; private set; }
-
-        public InitializationMode InitializationMode { get; set; }
-
-        public string[] DependsOnModuleNames { get; set; }
     }
 }

@@ -1,16 +1,9 @@
-// Stand-in for Prism 4's IModule and InitializationMode, written for this project; members as the project calls them.
+// Stand-in for Prism 4's IModule, written for this project; members as the project calls them.
 namespace Microsoft.Practices.Prism.Modularity
 {
     /// <summary>A module: Initialize is called once, when the module manager loads it.</summary>
     public interface IModule
     {
         void Initialize();
-    }
-
-    /// <summary>When a module is initialised: at start-up, or only when something asks for it.</summary>
-    public enum InitializationMode
-    {
-        WhenAvailable,
-        OnDemand
     }
 }
