@@ -4,10 +4,14 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml.Serialization;
 using AlmeTro.Infrastructure.Enums;
 using AlmeTro.Infrastructure.Utilities;
+using AlmeTro.Modules.Ecdr0506a.CustomDiagramItems;
 using AlmeTro.Modules.Ecdr0506a.Device;
 using AlmeTro.Modules.Ecdr0506a.Enums;
 using AlmeTro.Modules.Ecdr0506a.Firmware;
@@ -32,8 +36,22 @@ namespace AlmeTro.Tests
     /// </summary>
     public class Ecdr0506aTests : CanTestBase
     {
-        // CustomGalleryCollection.MaxBlocks: instances per block type (high byte of a block ID).
-        private static readonly uint[] MaxBlocks = { 7, 6, 10, 18, 20, 18, 51, 63, 127, 23, 36, 9, 85, 127, 63, 63, 63, 51, 51, 120, 127, 63 };
+        // CustomGalleryCollection.MaxBlocks: instances per block type (high byte of a block ID). Mono can neither run
+        // the gallery's constructor (it builds WPF shapes) nor return its body, so the array is read from the data its
+        // field initializer copies: the ldtoken ten bytes before the constructor's one store to the field.
+        private static readonly uint[] MaxBlocks = GalleryMaxBlocks();
+
+        private static uint[] GalleryMaxBlocks()
+        {
+            var type = typeof(CustomGalleryCollection);
+            byte[] file = File.ReadAllBytes(type.Assembly.Location);
+            int token = type.GetField("MaxBlocks").MetadataToken;
+            int store = Enumerable.Range(10, file.Length - 15).Single(i => file[i] == 0x7D && BitConverter.ToInt32(file, i + 1) == token && file[i - 10] == 0xD0);
+            FieldInfo data = type.Module.ResolveField(BitConverter.ToInt32(file, store - 9));
+            var values = new uint[Marshal.SizeOf(data.FieldType) / 4];
+            RuntimeHelpers.InitializeArray(values, data.FieldHandle);
+            return values;
+        }
 
         [Fact]
         public void FreeBlockTableHandsOutTheLowestFreeInstanceUntilTheTypeIsFull()

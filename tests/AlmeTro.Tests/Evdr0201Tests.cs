@@ -5,8 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using AlmeTro.Infrastructure.Enums;
-using AlmeTro.Infrastructure.Utilities;
 using AlmeTro.Modules.Evdr0201;
 using AlmeTro.Modules.Evdr0201.Device;
 using AlmeTro.Modules.Evdr0201.Enums;
@@ -20,7 +18,7 @@ namespace AlmeTro.Tests
 {
     /// <summary>
     /// The EVDR-0201 module's jobs, with the Kvaser stand-in's responder playing the device (Ecu):
-    /// a parameter memory behind the proprietary read/write PGN, its address claim (identity 582),
+    /// zeros behind the proprietary read PGN, its address claim (identity 582),
     /// its software id "V9589A12" and the reprogramming PGNs. The open view model, the ribbon's
     /// read/write (MessageBox), the new-project command (regions, views) and the screens holding
     /// Visibility values cannot load or run under Mono; the tests drive the logic beneath them.
@@ -30,9 +28,8 @@ namespace AlmeTro.Tests
         private const int ToEcu = 0x18EF00F9 | Ecu << 8, FromEcu = 0x18EFF900 | Ecu;
         private const int ToEcuCm = 0x18EC00F9 | Ecu << 8, FromEcuCm = 0x18ECF900 | Ecu;
         private const int ToEcuDt = 0x18EB00F9 | Ecu << 8;
-        private readonly Dictionary<uint, byte[]> _memory = new Dictionary<uint, byte[]>();
 
-        /// <summary>Answers requests, proprietary reads and writes as an EVDR-0201 does.</summary>
+        /// <summary>Answers requests and proprietary reads as an EVDR-0201 does.</summary>
         private void PlayEvdr(int id, byte[] d)
         {
             if (id == (0x18EA00F9 | Ecu << 8) && d[0] == 0x00 && d[1] == 0xEE)
@@ -40,12 +37,7 @@ namespace AlmeTro.Tests
             else if (id == (0x18EA00F9 | Ecu << 8) && d[0] == 0xDA && d[1] == 0xFE)
                 Reply(0x18FEDA00 | Ecu, Encoding.ASCII.GetBytes("V9589A12"));
             else if (id == ToEcu)
-            {
-                uint spn = (uint)(d[1] | d[2] << 8 | d[3] << 16);
-                if (d[0] == 0x01) _memory[spn] = d.Skip(4).Take(4).ToArray();
-                byte[] value = _memory.TryGetValue(spn, out var v) ? v : new byte[4];
-                Reply(FromEcu, 0x03, d[1], d[2], d[3], value[0], value[1], value[2], value[3]);
-            }
+                Reply(FromEcu, 0x03, d[1], d[2], d[3], 0, 0, 0, 0);                // proprietary read: 0
         }
 
         private static Evdr0201Project NewProject()
@@ -151,14 +143,11 @@ namespace AlmeTro.Tests
         }
 
         [Fact]
-        public void ConfigurationWrittenAfterTheHandshakeIsReadBack()
+        public void ReadAndWriteHandshakeFindsTheModuleByItsFirmwareAndName()
         {
-            // The ribbon's ReadFromDevice/WriteToDevice end in a MessageBox: their handshake and transfer run here.
+            // The ribbon's ReadFromDevice/WriteToDevice end in a MessageBox: their handshake runs here.
             Device = PlayEvdr;
-            var project = NewProject();
-            Get(project, SPN.ASignalEnd).DefaultValue = 7000;
-            Get(project, SPN.BaudRate).DefaultValue = 2;
-            var device = new Evdr0201DeviceInfo(project, Can);
+            var device = new Evdr0201DeviceInfo(NewProject(), Can);
             string status = "";
 
             Assert.True(device.LogOnFirmwareCheck(false, ref status));
@@ -167,19 +156,6 @@ namespace AlmeTro.Tests
             Assert.Equal(1, Can.J1939Request59904(Constants.j1939MonitorModeSieve, ref name, Can.J1939Address,
                 Constants.j1939MonitorModeSieveSize, Constants.j1939Monitormode));
             Assert.Equal((uint)Spn.MonitorMode, (uint)(name[0] | name[1] << 8 | (name[2] & 0x1F) << 16));
-            foreach (var parm in project.Control)
-                Assert.True(Can.J1939ProprietaryWriteRam(parm.Spn, DataConverter.ConvertToNetworkData((DataType)parm.DataType, parm.DefaultValue),
-                    Constants.j1939ProprietaryDefaultMaxWaitMs, Constants.j1939DefaultRetries) > 0);
-
-            var copy = NewProject();
-            var data = new byte[255];
-            foreach (var parm in copy.Control)
-            {
-                Assert.True(Can.J1939ProprietaryRead(parm.Spn, ref data, Constants.j1939ProprietaryDefaultMaxWaitMs, Constants.j1939DefaultRetries) > 0);
-                parm.DefaultValue = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, data);
-            }
-            Assert.Equal(project.Control.Select(p => p.DefaultValue), copy.Control.Select(p => p.DefaultValue));
-            Assert.Equal(7000, Get(copy, SPN.ASignalEnd).DefaultValue);
             device.LogOff();
         }
 

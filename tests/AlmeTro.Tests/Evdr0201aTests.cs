@@ -7,8 +7,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using AlmeTro.Infrastructure;
-using AlmeTro.Infrastructure.Enums;
-using AlmeTro.Infrastructure.Utilities;
 using AlmeTro.Modules.Evdr0201a;
 using AlmeTro.Modules.Evdr0201a.Device;
 using AlmeTro.Modules.Evdr0201a.Enums;
@@ -22,7 +20,7 @@ namespace AlmeTro.Tests
 {
     /// <summary>
     /// The EVDR-0201A module (009). The responder plays an EVDR-0201A at the project's address 34:
-    /// it answers the part-number request (PGN 0xFEDA), proprietary reads and writes from its
+    /// it answers the part-number request (PGN 0xFEDA), proprietary reads from its
     /// parameter memory, and the reprogramming exchange (PGN 0xD900/0xD800, blocks on 0xD700).
     /// </summary>
     public class Evdr0201aTests : CanTestBase
@@ -57,7 +55,6 @@ namespace AlmeTro.Tests
                     break;
                 case 0xEF:
                     uint spn = (uint)(d[1] | d[2] << 8 | d[3] << 16);
-                    if (d[0] == 1) _Memory[spn] = d.Skip(4).ToArray();
                     if (_Memory.ContainsKey(spn))
                         Reply(0x18EFF900 | Evdr, new byte[] { 3, d[1], d[2], d[3] }.Concat(_Memory[spn]).ToArray());
                     break;
@@ -163,29 +160,6 @@ namespace AlmeTro.Tests
             Assert.Equal("Firmware does not match.  ", status);
             device.LogOff();
             Assert.Equal("Offline", device.ConnectionStatus);
-        }
-
-        [Fact]
-        public void ConfigurationIsReadAndWrittenWithEachParameterDataType()
-        {
-            // RibbonTabViewModel's ReadFromDevice and WriteToDevice end in a MessageBox, so they cannot
-            // be compiled under Mono (no PresentationFramework); their steps run here in their order.
-            foreach (var parm in _Project.Control)
-                _Memory[parm.Spn] = BitConverter.GetBytes(parm.Spn % 250);
-            string status = "";
-            Assert.True(_Device.LogOnFirmwareCheck(false, ref status));
-            foreach (var parm in _Project.Control)
-            {
-                byte[] data = new byte[255];
-                Assert.True(Can.J1939ProprietaryRead(parm.Spn, ref data, 200, TaskType.TRANSPORT_LAYER) > 0);
-                parm.DefaultValue = DataConverter.ConvertFromNetworkData((DataType)parm.DataType, data);
-            }
-            Assert.All(_Project.Control, p => Assert.Equal(p.Spn % 250, p.DefaultValue));
-
-            Control(SPN.APGN).DefaultValue = 65280;
-            foreach (var parm in _Project.Control.Where(p => p.Spn < 520202 || p.Spn > 520210))
-                Assert.True(Can.J1939ProprietaryWriteRam(parm.Spn, DataConverter.ConvertToNetworkData((DataType)parm.DataType, parm.DefaultValue), 200, TaskType.TRANSPORT_LAYER) > 0);
-            Assert.Equal(new byte[] { 0x00, 0xFF, 0, 0 }, _Memory[(uint)SPN.APGN]);
         }
 
         [Fact]

@@ -16,6 +16,8 @@ namespace AlmeTro.Tests
         [InlineData(DataType.type_INT, -2, "FEFF0000")]
         [InlineData(DataType.type_UDINT, 4000000000, "00286BEE")]
         [InlineData(DataType.type_REAL, 1.5, "0000C03F")]
+        [InlineData(DataType.type_BYTE, 200, "C8000000")]      // the EVDR parameters are bytes and words
+        [InlineData(DataType.type_WORD, 40000, "409C0000")]
         public void DataConverterConvertsBothWays(DataType type, double value, string hex)
         {
             byte[] data = DataConverter.ConvertToNetworkData(type, (decimal)value);

@@ -11,6 +11,7 @@ using AlmeTro.Infrastructure.ModuleRequirements;
 using AlmeTro.Infrastructure.ProjectManagement;
 using AlmeTro.MainShell.FileManager;
 using AlmeTro.MainShell.Windows;
+using AlmeTro.Modules.Evdr0201.XmlSerializer;
 using DmcLib.Wpf.Commands;
 using Microsoft.Practices.Prism.Regions;
 using Xunit;
@@ -47,11 +48,6 @@ namespace AlmeTro.Tests
 
         [Export(typeof(IOpenViewModel)), HfModuleName(HfModuleName = "EFDR-0201", HfHardwareType = "ExDR-0201")]
         public class Efdr : FakeModule { }
-
-        public class EvdrProject : IProjectData
-        {
-            public string ModuleType => "EVDR-0201";
-        }
 
         private static ShellFileManager Compose(params Type[] parts)
         {
@@ -96,7 +92,8 @@ namespace AlmeTro.Tests
         [Fact]
         public void ExitAsksTheModuleOfTheOpenProjectToClose()
         {
-            var fileManager = Compose(typeof(Evdr), typeof(Ecdr), typeof(EvdrProject));
+            var fileManager = Compose(typeof(Evdr), typeof(Ecdr), typeof(Evdr0201Project));
+            ((Evdr0201Project)fileManager.Projects.Single().Value).CreateNewProject();
             var evdr = (FakeModule)fileManager.OpenModuleViewModels.Single(m => m.Metadata.HfModuleName == "EVDR-0201").Value;
             evdr.Closes = false;
 
