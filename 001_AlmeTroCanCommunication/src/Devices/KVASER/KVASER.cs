@@ -146,7 +146,10 @@ namespace AlmeTro.CanCommunication.Devices.KVASER
                     return true;
                 }
                 else
+                {
+                    Canlib.canClose(hnd0);
                     return false;
+                }
             }
             else
                 return false;
