@@ -64,6 +64,8 @@ namespace AlmeTro.CanCommunication.Devices.Peak
                     break;
                 case 1000:
                     return false;
+                default:
+                    return false;
             }
 
             hnd0 = PCAN_USBBUS1;
