@@ -32,7 +32,7 @@ namespace AlmeTro.CanCommunication.J1939
                 if( (a > 2) && (ByteArray[a] == 0 | ByteArray[a] == 255) && (ByteArray[a+1] == 0 | ByteArray[a+1] == 255) && (ByteArray[a+2] == 0 | ByteArray[a+2] == 255) && (ByteArray[a+3] == 0 | ByteArray[a+3] == 255) )
                 {
 
-                    for (Int32 b = a; b <= (255); b++)
+                    for (Int32 b = Count; b <= (255); b++)
                     {
                         DTCArray[b].Occ = 0;
                         DTCArray[b].FMI = 0;
