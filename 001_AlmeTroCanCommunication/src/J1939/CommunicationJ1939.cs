@@ -93,6 +93,8 @@ namespace AlmeTro.CanCommunication.J1939
     {
 
       mut.WaitOne();
+      try
+      {
 
       byte[] Buffer = new byte[9];
       int BuffCount = 0;
@@ -197,7 +199,11 @@ namespace AlmeTro.CanCommunication.J1939
         }
       }
 
-      mut.ReleaseMutex();
+      }
+      finally
+      {
+        mut.ReleaseMutex();
+      }
 
     }
 
@@ -369,6 +375,8 @@ namespace AlmeTro.CanCommunication.J1939
       int CTS_MaxPackets = 0;
 
       mut.WaitOne();
+      try
+      {
 
       ResetVars();
 
@@ -607,7 +615,11 @@ namespace AlmeTro.CanCommunication.J1939
         Thread.Sleep(10);
       }
 
-      mut.ReleaseMutex();
+      }
+      finally
+      {
+        mut.ReleaseMutex();
+      }
 
     }
 
@@ -740,6 +752,8 @@ namespace AlmeTro.CanCommunication.J1939
     {
 
       mut.WaitOne();
+      try
+      {
 
       bool done = false;
       int Abort = 0;
@@ -971,7 +985,11 @@ namespace AlmeTro.CanCommunication.J1939
 
       }
 
-      mut.ReleaseMutex();
+      }
+      finally
+      {
+        mut.ReleaseMutex();
+      }
 
     }
 
