@@ -322,7 +322,7 @@ namespace AlmeTro.CanCommunication.J1939
             {
                 UserByte[1] = SData[0];
                 UserByte[2] = SData[1];
-                UserByte[3] = SData[3];
+                UserByte[3] = SData[2];
                 UserLong[1] = UserByte[1];
                 UserLong[2] = UserByte[2] << 8;
                 UserLong[3] = UserByte[3] << 16;
