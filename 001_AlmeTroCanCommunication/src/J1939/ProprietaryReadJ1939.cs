@@ -79,6 +79,8 @@ namespace AlmeTro.CanCommunication.J1939
             SI[2] = Convert.ToByte((SPN & 0xFF0000) >> 16);
 
             mut.WaitOne();
+            try
+            {
 
             CommTimeout.TIMER(false, timeout, ref Timeout);
 
@@ -122,7 +124,7 @@ namespace AlmeTro.CanCommunication.J1939
                                     TestMessage = Condition.EndSequence;
                                     break;
                                 case (Byte)FunctionExtended.AckFailureSENT:
-                                    Status = (Int32)Result.ErrorCondition;
+                                    Status = (Int32)Result.ErrorSENTModule;
                                     TestMessage = Condition.EndSequence;
                                     break;
                                 default:
@@ -153,7 +155,11 @@ namespace AlmeTro.CanCommunication.J1939
                 }
             }
 
-            mut.ReleaseMutex();
+            }
+            finally
+            {
+                mut.ReleaseMutex();
+            }
 
         }
 
