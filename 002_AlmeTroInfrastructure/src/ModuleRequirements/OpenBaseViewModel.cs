@@ -61,7 +61,7 @@ namespace AlmeTro.Infrastructure.ModuleRequirements
             {
                 if (!readOnlyRegions.Contains(reg.Name))
                 {
-                    foreach (object view in reg.Views)
+                    foreach (object view in reg.Views.ToList())
                     {
 
                         if ((reg.Name == PrismRegions.WorkspaceRegion.ToString() && view is UserControl && (view as UserControl).Name == "Intro"));
@@ -148,7 +148,7 @@ namespace AlmeTro.Infrastructure.ModuleRequirements
             IRegion statReg = RegionManager.Regions.First(r => r.Name == PrismRegions.StatusRegion.ToString());
 
             //Ribbon First so that the controls are always selected and decorations look right
-            foreach (object reg in ribReg.Views)
+            foreach (object reg in ribReg.Views.ToList())
             {
                 object rt = reg;
 
@@ -170,14 +170,14 @@ namespace AlmeTro.Infrastructure.ModuleRequirements
                 }
             }
 
-            foreach (object reg in navReg.Views)
+            foreach (object reg in navReg.Views.ToList())
             {
                 object view = reg;
 
                 navReg.Remove(view);
             }
 
-            foreach (object reg in workspaceReg.Views)
+            foreach (object reg in workspaceReg.Views.ToList())
             {
                 object view = reg;
 
@@ -194,7 +194,7 @@ namespace AlmeTro.Infrastructure.ModuleRequirements
                     RegionManager.RequestNavigate(workspaceReg.Name, new Uri("IntroScreen", UriKind.Relative));
             }
 
-            foreach (object reg in statReg.Views)
+            foreach (object reg in statReg.Views.ToList())
             {
                 object view = reg;
 
