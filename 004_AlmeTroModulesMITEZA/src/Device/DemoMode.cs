@@ -20,6 +20,7 @@ namespace AlmeTro.Modules.MITEZA.Device
                 rsTem = MessageBox.Show("Set to Demo Mode?", "", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (rsTem != MessageBoxResult.Yes)
                 {
+                    ModuleCommunication.Disable();
                     return;
                 }
 
@@ -123,6 +124,11 @@ namespace AlmeTro.Modules.MITEZA.Device
                     else
                         MessageBox.Show(" Download failed.", "", MessageBoxButton.OK, MessageBoxImage.Hand);
 
+                }
+                else
+                {
+                    ModuleCommunication.Disable();
+                    MessageBox.Show(" Download failed.", "", MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
 
             }
