@@ -89,7 +89,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
 
 		private void StopLogging()
 		{
-			if (_LoggedOnWorker != null && _LoggedOnWorker.IsBusy && ModuleCommunication.IsConnected())
+			if (_LoggedOnWorker != null && _LoggedOnWorker.IsBusy)
 			{
 				_LoggedOnWorker.CancelAsync();
 			}
@@ -143,7 +143,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
 												rcvLength >= 8 ? receivedData[7].ToString("X2") : "  ")
 											});
 
-							for (int i = 0; i < rcvLength; i++)
+							for (int i = 0; i < rcvLength && !worker.CancellationPending; i++)
 							{
 								TransmitConfiguration.bitValue[(i * 8)] = receivedData[i] & 0x01;
 								TransmitConfiguration.bitValue[(1 + i * 8)] = (receivedData[i] & 0x02) >> 1;
@@ -209,7 +209,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
 			CommunicationInfo info = progressChangedEventArgs.UserState as CommunicationInfo;
 			currentTime = DateTime.Now.TimeOfDay.TotalSeconds;
 
-			if (info != null)
+			if (info != null && !(_LoggedOnWorker != null && _LoggedOnWorker.CancellationPending))
 			{
 				for (int i = 0; i < 3; i++)
 				{
