@@ -91,7 +91,7 @@ namespace AlmeTro.Modules.MITEZA.XmlSerializer
         public Parm[] Receive
         {
             get { return _Receive; }
-            set { _Receive = value; }
+            set { SetProperty(ref _Receive, value); }
         }
 
         #endregion
