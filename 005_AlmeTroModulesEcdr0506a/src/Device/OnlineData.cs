@@ -44,7 +44,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Device
             UInt64 value = (command1 << (int)(bit1 - 1));
             value = value + (command2 << (int)(bit2 - 1));
 
-            data = BitConverter.GetBytes(value << (int)(bit1 - 1));
+            data = BitConverter.GetBytes(value);
 
 
             id[1] = PGN;
