@@ -157,8 +157,9 @@ namespace AlmeTro.Modules.Ecdr0506a.Firmware
             addressBytes[2] = (byte)((_FirmwareData[_CurrentPtr].Address >> 16) & 0xFF);
             addressBytes[3] = (byte)((_FirmwareData[_CurrentPtr].Address >> 24) & 0xFF);
 
-            int packSize = ((_FirmwareData.Count - 1 - _CurrentPtr) * _FirmwareData[0].Data.Length) +
-                          _FirmwareData[_FirmwareData.Count - 1].Data.Length;
+            int packSize = 0;
+            for (int i = _CurrentPtr; (i < _FirmwareData.Count) && (packSize < 1024); i++)
+                packSize += _FirmwareData[i].Data.Length;
 
             if (packSize > 1024)
                 packSize = 1024;
@@ -181,7 +182,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Firmware
                     _Checksum = _Checksum + check;
                 }
                 _CurrentPtr++;
-            } while ((ptr < 1024) && (address <= dataAddress) && (_CurrentPtr < _FirmwareData.Count));
+            } while ((_CurrentPtr < _FirmwareData.Count) && (ptr + _FirmwareData[_CurrentPtr].Data.Length <= packSize) && (_FirmwareData[_CurrentPtr].Address == address + (uint)ptr));
+            Array.Resize(ref data, ptr);
 
             byte[] txData = new byte[8] { 0x00, 0x85, 0x00, 0x00, 0x00, 0x00, 0xFF, 0xFF };
             txData[2] = addressBytes[0];
