@@ -7,7 +7,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Firmware
     {
         public static string ReadID(IModuleCommunicationInfo moduleCommunication)
         {
-            uint productionID = 0x00000000;
+            uint productionID = 0xFFFFFFFF;
             byte[] rxData = new byte[4];
             byte[] txData = new byte[4];
 
