@@ -317,7 +317,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     {
                         uint pgn = (uint) p.DefaultValue;
 						Parm pj = GetAndMonitorParameter(SPN.J1939Address, "PGN");
-						if (pj != null)
+						if (pj != null && !(IsPDU_1 && IsJ1939))
 							pgn = (pgn & 0xffffff00) | ((uint) pj.DefaultValue & 0xff);
                         CheckLimits(value, 0, 0xef);
                         p.DefaultValue = (pgn & 0xffff00ff) | ((value & 0xff) << 8);
@@ -357,7 +357,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                         uint temp = uint.Parse(value, NumberStyles.HexNumber);
                         uint pgn = (uint)p.DefaultValue;
 						Parm pj = GetAndMonitorParameter(SPN.J1939Address, "PGNhex");
-						if (pj != null)
+						if (pj != null && !(IsPDU_1 && IsJ1939))
 							pgn = (pgn & 0xffffff00) | ((uint) pj.DefaultValue & 0xff);
                         CheckLimitsHex((int)temp, 0, 0xef);
                         p.DefaultValue = (pgn & 0xffff00ff) | ((temp & 0xff) << 8);
