@@ -99,6 +99,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     if (_SPN_ < 4100)
                     {
                         _isProprietary = false;
+                        spnMin = 0;
+                        spnMax = 4100;
                         if (_SPN_ == 0)
                         {
                             spnMin = 0;
