@@ -167,7 +167,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName0 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName0 = value; 
             }
         }
 
@@ -191,7 +192,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName1 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName1 = value; 
             }
         }
 
@@ -215,7 +217,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName2 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName2 = value; 
             }
         }
 
@@ -239,7 +242,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName3 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName3 = value; 
             }
         }
 
@@ -263,7 +267,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName4 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName4 = value; 
             }
         }
 
@@ -287,7 +292,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName5 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName5 = value; 
             }
         }
 
@@ -311,7 +317,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName6 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName6 = value; 
             }
         }
 
@@ -335,7 +342,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName7 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName7 = value; 
             }
         }
 
@@ -359,7 +367,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName8 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName8 = value; 
             }
         }
 
@@ -383,7 +392,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName9 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName9 = value; 
             }
         }
 
@@ -407,7 +417,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName10 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName10 = value; 
             }
         }
 
@@ -431,7 +442,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                     pText.DefaultValue = value;
 
                 _MacroShape = this.MacroShape;
-                (_MacroShape).PinName11 = value; 
+                if (_MacroShape != null)
+                    (_MacroShape).PinName11 = value; 
             }
         }
 
