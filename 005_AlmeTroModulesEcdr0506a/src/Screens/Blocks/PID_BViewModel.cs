@@ -138,7 +138,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
         {
             get
             {
-                Parm p = GetAndMonitorParameter((SPN)(9007 + _ele * 11), "PID_Mode");
+                Parm p = _ele != 255 ? GetAndMonitorParameter((SPN)(9007 + _ele * 11), "PID_Mode") : null;
                 if (p != null)
                 {
                     if (p.DefaultValue < 0 || p.DefaultValue > 2) p.DefaultValue = 0;
@@ -148,7 +148,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
             }
             set
             {
-                Parm p = GetAndMonitorParameter((SPN)(9007 + _ele * 11), "PID_Mode");
+                Parm p = _ele != 255 ? GetAndMonitorParameter((SPN)(9007 + _ele * 11), "PID_Mode") : null;
                 if (p != null)
                 {
                     p.DefaultValue = (byte)(value > 0 && value < 3 ? value : 0);
