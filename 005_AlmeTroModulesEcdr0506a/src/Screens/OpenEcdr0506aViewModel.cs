@@ -162,6 +162,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
             newWindowThread.SetApartmentState(ApartmentState.STA);
             newWindowThread.IsBackground = true;
             newWindowThread.Start();
+            try
+            {
 
             //Load Service Tool
             DiagramContent.RestoreGallery();
@@ -192,8 +194,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
 
             if (ProjectData.MonitorST != null && ProjectData.MonitorST.Count>0)
                 ServiceToolData.Monitor = ProjectData.MonitorST;
-
-            newWindowThread.Abort();
+            }
+            finally
+            {
+                newWindowThread.Abort();
+            }
         }
 
         protected override void CreateNewProject()
