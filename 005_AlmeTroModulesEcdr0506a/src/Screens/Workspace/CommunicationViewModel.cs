@@ -173,7 +173,11 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
         }
         private void DownloadCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (firmwareFailed)
+            if (e.Error != null)
+            {
+                Log.ErrorException("Firmware download failed", e.Error);
+            }
+            if (firmwareFailed || e.Error != null)
             {
                 MessageBox.Show("Firmware transfer failed.", "", MessageBoxButton.OK, MessageBoxImage.Error);
             }
@@ -263,7 +267,13 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
             SelectedSearchResult = null;
             SearchResultsProgressText = Ecdr0506aText.CommScreen_StartingSearch;
 
-            DeviceInfo.LogOn(false, ref error);
+            if (!DeviceInfo.LogOn(false, ref error))
+            {
+                DeviceInfo.LogOff();
+                SearchResultsProgressText = Ecdr0506aText.CommScreen_SearchFailed;
+                MessageBox.Show(error, "", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             _EcdrSearchWorker.RunWorkerAsync();
         }
 
