@@ -55,7 +55,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     macroSelect = (UInt16)OBlock >> 8 & 255;
                     int sBlock = (UInt16)OBlock & 255;  // Selects sub-block to put on canvas
                     if (macroSelect == 19)
-                        macroID = (sBlock % 12 < 6) ? 0 : sBlock / 12;  // Work out which macro block we are in
+                        macroID = (sBlock % 12 < 6) ? 0 : sBlock / 12 + 1;  // Work out which macro block we are in
                     else
                         macroID = GetMacroID(OBlock);  // Work out which macro block we are in
                     xOffset = Xshift[macroID];          // Find correct offset for macro block
@@ -94,6 +94,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             X[macroID] = (X[macroID] > originalX) ? X[macroID] : originalX;
                             XMax[macroID] = (X[macroID] > XMax[macroID]) ? X[macroID] : XMax[macroID];
 
+                            --nesting;
                             return 0;  // Return zero so avoid drawing connecting wire for MBX
                         }
                         else if ((OBlock & (InputBlockSelect)0xff00) == InputBlockSelect.WriteBlock1 && (int)spnFirst == (int)ToolboxGallery.BlockInSelSPN[macroSelect] + sBlock * (int)ToolboxGallery.BlockNumParams[macroSelect])
