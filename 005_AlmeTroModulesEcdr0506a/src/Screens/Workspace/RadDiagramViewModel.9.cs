@@ -145,7 +145,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     else
                     {
                         //6,7,8,9,10,11 Macro Mode blocks
-                        num = k / 12;
+                        num = k / 12 + 1;
                     }
 
                     X[num] = (num == 0) ? 20 : 160;
