@@ -45,7 +45,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                 return;
             if ((string)e.Cell.Column.Header == "SPN Number")
             {
-                if (Convert.ToString(e.NewValue) != "" && (UInt32)e.NewValue >= 520192 && (UInt32)e.NewValue <= 524266)
+                UInt32 spnNumber;
+                if (UInt32.TryParse(Convert.ToString(e.NewValue), out spnNumber) && spnNumber >= 520192 && spnNumber <= 524266)
                     return;///New value is valid
                 e.IsValid = false;
                 
