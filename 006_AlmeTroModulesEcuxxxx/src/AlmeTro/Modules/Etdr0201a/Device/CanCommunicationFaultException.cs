@@ -6,9 +6,8 @@ namespace AlmeTro.Modules.Etdr0201a.Device
 	[Serializable]
 	public class CanCommunicationFaultException : Exception
 	{
-		public CanCommunicationFaultException()
+		public CanCommunicationFaultException() : base("Connection failed.")
 		{
-			MessageBox.Show("Connection failed.", "", MessageBoxButton.OK, MessageBoxImage.Hand);
 		}
 
 		public CanCommunicationFaultException(string message) : base(message)
