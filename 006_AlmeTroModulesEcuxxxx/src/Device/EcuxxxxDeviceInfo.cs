@@ -120,7 +120,8 @@ namespace AlmeTro.Modules.Ecuxxxx.Device
 
 		private void ModuleCommunicationOnPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			if (sender is IModuleCommunicationInfo && ProjectData.J1939Data != null)
+			if (sender is IModuleCommunicationInfo && ProjectData != null && ProjectData.J1939Data != null &&
+			    ProjectData.CANOpenData != null)
 			{
 				if (ProjectData.J1939Data.J1939Info == null) ProjectData.J1939Data.J1939Info = new J1939Info();
 				if (ProjectData.CANOpenData[0] == null) ProjectData.CANOpenData[0] = new CANopen();
