@@ -98,7 +98,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Device
 					StringComparison.CurrentCultureIgnoreCase) == true) ||
 				    (Convert.ToString(parm.DataType).Equals("1", StringComparison.CurrentCultureIgnoreCase) == true))
 				{
-					if ((Convert.ToInt32(MonitorData) & (int) Math.Pow(2, parm.BitIndex)) > 0)
+					if ((Convert.ToInt64(MonitorData) & (long) Math.Pow(2, parm.BitIndex)) > 0)
 					{
 						MonitorData = (decimal) 1.0;
 					}
