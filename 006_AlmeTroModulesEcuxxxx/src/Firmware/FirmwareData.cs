@@ -218,8 +218,13 @@ namespace AlmeTro.Modules.Ecuxxxx.Firmware
             addressBytes[1] = (byte)((_FirmwareData[_CurrentPtr].Address >> 8) & 0xFF);
             addressBytes[2] = (byte)((_FirmwareData[_CurrentPtr].Address >> 16) & 0xFF);
                 
-            var bytesToSend = (_FirmwareData.Count - 1 - _CurrentPtr) * _FirmwareData[0].Data.Length +
-                              _FirmwareData[_FirmwareData.Count - 1].Data.Length;
+            var bytesToSend = _FirmwareData[_CurrentPtr].Data.Length;
+            for (var ii = _CurrentPtr + 1; ii < _FirmwareData.Count &&
+                 _FirmwareData[ii].Address == _FirmwareData[ii - 1].Address + _FirmwareData[ii - 1].Data.Length &&
+                 bytesToSend + _FirmwareData[ii].Data.Length <= 1024; ii++)
+            {
+                bytesToSend += _FirmwareData[ii].Data.Length;
+            }
 
             if (bytesToSend > 1024)
             {
@@ -240,7 +245,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Firmware
                     _Checksum = _Checksum + b;
                 }
                 _CurrentPtr++;
-            } while (dataPtr < 1024 && baseAddress <= recordAddress && _CurrentPtr < _FirmwareData.Count);
+            } while (dataPtr < bytesToSend && baseAddress <= recordAddress && _CurrentPtr < _FirmwareData.Count);
 
             var txAddressMessage = new byte[]{ 0x00, 0x85, 0x00, 0x00, 0x00, 0x00, 0xFF, 0xFF };
             txAddressMessage[2] = addressBytes[0];
