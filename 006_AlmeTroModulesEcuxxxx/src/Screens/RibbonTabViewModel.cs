@@ -274,6 +274,11 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens
             OpenFileDialog openIcfFile = new OpenFileDialog();
             openIcfFile.Filter = "GarsaLix Backbone Module(*.mod)|*.mod";
             openIcfFile.ShowDialog();
+            if (string.IsNullOrEmpty(openIcfFile.FileName))
+            {
+                Log.Trace("Import canceled, no file selected");
+                return;
+            }
             if (!openIcfFile.FileName.EndsWith(".mod", StringComparison.CurrentCultureIgnoreCase))
             {
                 Log.Trace("Import canceled, incorrect file extension");
@@ -470,28 +475,37 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens
 
             // Check if valid module type
             string moduleType = string.Empty;
-            using (XmlReader reader = XmlReader.Create(fileName))
+            try
             {
-                reader.ReadToFollowing("general");
-                try
+                using (XmlReader reader = XmlReader.Create(fileName))
                 {
-                    moduleType = reader.GetAttribute("moduleType");
-                }
-                catch (Exception e)
-                {
-                    Log.Warn("Xml reader exception: {0}", e.ToString());
-                    MessageBox.Show("Unable to determine module type from the selected module file.", string.Empty, MessageBoxButton.OK, MessageBoxImage.Warning);
-                    return;
-                }
+                    reader.ReadToFollowing("general");
+                    try
+                    {
+                        moduleType = reader.GetAttribute("moduleType");
+                    }
+                    catch (Exception e)
+                    {
+                        Log.Warn("Xml reader exception: {0}", e.ToString());
+                        MessageBox.Show("Unable to determine module type from the selected module file.", string.Empty, MessageBoxButton.OK, MessageBoxImage.Warning);
+                        return;
+                    }
 
-                if (string.IsNullOrEmpty(moduleType))
-                {
-                    Log.Warn("No module type specified in the selected configuration file.");
-                    MessageBox.Show("No module type specified in the selected configuration file.", string.Empty, MessageBoxButton.OK, MessageBoxImage.Warning);
-                    return;
-                }
+                    if (string.IsNullOrEmpty(moduleType))
+                    {
+                        Log.Warn("No module type specified in the selected configuration file.");
+                        MessageBox.Show("No module type specified in the selected configuration file.", string.Empty, MessageBoxButton.OK, MessageBoxImage.Warning);
+                        return;
+                    }
 
-                while (reader.Read()) { }
+                    while (reader.Read()) { }
+                }
+            }
+            catch (Exception e)
+            {
+                Log.Warn("Xml reader exception: {0}", e.ToString());
+                MessageBox.Show("Unable to read the selected module file.", string.Empty, MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
             }
             ProjectData.General.Info.BusId = 0;
             ProjectData.General.Info.Hidden = "false";
