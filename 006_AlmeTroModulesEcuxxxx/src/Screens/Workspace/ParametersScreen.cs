@@ -349,6 +349,10 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
                             }
 
                         }
+                        else
+                        {
+                            x = false;
+                        }
                     }
 
                     differenceControlParameters = false;
