@@ -201,7 +201,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
         /// <param name="doWorkEventArgs"></param>
         private void MonitorDoWork(object sender, DoWorkEventArgs doWorkEventArgs)
         {
-            BackgroundWorker worker = _UpdateMonitorParameters;
+            BackgroundWorker worker = (BackgroundWorker)sender;
             int i = 0;
 
             while (ParametersScreenIsVisible)
