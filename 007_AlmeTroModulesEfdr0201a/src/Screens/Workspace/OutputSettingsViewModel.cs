@@ -15,7 +15,7 @@ namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
             {
                 Parm parm = GetAndMonitorParameter(SPN.AOutputFrequency, "AOutputFrequency");
                 if (parm != null)
-                    return (uint)parm.DefaultValue * 10;
+                    return (uint)(parm.DefaultValue * 10);
                 return 0;
             }
             set
@@ -75,7 +75,7 @@ namespace AlmeTro.Modules.Efdr0201a.Screens.Workspace
             {
                 Parm parm = GetAndMonitorParameter(SPN.BOutputFrequency, "BOutputFrequency");
                 if (parm != null)
-                    return (uint)parm.DefaultValue * 10;
+                    return (uint)(parm.DefaultValue * 10);
                 return 0;
             }
             set
