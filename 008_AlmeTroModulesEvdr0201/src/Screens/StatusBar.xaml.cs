@@ -151,7 +151,7 @@ namespace AlmeTro.Modules.Evdr0201.Screens
             byte[] msgData = new byte[1785];
             int buffSize = 1785;
 
-            BackgroundWorker thisBw = _FaultListenerWorker;
+            BackgroundWorker thisBw = (BackgroundWorker)sender;
             while (true)
             {
                 if (thisBw.CancellationPending)
