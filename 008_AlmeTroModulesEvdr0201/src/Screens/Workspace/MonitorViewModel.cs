@@ -362,10 +362,20 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
 
         private void ChartCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                CurrentData = null;
+                Charting = false;
+            }
             if (e.Error is CanCommunicationFaultException)
             {
                 MessageBox.Show("CAN Communication Fault");
                 DeviceInfo.LogOff();
+            }
+            else if (e.Error != null)
+            {
+                Log.Trace("Monitor screen charting background worker failed: " + e.Error);
+                MessageBox.Show(e.Error.Message);
             }
         }
 
@@ -696,8 +706,8 @@ namespace AlmeTro.Modules.Evdr0201.Screens.Workspace
                     DataSeries.Remove(p);
                 }
                 CurrentData = recent;
-                UpdateXAxis();
                 DataSeries.Add(recent);
+                UpdateXAxis();
             }
         }
 
