@@ -209,7 +209,7 @@ namespace AlmeTro.Modules.Evdr0201a.Device
 
     private void ModuleCommunicationOnPropertyChanged ( object sender, System.ComponentModel.PropertyChangedEventArgs e )
     {
-      if (sender is IModuleCommunicationInfo && ProjectData.J1939Data!=null)
+      if (sender is IModuleCommunicationInfo && ProjectData != null && ProjectData.J1939Data!=null)
       {
         if (ProjectData.J1939Data.J1939Info == null) ProjectData.J1939Data.J1939Info = new J1939Info();
         if (e.PropertyName=="J1939Address")
