@@ -50,7 +50,7 @@ namespace AlmeTro.Modules.Evdr0201a.Firmware
             if (moduleCommunication != null && moduleCommunication.IsConnected())
             {
                 byte[] transmitData = { 0xda, 0xfe, 0 };
-                moduleCommunication.writeExt(moduleCommunication.CreateIdOutgoing(0xea00), ref transmitData, 3);
+                moduleCommunication.writeExt(id, ref transmitData, 3);
 
                 byte[] receiveData = new byte[8];
                 int maxlength = 8;
