@@ -9,7 +9,7 @@ namespace AlmeTro.Modules.Evdr0201a.Firmware
     {
         public static string ReadID(IModuleCommunicationInfo moduleCommunication)
         {
-            UInt32 id = 0;
+            UInt32 id = 0xffffffff;
             byte[] buffer = new byte[4];
             if (moduleCommunication != null && moduleCommunication.IsConnected())
             {
