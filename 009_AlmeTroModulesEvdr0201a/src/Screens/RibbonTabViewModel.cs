@@ -158,7 +158,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens
 						byte[] data = new byte[4];
 						data[0] = 1;
 						if (transferSuccess)
-							ModuleCommunication.J1939ProprietaryWriteRam(520332, data, 200, TaskType.TRANSPORT_LAYER);
+							transferSuccess = ModuleCommunication.J1939ProprietaryWriteRam(520332, data, 200, TaskType.TRANSPORT_LAYER) > 0;
 					}
 				}
 				DeviceInfo.LogOff();
