@@ -334,7 +334,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                             break;
                     }
 
-                    CheckLimits(value, (uint)(parameter.LowLimit / scaleFactor), (uint)(parameter.HighLimit / scaleFactor));                        
+                    CheckLimits(value, parameter.LowLimit / scaleFactor, parameter.HighLimit / scaleFactor);
                     parameter.DefaultValue = newValue;
                 }
             }
@@ -413,7 +413,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                             break;
                     }
 
-                    CheckLimits(value, (uint)(parameter.LowLimit / scaleFactor), (uint)(parameter.HighLimit / scaleFactor));
+                    CheckLimits(value, parameter.LowLimit / scaleFactor, parameter.HighLimit / scaleFactor);
                     parameter.DefaultValue = newValue;
                 }
             }
@@ -492,7 +492,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                             break;
                     }
 
-                    CheckLimits(value, (uint)(parameter.LowLimit / scaleFactor), (uint)(parameter.HighLimit / scaleFactor));
+                    CheckLimits(value, parameter.LowLimit / scaleFactor, parameter.HighLimit / scaleFactor);
                     parameter.DefaultValue = newValue;
                 }
             }
@@ -571,7 +571,7 @@ namespace AlmeTro.Modules.Evdr0201a.Screens.Workspace
                             break;
                     }
 
-                    CheckLimits(value, (uint)(parameter.LowLimit / scaleFactor), (uint)(parameter.HighLimit / scaleFactor));
+                    CheckLimits(value, parameter.LowLimit / scaleFactor, parameter.HighLimit / scaleFactor);
                     parameter.DefaultValue = newValue;
                 }
             }
