@@ -80,6 +80,8 @@ namespace AlmeTro.CanCommunication.CANOpen
             }
 
             this.mut.WaitOne();
+            try
+            {
             this.CommTimeout.TIMER(false, timeout, ref this.Timeout_Done);
             State = Condition.Initialize;
 
@@ -298,7 +300,11 @@ namespace AlmeTro.CanCommunication.CANOpen
                         break;
                 }
             }
-            this.mut.ReleaseMutex();
+            }
+            finally
+            {
+                this.mut.ReleaseMutex();
+            }
         }
 
         public void SDORead(ref CANInterfaceFunctions CANFunctions, int Index, int SubIndex, int timeout, ref int DataSize, ref byte[] Data, ref int Status)
@@ -415,6 +421,8 @@ namespace AlmeTro.CanCommunication.CANOpen
 
 
             this.mut.WaitOne();
+            try
+            {
             this.CommTimeout.TIMER(false, timeout, ref this.Timeout_Done);
             this.State = Condition.Initialize;
             while (!(this.State == Condition.EndSequence))
@@ -641,7 +649,11 @@ namespace AlmeTro.CanCommunication.CANOpen
                     #endregion
                 }
             }
-            this.mut.ReleaseMutex();
+            }
+            finally
+            {
+                this.mut.ReleaseMutex();
+            }
         }
 
         public void SDOWrite(ref CANInterfaceFunctions CANFunctions, int Index, int SubIndex, int timeout, int DataSize, ref byte[] Data, ref int Status)

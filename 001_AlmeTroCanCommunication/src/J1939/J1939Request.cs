@@ -75,6 +75,8 @@ namespace AlmeTro.CanCommunication.J1939
             Condition TestMessage;
 
             mut.WaitOne();
+            try
+            {
 
             CommTimeout.TIMER(false, timeout, ref Timeout);
 
@@ -133,7 +135,11 @@ namespace AlmeTro.CanCommunication.J1939
 
             }
 
-            mut.ReleaseMutex();
+            }
+            finally
+            {
+                mut.ReleaseMutex();
+            }
 
         }
 
