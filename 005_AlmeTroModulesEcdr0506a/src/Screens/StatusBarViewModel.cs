@@ -168,7 +168,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens
             byte[] buffer = new byte[1785];
             int bufIndex = 1785;
 
-            BackgroundWorker worker = _StatusBarFaultListenerWorker;
+            BackgroundWorker worker = (BackgroundWorker)sender;
             int readingCount;
             byte fmi = 0;
             UInt32 spn = 0;

@@ -430,7 +430,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens
         private void HeartbeatWork(object sender, DoWorkEventArgs doWorkEventArgs)
         {
             int result = 0;
-            BackgroundWorker worker = _HeartbeatCheck;
+            BackgroundWorker worker = (BackgroundWorker)sender;
 
             while (true)
             {

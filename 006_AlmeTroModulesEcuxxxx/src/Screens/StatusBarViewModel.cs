@@ -136,7 +136,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens
         {
             byte[] inData = new byte[1785];
             int inDataLen = 1785;
-            BackgroundWorker worker = _StatusBarFaultListenerWorker;
+            BackgroundWorker worker = (BackgroundWorker)sender;
             int retVal;
             byte occurence = 0;
             uint spn = 0;

@@ -104,7 +104,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
 
 		private void LoggingWork(object sender, DoWorkEventArgs e)
 		{
-			BackgroundWorker worker = _LoggedOnWorker;
+			BackgroundWorker worker = (BackgroundWorker)sender;
 			uint Period = ProjectData.TransmitMessage.Period / 100U;
 
 			if (ModuleCommunication.IsConnected())

@@ -1310,7 +1310,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
 
         private void CycleTestWork(object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker worker = _CycleTestWorker;
+            BackgroundWorker worker = (BackgroundWorker)sender;
             bitMessage[0] = bitMessage[1] = bitMessage[2] = bitMessage[3] = bitMessage[4] = bitMessage[5] = bitMessage[6] = bitMessage[7] = 0x00;
 
             if (ModuleCommunication.IsConnected())

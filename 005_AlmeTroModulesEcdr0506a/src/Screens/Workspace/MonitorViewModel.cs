@@ -743,7 +743,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
         private void ChartWork(object sender, DoWorkEventArgs e)
         {
             Log.Trace("Monitor screen charting background worker starting");
-            BackgroundWorker worker = _ChartWorker;
+            BackgroundWorker worker = (BackgroundWorker)sender;
 
             if(ModuleCommunication.IsConnected())
             {

@@ -157,7 +157,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
         /// <param name="doWorkEventArgs">The <see cref="System.ComponentModel.DoWorkEventArgs"/> instance containing the event data.</param>
         private void ActiveFaultsListenerDoWork(object sender, DoWorkEventArgs doWorkEventArgs)
         {
-            BackgroundWorker worker = _ActiveFaultsListenerWorker;
+            BackgroundWorker worker = (BackgroundWorker)sender;
 
             while (ActiveFaultsScreenIsVisible)
             {

@@ -103,7 +103,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
             byte[] ReceivedData = new byte[1785];
             int ReceivedDataLen = 1785;
 
-            BackgroundWorker worker = _FaultHistoryWorker;
+            BackgroundWorker worker = (BackgroundWorker)sender;
 
             RunCommunication = true;
 
@@ -162,7 +162,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace
 
         private void FaultHistoryReadDoWork(Object sender, DoWorkEventArgs doWorkEventArgs)
         {
-            BackgroundWorker worker = _FaultHistoryReadWorker;
+            BackgroundWorker worker = (BackgroundWorker)sender;
 
             while (DM2_Status == 0)
             {

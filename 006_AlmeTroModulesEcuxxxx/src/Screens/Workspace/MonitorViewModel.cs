@@ -612,7 +612,7 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace {
             Log.Trace("Monitor screen charting background worker starting");
 
                 // Capture a reference to the _ChartWorker BackgroundWorker in case a new worker is generated meanwhile
-                var worker = _ChartWorker;
+                var worker = (BackgroundWorker)sender;
                 if (ModuleCommunication.IsConnected())
                 {
 
