@@ -712,10 +712,20 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
         // added code and a handler for this worker to handle a comms fault.
         void ChartCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                CurrentData = null;
+                Charting = false;
+            }
             if (e.Error is CanCommunicationFaultException)
             {
                 MessageBox.Show("CAN Communication Fault");
                 DeviceInfo.LogOff();
+            }
+            else if (e.Error != null)
+            {
+                Log.Trace("Monitor screen charting background worker failed: " + e.Error);
+                MessageBox.Show(e.Error.Message);
             }
         }
 
@@ -817,8 +827,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                 }
 
                 CurrentData = data;
-                UpdateXAxis();
                 DataSeries.Add(data);
+                UpdateXAxis();
             }
         }
 

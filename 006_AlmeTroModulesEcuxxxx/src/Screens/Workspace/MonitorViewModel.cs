@@ -584,10 +584,20 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace {
 
         private void ChartCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+          if (e.Error != null)
+          {
+            CurrentData = null;
+            Charting = false;
+          }
           if ((e.Error as Etdr0201a.Device.CanCommunicationFaultException) != null)
           {
             MessageBox.Show("CAN Communication Fault");
             DeviceInfo.LogOff();
+          }
+          else if (e.Error != null)
+          {
+            Log.Trace("Monitor screen charting background worker failed: " + e.Error);
+            MessageBox.Show(e.Error.Message);
           }
         }
 
@@ -676,9 +686,9 @@ namespace AlmeTro.Modules.Ecuxxxx.Screens.Workspace {
 
                 CurrentData = data;
 
-                UpdateXAxis();
-
                 DataSeries.Add(data);
+
+                UpdateXAxis();
             }
         }
 
