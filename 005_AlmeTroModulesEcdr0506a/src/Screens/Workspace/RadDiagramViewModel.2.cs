@@ -447,7 +447,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 					{
 						break;
 					}
-					num3 = (j % 12 >= 6) ? (j / 12) : 0;
+					num3 = (j % 12 >= 6) ? (j / 12 + 1) : 0;
 					X[num3] = ((num3 == 0) ? 20.0 : 160.0);
 					customGalleryShape = null;
 					Y[num3] = YMax[num3];
