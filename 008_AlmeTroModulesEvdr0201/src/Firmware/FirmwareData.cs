@@ -178,25 +178,25 @@ namespace AlmeTro.Modules.Evdr0201.Firmware
             record[1] = (byte)((_FirmwareData[_CurrentPtr].Address >> 8) & 0xFF);
             record[2] = (byte)((_FirmwareData[_CurrentPtr].Address >> 16) & 0xFF);
 
-            int datalen = ((_FirmwareData.Count -1 - _CurrentPtr) * _FirmwareData[0].Data.Length) +
-                        _FirmwareData[_FirmwareData.Count - 1].Data.Length;
+            int datalen = 0;
+            for (int i = _CurrentPtr; (i < _FirmwareData.Count) && (datalen < 1024); i++)
+                datalen += _FirmwareData[i].Data.Length;
             if (datalen >= 1024)
                 datalen = 1024;
 
             byte[] data = new byte[datalen + 1];
             data[0] = 0xFF;
             int data_ptr = 1;
-            int fr_len;
             do
             {
                 Array.ConstrainedCopy(_FirmwareData[_CurrentPtr].Data, 0, data, data_ptr, _FirmwareData[_CurrentPtr].Data.Length);
                 data_ptr += _FirmwareData[_CurrentPtr].Data.Length;
-                fr_len = _FirmwareData[_CurrentPtr].Address;
                 foreach(byte b in _FirmwareData[_CurrentPtr].Data)
                     _Checksum += b;
                 _CurrentPtr++;
             }
-            while ((data_ptr < 1024) && (startAdd <= fr_len) && (_CurrentPtr < _FirmwareData.Count));
+            while ((_CurrentPtr < _FirmwareData.Count) && (data_ptr - 1 + _FirmwareData[_CurrentPtr].Data.Length <= datalen) && (_FirmwareData[_CurrentPtr].Address == startAdd + data_ptr - 1));
+            Array.Resize(ref data, data_ptr);
 
             // Size cluster
             byte[] outFrame = new byte[] { 0, 0x85, 0, 0, 0, 0, 0xFF, 0xFF };
