@@ -302,6 +302,19 @@ namespace AlmeTro.Tests
             Assert.Equal(new byte[] { 0x00, 0x00, 0x01, 0x00 }, commands[2].Skip(2).Take(4));    // block at 0x00010000
             Assert.Equal(image, received.Take(32));
             Assert.Equal((byte)-image.Sum(b => b), commands[3][2]);
+
+            // Records apart in memory go as two blocks, each sent at its own address.
+            File.WriteAllText(file, HexRecord(4, 0, 0x00, 0x01) + HexRecord(0, 0x0000, image.Take(16).ToArray()) + HexRecord(0, 0x0010, image.Skip(16).ToArray())
+                + HexRecord(0, 0x0100, image.Skip(16).ToArray()) + HexRecord(0, 0x0110, image.Take(16).ToArray()) + HexRecord(1, 0));
+            commands.Clear();
+            received.Clear();
+            firmware = new FirmwareData(Can);
+            Assert.True(firmware.ReadFromFile(file));
+            Assert.Equal(FirmwareResult.OK, firmware.PrepareDownload());
+            Assert.Equal(FirmwareResult.InProcess, firmware.DoDownloadStep(out percent));
+            Assert.Equal(FirmwareResult.OK, firmware.DoDownloadStep(out percent));
+            Assert.Equal(new[] { 0x10000, 0x10100 }, commands.Where(c => c[1] == 0x85).Select(c => BitConverter.ToInt32(c, 2)));
+            Assert.Equal(image.Concat(image.Skip(16)).Concat(image.Take(16)), received.Where((b, i) => i % 35 < 32));
         }
 
         [Fact]

@@ -106,6 +106,12 @@ namespace AlmeTro.Tests
 
             Assert.Equal(1, Can.J1939ProprietaryWriteRam(520336, new byte[] { 1, 2, 3, 4 }, 200, 4));
             Assert.Equal(new byte[] { 0x01, 0x90, 0xF0, 0x07, 1, 2, 3, 4 }, Sent.Single().Data);
+
+            // A write whose data is too short throws; a later write from another thread still runs.
+            Assert.Throws<ArgumentException>(() => Can.J1939ProprietaryWriteRam(520336, new byte[] { 1, 2 }, 200, 4));
+            var next = System.Threading.Tasks.Task.Run(() => Can.J1939ProprietaryWriteRam(520336, new byte[] { 1, 2, 3, 4 }, 200, 4));
+            Assert.True(next.Wait(5000));
+            Assert.Equal(1, next.Result);
         }
 
         [Fact]
