@@ -30,95 +30,95 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 					FreeBlocks[i, j] = 0U;
 					for (int k = 0; k < (int)ToolboxGallery.MaxBlocks[i]; k++)
 					{
-						CusTxt andMonitorCustomText = GetAndMonitorCustomText((InputBlockSelect)(i << 8 | k), "RestoreGallery");
-						if (andMonitorCustomText != null)
+						CusTxt customText = GetAndMonitorCustomText((InputBlockSelect)(i << 8 | k), "RestoreGallery");
+						if (customText != null)
 						{
-							andMonitorCustomText.DefaultValue = "";
-							andMonitorCustomText.X = new decimal(-1);
-							andMonitorCustomText.Y = new decimal(-1);
+							customText.DefaultValue = "";
+							customText.X = new decimal(-1);
+							customText.Y = new decimal(-1);
 						}
 					}
 				}
 			}
-			PinText andMonitorPinText;
-			InputBlockSelect inputBlockSelect = InputBlockSelect.ConnectorBlock1;
-			for (int m = 0; m < 21; m++, inputBlockSelect += 1)
+			PinText pinText;
+			InputBlockSelect connectorBlock = InputBlockSelect.ConnectorBlock1;
+			for (int m = 0; m < 21; m++, connectorBlock += 1)
 			{
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "In 1";
+					pinText.DefaultValue = "In 1";
 				}
-				inputBlockSelect += 1;
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				connectorBlock += 1;
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "In 2";
+					pinText.DefaultValue = "In 2";
 				}
-				inputBlockSelect += 1;
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				connectorBlock += 1;
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "In 3";
+					pinText.DefaultValue = "In 3";
 				}
-				inputBlockSelect += 1;
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				connectorBlock += 1;
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "In 4";
+					pinText.DefaultValue = "In 4";
 				}
-				inputBlockSelect += 1;
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				connectorBlock += 1;
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "In 5";
+					pinText.DefaultValue = "In 5";
 				}
-				inputBlockSelect += 1;
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				connectorBlock += 1;
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "In 6";
+					pinText.DefaultValue = "In 6";
 				}
-				inputBlockSelect += 1;
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				connectorBlock += 1;
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "Out 1";
+					pinText.DefaultValue = "Out 1";
 				}
-				inputBlockSelect += 1;
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				connectorBlock += 1;
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "Out 2";
+					pinText.DefaultValue = "Out 2";
 				}
-				inputBlockSelect += 1;
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				connectorBlock += 1;
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "Out 3";
+					pinText.DefaultValue = "Out 3";
 				}
-				inputBlockSelect += 1;
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				connectorBlock += 1;
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "Out 4";
+					pinText.DefaultValue = "Out 4";
 				}
-				inputBlockSelect += 1;
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				connectorBlock += 1;
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "Out 5";
+					pinText.DefaultValue = "Out 5";
 				}
-				inputBlockSelect += 1;
-				andMonitorPinText = GetAndMonitorPinText(inputBlockSelect, "RestoreGallery");
-				if (andMonitorPinText != null)
+				connectorBlock += 1;
+				pinText = GetAndMonitorPinText(connectorBlock, "RestoreGallery");
+				if (pinText != null)
 				{
-					andMonitorPinText.DefaultValue = "Out 6";
+					pinText.DefaultValue = "Out 6";
 				}
 			}
 			OutXpos = -1.0;
 			OutIdx = -1;
-			for (int l = 0; l <= (int)(ToolboxGallery.MaxBlocks[19] / 12U); l++)
+			for (int l = 0; l <= ToolboxGallery.MaxBlocks[19] / 12U; l++)
 			{
 				colridx[l] = 0;
 			}
@@ -369,28 +369,28 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 				ServiceToolData.Retain.Clear();
 				ServiceToolData.Monitor.Clear();
 			}
-			catch (Exception obj) { obj.GetType(); }
+			catch (Exception ex) { ex.GetType(); }
 		} // RestoreGallery
 
 
 		public void SetBlockCount()
 		{
 			Array values = Enum.GetValues(typeof(InputBlockSelect));
-			foreach (InputBlockSelect inputBlockSelect in values)
+			foreach (InputBlockSelect firstBlock in values)
 			{
-				if ((int)inputBlockSelect > 256 && (int)inputBlockSelect < 5632 && inputBlockSelect != InputBlockSelect.FeedbackBlock1)
+				if (firstBlock > InputBlockSelect.InputBlock1 && firstBlock < InputBlockSelect.InvalidBlock && firstBlock != InputBlockSelect.FeedbackBlock1)
 				{
-					int num = ((ushort)inputBlockSelect >> 8 & 255);
-					if ((int)inputBlockSelect > 2816)
+					int countSpn = ((ushort)firstBlock >> 8 & 255);
+					if (firstBlock > InputBlockSelect.FeedbackBlock1)
 					{
-						num--;
+						countSpn--;
 					}
-					num *= 1000;
-					Parm andMonitorParameter = GetAndMonitorParameter((SPN)num, "SetBlockCount");
-					int blockCount = GetBlockCount((ushort)inputBlockSelect);
-					if (andMonitorParameter != null)
+					countSpn *= 1000;
+					Parm countParm = GetAndMonitorParameter((SPN)countSpn, "SetBlockCount");
+					int blockCount = GetBlockCount((ushort)firstBlock);
+					if (countParm != null)
 					{
-						andMonitorParameter.DefaultValue = blockCount;
+						countParm.DefaultValue = blockCount;
 					}
 				}
 			}
@@ -423,171 +423,171 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
 		public void DrawDiagram()
 		{
 			DrawingDiagram = true;
-			CustomGalleryShape customGalleryShape = null;
-			int num = 0;
-			int num3 = 0;
-			uint num2 = 19U;
+			CustomGalleryShape galleryShape = null;
+			int blockCount = 0;
+			int macroID = 0;
+			uint blockType = 19U;
 			X[0] = 20.0;
 			Xshift[0] = 0.0;
 			YMax[0] = 16.0;
-			for (int i = 1; i <= (int)(ToolboxGallery.MaxBlocks[(int)num2] / 12U); i++)
+			for (int i = 1; i <= ToolboxGallery.MaxBlocks[blockType] / 12U; i++)
 			{
 				X[i] = 160.0;
 				Xshift[i] = 0.0;
 				YMax[i] = 16.0;
 			}
-			Parm andMonitorParameter = GetAndMonitorParameter(SPN.NumConnectorBlocks, "DrawDiagram");
-			if (andMonitorParameter != null)
+			Parm countParm = GetAndMonitorParameter(SPN.NumConnectorBlocks, "DrawDiagram");
+			if (countParm != null)
 			{
-				num = (int)andMonitorParameter.DefaultValue;
-				num2 = 19U;
-				for (int j = 0; j < num; j++)
+				blockCount = (int)countParm.DefaultValue;
+				blockType = 19U;
+				for (int j = 0; j < blockCount; j++)
 				{
-					if ((long)j >= (long)((ulong)ToolboxGallery.MaxBlocks[(int)num2]))
+					if (j >= ToolboxGallery.MaxBlocks[blockType])
 					{
 						break;
 					}
-					num3 = (j % 12 >= 6) ? (j / 12 + 1) : 0;
-					X[num3] = ((num3 == 0) ? 20.0 : 160.0);
-					customGalleryShape = null;
-					Y[num3] = YMax[num3];
-					double num4 = loadBlock((SPN)(18001 + j), (InputBlockSelect)(4864 + (ushort)j), ref customGalleryShape);
-					if (num4 > 0.0)
+					macroID = (j % 12 >= 6) ? (j / 12 + 1) : 0;
+					X[macroID] = ((macroID == 0) ? 20.0 : 160.0);
+					galleryShape = null;
+					Y[macroID] = YMax[macroID];
+					double yShift = loadBlock((SPN)(18001 + j), InputBlockSelect.ConnectorBlock1 + (ushort)j, ref galleryShape);
+					if (yShift > 0.0)
 					{
-						YMax[num3] += num4;
-						Xshift[num3] = (Xshift[num3] + 10.0) % 40.0;
+						YMax[macroID] += yShift;
+						Xshift[macroID] = (Xshift[macroID] + 10.0) % 40.0;
 					}
 				}
 			}
 			for (int k = 0; k < (int)ToolboxGallery.MaxBlocks[0]; k++)
 			{
-				InputBlockSelect inputBlockSelect = (InputBlockSelect)k;
-				num3 = GetMacroID(inputBlockSelect);
-				X[num3] = ((num3 == 0) ? 20.0 : 160.0);
-				customGalleryShape = null;
-				Y[num3] = YMax[num3];
-				double num4 = loadBlock((SPN)(1 + k), inputBlockSelect, ref customGalleryShape);
-				if (num4 > 0.0)
+				InputBlockSelect outputBlock = (InputBlockSelect)k;
+				macroID = GetMacroID(outputBlock);
+				X[macroID] = ((macroID == 0) ? 20.0 : 160.0);
+				galleryShape = null;
+				Y[macroID] = YMax[macroID];
+				double yShift = loadBlock((SPN)(1 + k), outputBlock, ref galleryShape);
+				if (yShift > 0.0)
 				{
-					YMax[num3] += num4;
-					Xshift[num3] = (Xshift[num3] + 10.0) % 40.0;
+					YMax[macroID] += yShift;
+					Xshift[macroID] = (Xshift[macroID] + 10.0) % 40.0;
 				}
 			}
-			num = 20;
-			num2 = 4U;
-			for (int i = 0; i < num; i++)
+			blockCount = 20;
+			blockType = 4U;
+			for (int i = 0; i < blockCount; i++)
 			{
-				if ((long)i >= (long)((ulong)ToolboxGallery.MaxBlocks[(int)num2]))
+				if (i >= ToolboxGallery.MaxBlocks[blockType])
 				{
 					break;
 				}
-				num3 = GetMacroID((InputBlockSelect)(1024 + (ushort)i));
-				X[num3] = ((num3 == 0) ? 20.0 : 160.0);
-				customGalleryShape = null;
-				Y[num3] = YMax[num3];
-				double num4 = loadBlock((SPN)(4001 + i * (int)ToolboxGallery.BlockNumParams[(int)num2]), (InputBlockSelect)(1024 + (ushort)i), ref customGalleryShape);
-				if (num4 > 0.0)
+				macroID = GetMacroID(InputBlockSelect.MonitorBlock1 + (ushort)i);
+				X[macroID] = ((macroID == 0) ? 20.0 : 160.0);
+				galleryShape = null;
+				Y[macroID] = YMax[macroID];
+				double yShift = loadBlock((SPN)(4001 + i * (int)ToolboxGallery.BlockNumParams[blockType]), InputBlockSelect.MonitorBlock1 + (ushort)i, ref galleryShape);
+				if (yShift > 0.0)
 				{
-					YMax[num3] += num4;
-					Xshift[num3] = (Xshift[num3] + 10.0) % 40.0;
+					YMax[macroID] += yShift;
+					Xshift[macroID] = (Xshift[macroID] + 10.0) % 40.0;
 				}
 			}
-			andMonitorParameter = GetAndMonitorParameter(SPN.NumCanTxBlocks, "DrawDiagram");
-			if (andMonitorParameter != null)
+			countParm = GetAndMonitorParameter(SPN.NumCanTxBlocks, "DrawDiagram");
+			if (countParm != null)
 			{
-				num = (int)andMonitorParameter.DefaultValue;
-				num2 = 10U;
-				for (int i = 0; i < num; i++)
+				blockCount = (int)countParm.DefaultValue;
+				blockType = 10U;
+				for (int i = 0; i < blockCount; i++)
 				{
-					if ((long)i >= (long)((ulong)ToolboxGallery.MaxBlocks[(int)num2]))
+					if (i >= ToolboxGallery.MaxBlocks[blockType])
 					{
 						break;
 					}
-					num3 = GetMacroID((InputBlockSelect)(2560 + (ushort)i));
-					X[num3] = ((num3 == 0) ? 20.0 : 160.0);
-					customGalleryShape = null;
-					Y[num3] = YMax[num3];
-					double num4 = loadBlock((SPN)(10001 + i * (int)ToolboxGallery.BlockNumParams[(int)num2]), (InputBlockSelect)(2560 + (ushort)i), ref customGalleryShape);
-					if (num4 > 0.0)
+					macroID = GetMacroID(InputBlockSelect.CAN_TxBlock1 + (ushort)i);
+					X[macroID] = ((macroID == 0) ? 20.0 : 160.0);
+					galleryShape = null;
+					Y[macroID] = YMax[macroID];
+					double yShift = loadBlock((SPN)(10001 + i * (int)ToolboxGallery.BlockNumParams[blockType]), InputBlockSelect.CAN_TxBlock1 + (ushort)i, ref galleryShape);
+					if (yShift > 0.0)
 					{
-						YMax[num3] += num4;
-						Xshift[num3] = (Xshift[num3] + 10.0) % 40.0;
+						YMax[macroID] += yShift;
+						Xshift[macroID] = (Xshift[macroID] + 10.0) % 40.0;
 					}
 				}
 			}
-			andMonitorParameter = GetAndMonitorParameter(SPN.NumWriteBlocks, "DrawDiagram");
-			if (andMonitorParameter != null)
+			countParm = GetAndMonitorParameter(SPN.NumWriteBlocks, "DrawDiagram");
+			if (countParm != null)
 			{
-				num = (int)andMonitorParameter.DefaultValue;
-				num2 = 7U;
-				for (int i = 0; i < num; i++)
+				blockCount = (int)countParm.DefaultValue;
+				blockType = 7U;
+				for (int i = 0; i < blockCount; i++)
 				{
-					if ((long)i >= (long)((ulong)ToolboxGallery.MaxBlocks[(int)num2]))
+					if (i >= ToolboxGallery.MaxBlocks[blockType])
 					{
 						break;
 					}
-					num3 = GetMacroID((InputBlockSelect)(1792 + (ushort)i));
-					X[num3] = ((num3 == 0) ? 20.0 : 160.0);
-					customGalleryShape = null;
-					Y[num3] = YMax[num3];
-					double num4 = loadBlock((SPN)(7001 + i * (int)ToolboxGallery.BlockNumParams[(int)num2]), (InputBlockSelect)(1792 + (ushort)i), ref customGalleryShape);
-					if (num4 > 0.0)
+					macroID = GetMacroID(InputBlockSelect.WriteBlock1 + (ushort)i);
+					X[macroID] = ((macroID == 0) ? 20.0 : 160.0);
+					galleryShape = null;
+					Y[macroID] = YMax[macroID];
+					double yShift = loadBlock((SPN)(7001 + i * (int)ToolboxGallery.BlockNumParams[blockType]), InputBlockSelect.WriteBlock1 + (ushort)i, ref galleryShape);
+					if (yShift > 0.0)
 					{
-						YMax[num3] += num4;
-						Xshift[num3] = (Xshift[num3] + 10.0) % 40.0;
+						YMax[macroID] += yShift;
+						Xshift[macroID] = (Xshift[macroID] + 10.0) % 40.0;
 					}
 				}
 			}
-			andMonitorParameter = GetAndMonitorParameter(SPN.NumFaultBlocks, "DrawDiagram");
-			if (andMonitorParameter != null)
+			countParm = GetAndMonitorParameter(SPN.NumFaultBlocks, "DrawDiagram");
+			if (countParm != null)
 			{
-				num = (int)andMonitorParameter.DefaultValue;
-				num2 = 21U;
-				for (int i = 0; i < num; i++)
+				blockCount = (int)countParm.DefaultValue;
+				blockType = 21U;
+				for (int i = 0; i < blockCount; i++)
 				{
-					if ((long)i >= (long)((ulong)ToolboxGallery.MaxBlocks[(int)num2]))
+					if (i >= ToolboxGallery.MaxBlocks[blockType])
 					{
 						break;
 					}
-					num3 = GetMacroID((InputBlockSelect)(5376 + (ushort)i));
-					X[num3] = ((num3 == 0) ? 20.0 : 160.0);
-					customGalleryShape = null;
-					Y[num3] = YMax[num3];
-					double num4 = loadBlock((SPN)(20003 + i * (int)ToolboxGallery.BlockNumParams[(int)num2]), (InputBlockSelect)(5376 + (ushort)i), ref customGalleryShape);
-					if (num4 > 0.0)
+					macroID = GetMacroID(InputBlockSelect.FaultBlock1 + (ushort)i);
+					X[macroID] = ((macroID == 0) ? 20.0 : 160.0);
+					galleryShape = null;
+					Y[macroID] = YMax[macroID];
+					double yShift = loadBlock((SPN)(20003 + i * (int)ToolboxGallery.BlockNumParams[blockType]), InputBlockSelect.FaultBlock1 + (ushort)i, ref galleryShape);
+					if (yShift > 0.0)
 					{
-						YMax[num3] += num4;
-						Xshift[num3] = (Xshift[num3] + 10.0) % 40.0;
+						YMax[macroID] += yShift;
+						Xshift[macroID] = (Xshift[macroID] + 10.0) % 40.0;
 					}
 				}
 			}
-			int num5 = 22;
-			for (int l = 0; l < num5; l++)
+			int blockTypeCount = 22;
+			for (int l = 0; l < blockTypeCount; l++)
 			{
 				if (l >= 2 && l != 4 && l != 7 && l != 10 && l != 11 && l != 19 && l != 21)
 				{
-					int num6 = (l > 11) ? (l - 1) : l;
-					Parm andMonitorParameter2 = GetAndMonitorParameter((SPN)(num6 * 1000), "DrawDiagram");
-					if (andMonitorParameter2 != null)
+					int spnGroup = (l > 11) ? (l - 1) : l;
+					Parm typeCountParm = GetAndMonitorParameter((SPN)(spnGroup * 1000), "DrawDiagram");
+					if (typeCountParm != null)
 					{
-						int num7 = (int)andMonitorParameter2.DefaultValue;
-						for (int j = 0; j < num7; j++)
+						int typeBlockCount = (int)typeCountParm.DefaultValue;
+						for (int j = 0; j < typeBlockCount; j++)
 						{
-							if ((long)j >= (long)((ulong)ToolboxGallery.MaxBlocks[l]))
+							if (j >= ToolboxGallery.MaxBlocks[l])
 							{
 								break;
 							}
 							if (!(ToolboxGallery.BlockInSelSPN[l] == SPN.None))
 							{
-								num3 = GetMacroID((InputBlockSelect)((((ushort)l << 8) + (ushort)j)));
-								X[num3] = ((num3 == 0) ? 20.0 : 160.0);
-								customGalleryShape = null;
-								Y[num3] = YMax[num3];
-								double num4 = loadBlock((SPN)((uint)ToolboxGallery.BlockInSelSPN[l] + (uint)((long)j * (long)((ulong)ToolboxGallery.BlockNumParams[l]))), (InputBlockSelect)((((ushort)l << 8) + (ushort)j)), ref customGalleryShape);
-								if (num4 > 0.0)
+								macroID = GetMacroID((InputBlockSelect)(((ushort)l << 8) + (ushort)j));
+								X[macroID] = ((macroID == 0) ? 20.0 : 160.0);
+								galleryShape = null;
+								Y[macroID] = YMax[macroID];
+								double yShift = loadBlock((SPN)((uint)ToolboxGallery.BlockInSelSPN[l] + (uint)(j * ToolboxGallery.BlockNumParams[l])), (InputBlockSelect)(((ushort)l << 8) + (ushort)j), ref galleryShape);
+								if (yShift > 0.0)
 								{
-									YMax[num3] += num4;
-									Xshift[num3] = (Xshift[num3] + 10.0) % 40.0;
+									YMax[macroID] += yShift;
+									Xshift[macroID] = (Xshift[macroID] + 10.0) % 40.0;
 								}
 							}
 						}
