@@ -273,19 +273,19 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                             // diagram_ConnectionManipulationCompleted applies to hand-drawn links.
                             string s1 = in_key.Substring(0, 1);
                             string s2 = out_key.Substring(0, 1);
-                            int num1 = int.Parse(in_key.Substring(1));
-                            int num2 = int.Parse(out_key.Substring(1));
+                            int sourceNumber = int.Parse(in_key.Substring(1));
+                            int targetNumber = int.Parse(out_key.Substring(1));
                             SPN spn;
                             InputBlockSelect select;
                             if (Char.IsLower(s1[0]))
                             {
-                                spn = (SPN)num2;
-                                select = (InputBlockSelect)num1;
+                                spn = (SPN)targetNumber;
+                                select = (InputBlockSelect)sourceNumber;
                             }
                             else
                             {
-                                spn = (SPN)num1;
-                                select = (InputBlockSelect)num2;
+                                spn = (SPN)sourceNumber;
+                                select = (InputBlockSelect)targetNumber;
                             }
 
                             (conn as RadDiagramConnection).StrokeThickness = 2;
@@ -453,8 +453,8 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                     // with a non-numeric tail makes int.Parse throw here.
                     string str1 = s1.Substring(0, 1);
                     string str2 = s2.Substring(0, 1);
-                    int num1 = int.Parse(s1.Substring(1));
-                    int num2 = int.Parse(s2.Substring(1));
+                    int sourceNumber = int.Parse(s1.Substring(1));
+                    int targetNumber = int.Parse(s2.Substring(1));
 
                     // Test for point already linked.
                     if (str1 == "A")
@@ -503,13 +503,13 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Workspace
                         InputBlockSelect select;
                         if (Char.IsLower(str1[0]))
                         {
-                            spn = (SPN)num2;
-                            select = (InputBlockSelect)num1;
+                            spn = (SPN)targetNumber;
+                            select = (InputBlockSelect)sourceNumber;
                         }
                         else
                         {
-                            spn = (SPN)num1;
-                            select = (InputBlockSelect)num2;
+                            spn = (SPN)sourceNumber;
+                            select = (InputBlockSelect)targetNumber;
                         }
                        
                         // The link is accepted only when following the existing inputs back from
