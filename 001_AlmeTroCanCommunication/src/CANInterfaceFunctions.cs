@@ -241,7 +241,7 @@ namespace AlmeTro.CanCommunication
                     case var canUsbModel when canUsbModel == Model[2]:
                         canmsg CAN_USBDAT = default(canmsg);
                         CAN_USBDAT.flags = 1;
-                        while (Module1.canusb_Read(checked((int)CAN_USB.handle), ref CAN_USBDAT) == 1)
+                        while (CANUSBDriver.canusb_Read(checked((int)CAN_USB.handle), ref CAN_USBDAT) == 1)
                         {
                             if (CAN_USBDAT.flags == 0)
                                 CAN_USB.LoadBufferSTD(CAN_USBDAT);
@@ -360,7 +360,7 @@ namespace AlmeTro.CanCommunication
 
                         canmsg CAN_USBDAT = default(canmsg);
                         CAN_USBDAT.flags = 1;
-                        while (Module1.canusb_Read(checked((int)CAN_USB.handle), ref CAN_USBDAT) == 1)
+                        while (CANUSBDriver.canusb_Read(checked((int)CAN_USB.handle), ref CAN_USBDAT) == 1)
                         {
                             if (CAN_USBDAT.flags == 0)
                                 CAN_USB.LoadBufferSTD(CAN_USBDAT);
@@ -478,7 +478,7 @@ namespace AlmeTro.CanCommunication
                     case var canUsbModel when canUsbModel == Model[2]:
                         canmsg CAN_USBDAT = default(canmsg);
                         CAN_USBDAT.flags = 1;
-                        while (Module1.canusb_Read(checked((int)CAN_USB.handle), ref CAN_USBDAT) == 1)
+                        while (CANUSBDriver.canusb_Read(checked((int)CAN_USB.handle), ref CAN_USBDAT) == 1)
                         {
                             if (CAN_USBDAT.flags == 0)
                                 CAN_USB.LoadBufferSTD(CAN_USBDAT);
@@ -570,7 +570,7 @@ namespace AlmeTro.CanCommunication
                         CAN_USBDAT.data = Data;
                         CAN_USBDAT.dlc = checked((byte)DataSize);
                         CAN_USBDAT.flags = 0;
-                        CAN_USBWRITE = Module1.canusb_Write(checked((int)CAN_USB.handle), ref CAN_USBDAT);
+                        CAN_USBWRITE = CANUSBDriver.canusb_Write(checked((int)CAN_USB.handle), ref CAN_USBDAT);
 
                         if ((CAN_USBWRITE == 1))
                         {
@@ -629,7 +629,7 @@ namespace AlmeTro.CanCommunication
                     Array.ConstrainedCopy(Data, 0, CAN_USBDAT.data, 0, DataSize);
                     CAN_USBDAT.dlc = checked((byte)DataSize);
                     CAN_USBDAT.flags = 128;
-                    CAN_USBWRITE = Module1.canusb_Write(checked((int)CAN_USB.handle), ref CAN_USBDAT);
+                    CAN_USBWRITE = CANUSBDriver.canusb_Write(checked((int)CAN_USB.handle), ref CAN_USBDAT);
 
                     if (CAN_USBWRITE == 1) return true; else return false;
 

@@ -105,7 +105,7 @@ namespace AlmeTro.CanCommunication.Devices.CANUSB
             }
 
             //PASS it to open channel
-            handle = Module1.canusb_Open(null, BAUD, 0, -1, 1);
+            handle = CANUSBDriver.canusb_Open(null, BAUD, 0, -1, 1);
 
             if (handle != 0)
             {
@@ -126,11 +126,11 @@ namespace AlmeTro.CanCommunication.Devices.CANUSB
             Array.Clear(EXTbuffer, 0, EXTbuffer.Length);
 
             // Returns false before any open is tried when no adapter is reported.
-            if (Module1.canusb_getFirstAdapter(buffer, 32) > 0)
+            if (CANUSBDriver.canusb_getFirstAdapter(buffer, 32) > 0)
             {
                 if (Initialize(inBaud))
                 {
-                    Module1.canusb_Flush((int)handle, 1);
+                    CANUSBDriver.canusb_Flush((int)handle, 1);
                     return true;
                 }
                 else
@@ -142,7 +142,7 @@ namespace AlmeTro.CanCommunication.Devices.CANUSB
 
         public void Disable()
         {
-            Module1.canusb_Close((int)handle);
+            CANUSBDriver.canusb_Close((int)handle);
 
             Array.Clear(STDbuffer, 0, STDbuffer.Length);
             Array.Clear(EXTbuffer, 0, EXTbuffer.Length);
@@ -257,7 +257,7 @@ namespace AlmeTro.CanCommunication.Devices.CANUSB
         {
 
             // Only the adapter queue is flushed, and the software buffers keep their frames.
-            Module1.canusb_Flush((int)handle, 1);
+            CANUSBDriver.canusb_Flush((int)handle, 1);
         }
 
     }

@@ -8,7 +8,7 @@ using System.Text;
 
 namespace AlmeTro.CanCommunication.Devices.CANUSB
 {
-    public static class Module1
+    public static class CANUSBDriver
     {
         private const string Driver = "canusbdrv.dll";
 
