@@ -117,7 +117,7 @@ namespace AlmeTro.CanCommunication.CANOpen
                         Response = CANFunctions.readStd((1408 + NodeId), ref this.CANDataIn, ref DataSize, 16777215);
                         if ((1 == Response & CANDataOut[1] == CANDataIn[1] & CANDataOut[2] == CANDataIn[2] & CANDataOut[3] == CANDataIn[3]))
                         {
-                            if ((DataSize > Data.Length))
+                            if ((DataSize - 4 > Data.Length))
                             {
                                 Status = (int)Result.ErrorCondition;
                                 this.State = Condition.EndSequence;
@@ -247,7 +247,12 @@ namespace AlmeTro.CanCommunication.CANOpen
                         break;
 
                     case Condition.SegmentedBuildArray:
-                        if (((CANDataIn[0] & 1) != 0))
+                        if (((CANDataIn[0] & 224) == 128)) // Command Specifier 0X80 = Abort
+                        {
+                            Status = (int)Result.AbortCondition;
+                            this.State = Condition.EndSequence;
+                        }
+                        else if (((CANDataIn[0] & 1) != 0))
                         {
                             switch ((CANDataIn[0] & 14))
                             {
