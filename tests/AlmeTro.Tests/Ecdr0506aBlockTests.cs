@@ -162,6 +162,9 @@ namespace AlmeTro.Tests
             Assert.Equal(500, Parm(SPN.Input1ErrorMax, 8));
             Refused(() => input.Input__ErrorMaximum = 101);
             Assert.Equal(50, input.Input__ErrorMaximum);
+            input.Input__ErrorMinimum = 20;                 // below the maximum, both in tenths
+            Assert.Equal(200, Parm(SPN.Input1ErrorMin, 8));
+            Refused(() => input.Input__ErrorMaximum = 10);  // not below the minimum
         }
 
         [Fact]

@@ -183,7 +183,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
 
                     if (GetAndMonitorInputConfigurationMode("Input__ErrorMaximum") == DM.InputConfigurationMode.PwmInputSinking || GetAndMonitorInputConfigurationMode("Input__ErrorMaximum") == DM.InputConfigurationMode.PwmInputSourcing)
                     {
-                        CheckLimits(value, minScale / 10, CalMax.HighLimit / 10);
+                        CheckLimits(value, System.Math.Max(CalMax.LowLimit / 10, Input__ErrorMinimum), CalMax.HighLimit / 10);
                         CalMax.DefaultValue = value * 10;
                     }
                     else
@@ -223,7 +223,7 @@ namespace AlmeTro.Modules.Ecdr0506a.Screens.Blocks
                         maxScale = Input__ErrorMaximum;
                     if (GetAndMonitorInputConfigurationMode("Input__ErrorMinimum") == DM.InputConfigurationMode.PwmInputSinking || GetAndMonitorInputConfigurationMode("Input__ErrorMinimum") == DM.InputConfigurationMode.PwmInputSourcing)
                     {
-                        CheckLimits(value, CalMin.LowLimit / 10, maxScale / 10);
+                        CheckLimits(value, CalMin.LowLimit / 10, System.Math.Min(CalMin.HighLimit / 10, Input__ErrorMaximum));
                         CalMin.DefaultValue = value * 10;
                     }
                     else
