@@ -1610,7 +1610,7 @@ namespace AlmeTro.Modules.Ecdr0506a.XmlSerializer
                 {
                     DefaultValue = 0x00,
                     HighLimit = 10,
-                    LowLimit = 0x06,
+                    LowLimit = 0,
                     DataType = DataTypes.UInt16,
                     Spn = blockIDCounter++
                 });
