@@ -139,6 +139,8 @@ namespace AlmeTro.Infrastructure.ModuleRequirements
                         SaveModule(string.Empty);
                     else
                         SaveAs();
+                    if (ProjectChanged())   // the save dialog was cancelled: the project stays open
+                        return false;
                 }
             }
 
