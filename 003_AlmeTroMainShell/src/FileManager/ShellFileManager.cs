@@ -178,7 +178,9 @@ namespace AlmeTro.MainShell.FileManager
 
             string icfType = string.Empty;
 
-            // Scope for the stream and reader
+            // Scope for the stream and reader; a file that cannot be decrypted or read is refused
+            try
+            {
             using (var stream = AlmeTro.Infrastructure.XmlSerializer.ProjectData.GetDecryptorStream(fileName))
             {
                 using (var sr = new StreamReader(stream))
@@ -186,16 +188,7 @@ namespace AlmeTro.MainShell.FileManager
                     using (var reader = System.Xml.XmlReader.Create(sr))
                     {
                         reader.ReadToFollowing("Info");
-                        try
-                        {
-                            icfType = reader.GetAttribute("moduleType");
-                        }
-                        catch (Exception ex)
-                        {
-                            DmcObject.Log.Warn("Xml reader exception: {0}", ex.ToString());
-                            MessageBox.Show("Unable to determine module type from the selected configuration file.", string.Empty, MessageBoxButton.OK, MessageBoxImage.Warning);
-                            return;
-                        }
+                        icfType = reader.GetAttribute("moduleType");
                         
                         if (string.IsNullOrEmpty(icfType))
                         {
@@ -210,6 +203,13 @@ namespace AlmeTro.MainShell.FileManager
 
                     }
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                DmcObject.Log.Warn("Xml reader exception: {0}", ex.ToString());
+                MessageBox.Show("Unable to determine module type from the selected configuration file.", string.Empty, MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
             }
 
             if (icfType == "ECDR-0506A")
