@@ -1302,7 +1302,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
 
         public void StopCycleTest()
         {
-            if (_CycleTestWorker != null && _CycleTestWorker.IsBusy && ModuleCommunication.IsConnected())
+            if (_CycleTestWorker != null && _CycleTestWorker.IsBusy)
             {
                 _CycleTestWorker.CancelAsync();
             }
@@ -1325,7 +1325,7 @@ namespace AlmeTro.Modules.MITEZA.Screens.Workspace
                     worker.ReportProgress(0, new[] { index });
                     index = (index + 1) % 64;
                     var parm = ProjectData.Receive[index];
-                    while (parm.Function != 3 && parm.Function != 8 && parm.Function != 9 && parm.Function != 10)
+                    while (!worker.CancellationPending && parm.Function != 3 && parm.Function != 8 && parm.Function != 9 && parm.Function != 10)
                     {
                         index = (index + 1) % 64;
                         parm = ProjectData.Receive[index];
